@@ -1,0 +1,119 @@
+using System;
+
+using Rhino;
+using Rhino.Geometry;
+using Rhino.DocObjects.Tables;
+
+using Grasshopper;
+using Grasshopper.Kernel;
+
+namespace MiveMex.Architecture
+{
+  public class DocSettings
+  {
+    private static DocSettings _settings;
+
+    public RhinoDoc DocObj_Rhino;
+    public GH_Document DocObj_GH;
+
+    // Scale Settings
+    public double Unit_cm;
+
+    // Geometric Settings
+
+    public double Tolerance;
+
+    public DocSettings() { }
+    public DocSettings(RhinoDoc RhinoDocument, GH_Document GrasshopperDocument, IGH_Component Component)
+    {
+      DocObj_Rhino = RhinoDocument;
+      DocObj_GH = GrasshopperDocument;
+
+      Unit_cm = GetUnitCm(RhinoDocument);
+    }
+
+    #region Static Functions
+
+    /// <summary>
+    /// Lazily creates a single shared instance with no documents set; the setter ignores any value.
+    /// </summary>
+    public static DocSettings Settings
+    {
+      get
+      {
+        if (_settings == null)
+        {
+          _settings = new DocSettings();
+        }
+
+        return _settings;
+      }
+      set
+      { }
+    }
+
+    private double GetUnitCm(RhinoDoc RhinoDocument)
+    {
+      // Unit
+      double UnitCm;
+
+      string unitString = RhinoDocument.ModelUnitSystem.ToString();
+      // The value is how many document units make one centimetre, e.g. 10 for millimetres; any
+      // unit not listed falls back to a tiny placeholder factor.
+      if (unitString == "Millimeters") UnitCm = 10;
+      else if (unitString == "Centimeters") UnitCm = 1;
+      else if (unitString == "Decimeters") UnitCm = 0.1;
+      else if (unitString == "Meters") UnitCm = 0.01;
+      else if (unitString == "Inches") UnitCm = 0.3937007874015748;
+      else UnitCm = 0.0000001;
+
+      return UnitCm;
+    }
+
+    public static double UnitScaleFactorFromUnitSystem(UnitSystem unit)
+    {
+      double InitialScaleInMeters = RhinoMath.UnitScale(unit, UnitSystem.Meters);
+      // Gives document units per centimetre, e.g. millimetres: 0.001 m per unit, so 1/0.001/100 =
+      // 10.
+      double factor = (1 / InitialScaleInMeters) / 100;
+      return factor;
+    }
+
+    public static void DocUnitScaleFactorAndTolerance(out double scaleFactor, out double tolerance)
+    {
+      scaleFactor = UnitScaleFactorFromUnitSystem(RhinoDoc.ActiveDoc.ModelUnitSystem);
+      tolerance = RhinoDoc.ActiveDoc.ModelAbsoluteTolerance;
+    }
+
+    /// <summary>
+    /// Converts a Curve Length to a Value in Milimeters by dividing the length by it's domain and then multiplying by the Scale Factor
+    /// </summary>
+    /// <param name="curve">The curve to measure the length in mm</param>
+    /// <param name="scaleFactor">Scale Factor to multiply the Length by</param>
+    /// <returns>Returns the equivalent length in milimeters</returns>
+    public static double TenthOfMilimeterInCurveDomain(Curve curve, double scaleFactor)
+    {
+      double DocMilimeters = curve.GetLength();
+      double DomainMilimeters = curve.Domain.Length;
+
+      // Length per unit of parameter, scaled and divided by 100; e.g. length 200 over domain 100
+      // with factor 10 gives 2*10/100 = 0.2.
+      var CurveApproxScale = (DocMilimeters / DomainMilimeters) * scaleFactor / 100;
+      return CurveApproxScale;
+    }
+
+    public static bool UnitSystemFromString(string unitStr, out UnitSystem unit)
+    {
+      // Only the first letter is capitalised, so "METERS" becomes "Meters"; an empty string goes
+      // straight to TryParse.
+      if (unitStr.Length > 0)
+      {
+        unitStr = char.ToUpper(unitStr[0]) + unitStr.Substring(1).ToLower();
+      }
+      return Enum.TryParse<UnitSystem>(unitStr, out unit);
+    }
+    #endregion
+  }
+
+
+}
