@@ -1,0 +1,22 @@
+using System.Linq;
+using Example;
+using Grasshopper.Instances;
+using Xunit;
+
+namespace MiveMex.Tests
+{
+    public class StartTests
+    {
+        [Fact]
+        public void LoadingThePluginRegistersItsCategoryAndCreatesItsObjects()
+        {
+            Host.Load(Host.DefaultPath);
+
+            Assert.Equal("MiveMex", Host.Info.Name);
+            Assert.NotNull(ComponentServer.CategoryIcons["MiveMex"]);
+            Assert.Equal('A', ComponentServer.CategorySymbols["MiveMex"]);
+            Assert.All(Host.Objects, o => Assert.Equal("MiveMex", o.Category));
+            Assert.Equal(Host.Objects.Count, Host.Objects.Select(o => o.ComponentGuid).Distinct().Count());
+        }
+    }
+}
