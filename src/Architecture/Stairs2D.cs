@@ -13,7 +13,6 @@ using Grasshopper.Kernel.Special;
 using Grasshopper.Kernel.Types;
 using Grasshopper.Kernel;
 using Rhino.Display;
-using Rhino.UI.Gumball;
 using System.Data;
 using System.Runtime.InteropServices;
 using Rhino.Collections;
