@@ -18,7 +18,7 @@ using GH_IO;
 using GH_IO.Serialization;
 
 using MiveMex.Geometry;
-using MiveMex.GH_Custom.Serialization;
+using static MiveMex.GH_Custom.Serialization;
 
 namespace MiveMex.Architecture
 {

@@ -1334,7 +1334,7 @@ namespace MiveMex.Architecture
             // A copy is sorted by distance, so the order of the real params list is never
             // disturbed.
             List<double> CurveParams2Sort = new List<double>(CurveParams);
-            Curve[] segments = Utils_Curve.Segments(curve);
+            List<Curve> segments = Utils_Curve.Segments(curve);
             foreach (Curve segment in segments)
             {
                 // Both ends of every segment are checked, so each corner is considered from both

@@ -1,4 +1,4 @@
-using MiveMex.Architecture.Drawing;
+using static MiveMex.Architecture.Drawing;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Types;
 using Rhino;
@@ -80,15 +80,15 @@ namespace MiveMex.Components
             Transform orientDwg = Transform.PlaneToPlane(planCutPlane, PlanePlot);
             double tol = RhinoDoc.ActiveDoc.ModelAbsoluteTolerance;
 
-            List<Curve> joinedBrepCurvesCut = Architecture.Drawing.Plan.CutBrepsPlane_JoinedCurves(
+            List<Curve> joinedBrepCurvesCut = MiveMex.Architecture.Drawing.Plan.CutBrepsPlane_JoinedCurves(
                 breepToJoin, planCutPlane, tol);
-            List<Curve> seperateBrepCurvesCut = Architecture.Drawing.Plan.CutBrepsPlane_JoinedCurves(
+            List<Curve> seperateBrepCurvesCut = MiveMex.Architecture.Drawing.Plan.CutBrepsPlane_JoinedCurves(
                 breepToXJoin, planCutPlane, tol);
 
             // Wall and area breps are built from the untransformed cut curves, so they are
             // transformed afterwards together with the other outputs.
-            List<Brep> wallBreps = Architecture.Drawing.Plan.JoinedPlanarBreps(joinedBrepCurvesCut, tol);
-            List<Brep> areaBreps = Architecture.Drawing.Plan.AreaBreps(wallBreps, out List<Curve> joinAreaCurves, tol); // Also joins the areas inside the walls
+            List<Brep> wallBreps = MiveMex.Architecture.Drawing.Plan.JoinedPlanarBreps(joinedBrepCurvesCut, tol);
+            List<Brep> areaBreps = MiveMex.Architecture.Drawing.Plan.AreaBreps(wallBreps, out List<Curve> joinAreaCurves, tol); // Also joins the areas inside the walls
 
             seperateBrepCurvesCut.ForEach(x => x.Transform(orientDwg));
             joinAreaCurves.ForEach(x => x.Transform(orientDwg));

@@ -3,7 +3,7 @@ using System.Linq;
 using Grasshopper.Kernel;
 using Rhino.Geometry;
 using MiveMex.Parameters;
-using MiveMex.Architecture.Drawing;
+using static MiveMex.Architecture.Drawing;
 using Grasshopper.Kernel.Data;
 using MiveMex.Geometry;
 using Grasshopper.Kernel.Types;
@@ -83,7 +83,7 @@ namespace MiveMex.Components
             var ToXYPlane = Transform.PlaneToPlane(sectionPlane, XYPlane);
             facebreps.ForEach(x => x.Transform(ToXYPlane));
 
-            var directionbreps = Architecture.Drawing.Section.GetDirectionBreps(cuttingBrep, sectionPlane, absoluteTol);
+            var directionbreps = MiveMex.Architecture.Drawing.Section.GetDirectionBreps(cuttingBrep, sectionPlane, absoluteTol);
             // The cutting brep goes first, so output S puts it at index 0 with the direction breps
             // after it.
             directionbreps.Insert(0, cuttingBrep);

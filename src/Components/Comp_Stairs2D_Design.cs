@@ -56,7 +56,7 @@ namespace MiveMex.Components
             var base_curves = new List<Curve>();
             var stair_Height = 0.0;
             var stair_Width = 0.0;
-            var stair_Data = new Architecture.Stairs2D_DesignData(Rhino.RhinoDoc.ActiveDoc.ModelUnitSystem);
+            var stair_Data = new MiveMex.Architecture.Stairs2D_DesignData(Rhino.RhinoDoc.ActiveDoc.ModelUnitSystem);
 
             DA.GetDataList(0, base_curves);
             DA.GetData(1, ref stair_Height);

@@ -390,7 +390,7 @@ namespace MiveMex.Components
             var indices = new Grasshopper.DataTree<int>();
             var paths = new Grasshopper.DataTree<Grasshopper.Kernel.Data.GH_Path>();
 
-            Grasshopper.DataTree<Rhino.Geometry.Curve> geometries = Parameters.Param_DataStructure.DataTreeFromStructure(ghCurves);
+            Grasshopper.DataTree<Rhino.Geometry.Curve> geometries = Parameters.Param_DataStructure.DataTreeFromStructure<Rhino.Geometry.Curve>(ghCurves);
 
             // The model's absolute tolerance of the active Rhino document is passed on for the
             // containment and intersection tests.
@@ -417,8 +417,8 @@ namespace MiveMex.Components
                 // IntegerParams. Those lists are passed by ref so the helper can add to them. They
                 // persist on the component between solves, which is why the message below calls
                 // this component's own output temporary.
-                Architecture.DocMethods.RefreshOrAddParameters(ref PathParams, Params.Output[0], pathStructure, true, 60f);
-                Architecture.DocMethods.RefreshOrAddParameters(ref IntegerParams, Params.Output[1], indexStructure, true, 60f);
+                MiveMex.Architecture.DocMethods.RefreshOrAddParameters(ref PathParams, Params.Output[0], pathStructure, true, 60f);
+                MiveMex.Architecture.DocMethods.RefreshOrAddParameters(ref IntegerParams, Params.Output[1], indexStructure, true, 60f);
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Data output after selecting curves is temporary. After the component refreshes, selected curves will be removed from this component's output but will remainin the Path Parameter object on the Grasshopper canvas.");
             }
 
@@ -546,8 +546,8 @@ namespace MiveMex.Components
                 var pathStructure = Parameters.Param_DataStructure.PathTreeToStructurePath(paths);
                 var indexStructure = Parameters.Param_DataStructure.StructureFromDataTree(indices);
 
-                Architecture.DocMethods.RefreshOrAddParameters(ref PathParams, Params.Output[0], pathStructure, true, 60f);
-                Architecture.DocMethods.RefreshOrAddParameters(ref IntegerParams, Params.Output[1], indexStructure, true, 60f);
+                MiveMex.Architecture.DocMethods.RefreshOrAddParameters(ref PathParams, Params.Output[0], pathStructure, true, 60f);
+                MiveMex.Architecture.DocMethods.RefreshOrAddParameters(ref IntegerParams, Params.Output[1], indexStructure, true, 60f);
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Data output after selecting points is temporary. After the component refreshes, selected points will be removed from this component's output but will remainin the Path Parameter object on the Grasshopper canvas.");
             }
 

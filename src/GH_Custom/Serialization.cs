@@ -278,12 +278,12 @@ namespace MiveMex.GH_Custom
         /// Expects the layout made by GHList_Write: a "Count" entry plus one indexed sub-chunk per
         /// item.
         /// </summary>
-        static public void PolySegmentList_Read(out List<MiveMex.Geometry.PolySegment> geometries,GH_IO.Serialization.GH_IReader reader ,string propertyName)
+        static public void PolySegmentList_Read(out List<MiveMex.PolySegment> geometries,GH_IO.Serialization.GH_IReader reader ,string propertyName)
         {
             GH_IO.Serialization.GH_IReader reader_Rhino = reader.FindChunk(propertyName);
 
             int counter = reader_Rhino.GetInt32("Count");
-            geometries = new List<MiveMex.Geometry.PolySegment>();
+            geometries = new List<MiveMex.PolySegment>();
             for (int i = 0; i < counter; i++)
             {
 

@@ -1033,7 +1033,7 @@ namespace MiveMex.Geometry
         /// Reverses only when the closed curve already has the given orientation, and restores the
         /// domain afterwards so existing parameters remain valid.
         /// </summary>
-        public static Curve ReverseCurve(this Curve curve, bool trueIfCCW_falseIfCW) 
+        public static Curve ReverseCurve(this Curve curve, bool trueIfCCW_falseIfCW = false)
         {
             CurveOrientation orientation = trueIfCCW_falseIfCW ? CurveOrientation.CounterClockwise : CurveOrientation.Clockwise;
             if (curve.ClosedCurveOrientation() == orientation)
