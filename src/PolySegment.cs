@@ -1,4 +1,5 @@
 using MiveMex.Geometry;
+using GH_IO;
 using GH_IO.Serialization;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Types;

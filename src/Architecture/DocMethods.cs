@@ -52,7 +52,7 @@ namespace MiveMex.Architecture
       param.CreateAttributes();
 
       // The false argument adds the object without recording an undo step.
-      Instances.ActiveCanvas.Document.AddObject(param,false);
+      Grasshopper.Instances.ActiveCanvas.Document.AddObject(param,false);
 
       param.Attributes.Pivot = location;
       // Layout is expired and then performed so the grips move to the new pivot straight away.
@@ -77,7 +77,7 @@ namespace MiveMex.Architecture
     {
       param.CreateAttributes();
 
-      Instances.ActiveCanvas.Document.AddObject(param, false);
+      Grasshopper.Instances.ActiveCanvas.Document.AddObject(param, false);
 
       param.Attributes.Pivot = location;
       param.Attributes.ExpireLayout();

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using Grasshopper.Kernel;
+using GH_IO;
 using GH_IO.Serialization;
 using IO = GH_IO.Types;
 using Rhino;
