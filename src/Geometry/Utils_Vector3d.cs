@@ -1,5 +1,6 @@
 using Rhino;
 using Rhino.Geometry;
+using Rhino.Geometry.Intersect;
 using System;
 using MiveMex.Utils;
 

@@ -1,8 +1,22 @@
-// Stand-in for Grasshopper.Instances and the GUI types (GH_Canvas, GH_DocumentEditor): the host's component server, canvas and editor window.
+// Stand-in for Grasshopper.Instances, Grasshopper.Folders and the GUI types (GH_Canvas, GH_DocumentEditor): the host's component server, folders, canvas and editor window.
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Drawing;
 using System.Windows.Forms;
 using Grasshopper.Kernel;
+
+namespace Grasshopper
+{
+    /// <summary>The host's folders: user objects live under this machine's application data.</summary>
+    public static class Folders
+    {
+        public static List<string> UserObjectFolders { get; } = new List<string>
+        {
+            Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Grasshopper", "UserObjects")
+        };
+    }
+}
 
 namespace Grasshopper.Instances
 {
