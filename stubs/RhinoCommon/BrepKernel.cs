@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Rhino.Geometry.Collections;
 
 namespace Rhino.Geometry
 {
@@ -19,29 +20,29 @@ namespace Rhino.Geometry
             /// </summary>
             public Brep[] Split(Brep cutter, double tol)
             {
-                List<PFace> a = Poly.From(brep, tol, false), b = Poly.From(cutter, tol, false);
+                List<BrepPolyFace> a = BrepPoly.From(brep, tol, false), b = BrepPoly.From(cutter, tol, false);
                 if (a == null || b == null)
                 {
                     return new Brep[0];
                 }
                 var cuts = new List<(Line seg, Vector3d n)>();
-                List<PFace> cells = Poly.Cells(a, b, tol, cuts);
+                List<BrepPolyFace> cells = BrepPoly.Cells(a, b, tol, cuts);
                 var V = new List<Point3d>();
-                List<List<List<int>>> L = Poly.Index(cells, V, tol);
+                List<List<List<int>>> L = BrepPoly.Index(cells, V, tol);
                 var root = Enumerable.Range(0, cells.Count).ToArray();
                 int Find(int x) => root[x] == x ? x : root[x] = Find(root[x]);
                 // Which side of the cutting face a cell lies on, seen from the edge it leaves by.
-                double Side(int f, int p, int q, Vector3d n) => Vector3d.CrossProduct(cells[f].N, Poly.Unit(V[q] - V[p])) * n;
+                double Side(int f, int p, int q, Vector3d n) => Vector3d.CrossProduct(cells[f].N, BrepPoly.Unit(V[q] - V[p])) * n;
                 var at = new Dictionary<(int, int), (int f, int p, int q)>();
                 for (int i = 0; i < cells.Count; i++)
                 {
-                    foreach (var (p, q) in L[i].SelectMany(Poly.Pairs))
+                    foreach (var (p, q) in L[i].SelectMany(BrepPoly.Pairs))
                     {
                         var key = (Math.Min(p, q), Math.Max(p, q));
                         if (at.TryGetValue(key, out var o) && o.f != i)
                         {
                             Point3d mid = (V[p] + V[q]) / 2;
-                            bool apart = cuts.Any(c => c.seg.DistanceTo(mid, true) < tol && Math.Abs(Poly.Unit(c.seg.Direction) * Poly.Unit(V[q] - V[p])) > 1 - 1e-6
+                            bool apart = cuts.Any(c => c.seg.DistanceTo(mid, true) < tol && Math.Abs(BrepPoly.Unit(c.seg.Direction) * BrepPoly.Unit(V[q] - V[p])) > 1 - 1e-6
                                 && Side(i, p, q, c.n) * Side(o.f, o.p, o.q, c.n) < -1e-12);
                             if (!apart)
                             {
@@ -56,7 +57,7 @@ namespace Rhino.Geometry
                 {
                     return new Brep[0];
                 }
-                return pieces.Select(g => Poly.Build(Poly.Merge(g.Select(i => cells[i]).ToList(), (x, y) => x.Src == y.Src, tol), tol, false, false)[0]).ToArray();
+                return pieces.Select(g => BrepPoly.Build(BrepPoly.Merge(g.Select(i => cells[i]).ToList(), (x, y) => x.Src == y.Src, tol), tol, false, false)[0]).ToArray();
             }
 
             /// <summary>
@@ -90,7 +91,7 @@ namespace Rhino.Geometry
                         }
                         curve.Append(c);
                     }
-                    List<Point3d> pts = Poly.Points(curve, tol, true);
+                    List<Point3d> pts = BrepPoly.Points(curve, tol, true);
                     if (Tail(loop[loop.Count - 1]) == Head(loop[0]) && pts.Count > 2 && new PolylineCurve(pts).TryGetPlane(out Plane pl, tol))
                     {
                         loops.Add((loop, pl, pts));
@@ -99,23 +100,23 @@ namespace Rhino.Geometry
                 bool capped = false;
                 foreach (var (edges, pl0, pts) in loops)
                 {
-                    var flat = loops.Select(l => l.pts.Select(p => Poly.To2(pl0, p)).ToList()).ToList();
-                    Point3d first = Poly.To2(pl0, pts[0]);
+                    var flat = loops.Select(l => l.pts.Select(p => BrepPoly.To2(pl0, p)).ToList()).ToList();
+                    Point3d first = BrepPoly.To2(pl0, pts[0]);
                     bool Coplanar(List<Point3d> o) => o.All(p => Math.Abs(pl0.DistanceTo(p)) <= tol);
                     // Outer loops are those inside an even number of the other loops in their plane.
-                    int Depth(int i) => loops.Where((l, j) => j != i && Coplanar(l.pts) && Poly.In2(flat[j], flat[i][0])).Count();
+                    int Depth(int i) => loops.Where((l, j) => j != i && Coplanar(l.pts) && BrepPoly.In2(flat[j], flat[i][0])).Count();
                     int me = loops.FindIndex(l => l.pts == pts);
                     if (Depth(me) % 2 == 1)
                     {
                         continue;
                     }
-                    var holes = Enumerable.Range(0, loops.Count).Where(j => j != me && Coplanar(loops[j].pts) && Depth(j) == Depth(me) + 1 && Poly.In2(flat[me], flat[j][0])).ToList();
+                    var holes = Enumerable.Range(0, loops.Count).Where(j => j != me && Coplanar(loops[j].pts) && Depth(j) == Depth(me) + 1 && BrepPoly.In2(flat[me], flat[j][0])).ToList();
                     Plane pl = pl0;
-                    if (Poly.Newell(flat[me]).Z < 0)
+                    if (BrepPoly.Newell(flat[me]).Z < 0)
                     {
                         pl.Flip();
                     }
-                    var uv = loops.Where((l, j) => j == me || holes.Contains(j)).SelectMany(l => l.pts).Select(p => Poly.To2(pl, p)).ToList();
+                    var uv = loops.Where((l, j) => j == me || holes.Contains(j)).SelectMany(l => l.pts).Select(p => BrepPoly.To2(pl, p)).ToList();
                     BrepFace face = b.Faces.Add(b.AddSurface(new PlaneSurface(pl, new Interval(uv.Min(p => p.X) - 1, uv.Max(p => p.X) + 1), new Interval(uv.Min(p => p.Y) - 1, uv.Max(p => p.Y) + 1))));
                     foreach (int j in new[] { me }.Concat(holes))
                     {
@@ -147,13 +148,13 @@ namespace Rhino.Geometry
             /// </summary>
             public bool MergeCoplanarFaces(double tol)
             {
-                List<PFace> fs = Poly.From(brep, tol, false);
-                List<PFace> merged = fs == null ? null : Poly.Merge(fs, (a, b) => true, tol);
+                List<BrepPolyFace> fs = BrepPoly.From(brep, tol, false);
+                List<BrepPolyFace> merged = fs == null ? null : BrepPoly.Merge(fs, (a, b) => true, tol);
                 if (merged == null || merged.Count >= brep.Faces.Count)
                 {
                     return false;
                 }
-                Poly.Replace(brep, Poly.Build(merged, tol, false, false)[0]);
+                BrepPoly.Replace(brep, BrepPoly.Build(merged, tol, false, false)[0]);
                 return true;
             }
 
@@ -162,14 +163,14 @@ namespace Rhino.Geometry
             /// </summary>
             public Point3d ClosestPoint(Point3d p)
             {
-                List<PFace> fs = Poly.From(brep, Poly.Tol, true);
-                return fs == null || fs.Count == 0 ? Point3d.Unset : fs.Select(f => Poly.Closest(f, p)).OrderBy(q => q.DistanceTo(p)).First();
+                List<BrepPolyFace> fs = BrepPoly.From(brep, BrepPoly.Tol, true);
+                return fs == null || fs.Count == 0 ? Point3d.Unset : fs.Select(f => BrepPoly.Closest(f, p)).OrderBy(q => q.DistanceTo(p)).First();
             }
 
             /// <summary>
             /// The area of the faces; 0 for curved faces.
             /// </summary>
-            public double GetArea() => Poly.From(brep, Poly.Tol, true)?.Sum(Poly.Area) ?? 0;
+            public double GetArea() => BrepPoly.From(brep, BrepPoly.Tol, true)?.Sum(BrepPoly.Area) ?? 0;
         }
 
         extension(Brep)
@@ -196,8 +197,8 @@ namespace Rhino.Geometry
                     }
                     var group = cs.Where(c => c.IsInPlane(pl, tol)).ToList();
                     cs.RemoveAll(group.Contains);
-                    var flat = group.Select(c => Poly.Points(c, tol, true).Select(p => Poly.To2(pl, p)).ToList()).ToList();
-                    int Depth(int i) => flat.Where((f, j) => j != i && Poly.In2(f, flat[i][0])).Count();
+                    var flat = group.Select(c => BrepPoly.Points(c, tol, true).Select(p => BrepPoly.To2(pl, p)).ToList()).ToList();
+                    int Depth(int i) => flat.Where((f, j) => j != i && BrepPoly.In2(f, flat[i][0])).Count();
                     var uv = flat.SelectMany(f => f).ToList();
                     var ux = new Interval(uv.Min(p => p.X) - 1, uv.Max(p => p.X) + 1);
                     var vx = new Interval(uv.Min(p => p.Y) - 1, uv.Max(p => p.Y) + 1);
@@ -206,7 +207,7 @@ namespace Rhino.Geometry
                         var b = new Brep();
                         int face = b.Faces.Add(b.AddSurface(new PlaneSurface(pl, ux, vx))).FaceIndex;
                         b.Loops.AddPlanarFaceLoop(face, BrepLoopType.Outer, Segments(group[i]));
-                        foreach (int j in Enumerable.Range(0, group.Count).Where(j => Depth(j) == Depth(i) + 1 && Poly.In2(flat[i], flat[j][0])))
+                        foreach (int j in Enumerable.Range(0, group.Count).Where(j => Depth(j) == Depth(i) + 1 && BrepPoly.In2(flat[i], flat[j][0])))
                         {
                             b.Loops.AddPlanarFaceLoop(face, BrepLoopType.Inner, Segments(group[j]));
                         }
@@ -226,8 +227,8 @@ namespace Rhino.Geometry
                 {
                     return null;
                 }
-                var face = new PFace { N = Poly.Unit(Vector3d.CrossProduct(b - a, c - a)), Loops = new List<List<Point3d>> { new List<Point3d> { a, b, c } } };
-                return Poly.Build(new List<PFace> { face }, tol, false, false)[0];
+                var face = new BrepPolyFace { N = BrepPoly.Unit(Vector3d.CrossProduct(b - a, c - a)), Loops = new List<List<Point3d>> { new List<Point3d> { a, b, c } } };
+                return BrepPoly.Build(new List<BrepPolyFace> { face }, tol, false, false)[0];
             }
 
             /// <summary>
@@ -236,11 +237,11 @@ namespace Rhino.Geometry
             /// </summary>
             public static Brep[] JoinBreps(IEnumerable<Brep> breps, double tol)
             {
-                var faces = new List<PFace>();
+                var faces = new List<BrepPolyFace>();
                 var rest = new List<Brep>();
                 foreach (Brep b in breps.Where(x => x != null))
                 {
-                    List<PFace> fs = Poly.From(b, tol, false);
+                    List<BrepPolyFace> fs = BrepPoly.From(b, tol, false);
                     if (fs == null)
                     {
                         rest.Add(b.DuplicateBrep());
@@ -250,7 +251,7 @@ namespace Rhino.Geometry
                         faces.AddRange(fs);
                     }
                 }
-                return Poly.Build(faces, tol, true, true).Concat(rest).ToArray();
+                return BrepPoly.Build(faces, tol, true, true).Concat(rest).ToArray();
             }
 
             /// <summary>
@@ -294,7 +295,7 @@ namespace Rhino.Geometry
                     c.Transform(toWorld);
                     return c;
                 }).ToList();
-                var uv = loops.SelectMany(c => Poly.Points(c, tol, true)).Select(p => Poly.To2(pl, p)).ToList();
+                var uv = loops.SelectMany(c => BrepPoly.Points(c, tol, true)).Select(p => BrepPoly.To2(pl, p)).ToList();
                 var b = new Brep();
                 int face = b.Faces.Add(b.AddSurface(new PlaneSurface(pl, new Interval(uv.Min(p => p.X) - 1, uv.Max(p => p.X) + 1), new Interval(uv.Min(p => p.Y) - 1, uv.Max(p => p.Y) + 1)))).FaceIndex;
                 for (int i = 0; i < loops.Count; i++)
@@ -325,44 +326,42 @@ namespace Rhino.Geometry
 
         static Brep[] Difference(Brep a, Brep b, double tol)
         {
-            List<PFace> A = Poly.From(a, tol, false), B = Poly.From(b, tol, false);
+            List<BrepPolyFace> A = BrepPoly.From(a, tol, false), B = BrepPoly.From(b, tol, false);
             if (A == null || B == null || !a.IsSolid || !b.IsSolid)
             {
                 return null;
             }
             // What stays: a outside b (or on it, facing the other way) and, turned over, b inside a.
-            var keep = new List<PFace>();
-            foreach (PFace c in Poly.Cells(A, B, tol, null))
+            var keep = new List<BrepPolyFace>();
+            foreach (BrepPolyFace c in BrepPoly.Cells(A, B, tol, null))
             {
-                int w = Poly.Where(Poly.Interior(c), c.N, B, tol, out bool same);
+                int w = BrepPoly.Where(BrepPoly.Interior(c), c.N, B, tol, out bool same);
                 if (w < 0 || (w == 0 && !same))
                 {
                     keep.Add(c);
                 }
             }
-            foreach (PFace c in Poly.Cells(B, A, tol, null))
+            foreach (BrepPolyFace c in BrepPoly.Cells(B, A, tol, null))
             {
-                if (Poly.Where(Poly.Interior(c), c.N, A, tol, out bool _) > 0)
+                if (BrepPoly.Where(BrepPoly.Interior(c), c.N, A, tol, out bool _) > 0)
                 {
                     keep.Add(c.Flipped(c.Src + A.Count));
                 }
             }
-            List<Brep> shells = Poly.Build(Poly.Merge(keep, (x, y) => x.Src == y.Src, tol), tol, false, true);
+            List<Brep> shells = BrepPoly.Build(BrepPoly.Merge(keep, (x, y) => x.Src == y.Src, tol), tol, false, true);
             // An inward-facing shell is a void of the solid around it.
-            var solids = shells.Where(s => Poly.Volume(Poly.From(s, tol, false)) > 0).ToList();
+            var solids = shells.Where(s => BrepPoly.Volume(BrepPoly.From(s, tol, false)) > 0).ToList();
             foreach (Brep v in shells.Except(solids))
             {
-                solids.FirstOrDefault(s => Poly.Where(v.Vertices[0].Location, Vector3d.ZAxis, Poly.From(s, tol, false), tol, out bool _) > 0)?.Append(v);
+                solids.FirstOrDefault(s => BrepPoly.Where(v.Vertices[0].Location, Vector3d.ZAxis, BrepPoly.From(s, tol, false), tol, out bool _) > 0)?.Append(v);
             }
             return solids.ToArray();
         }
     }
-}
 
-namespace Rhino.Geometry.Collections
-{
     /// <summary>
-    /// BrepFaceList members of RhinoCommon that Rhino3dm lacks.
+    /// BrepFaceList members of RhinoCommon that Rhino3dm lacks. They live in Rhino.Geometry, which the callers
+    /// import, rather than in Rhino.Geometry.Collections, which they do not.
     /// </summary>
     public static class BrepFaceListKernel
     {
@@ -384,15 +383,15 @@ namespace Rhino.Geometry.Collections
                     return true;
                 }
                 Brep brep = faces[0].Brep;
-                List<PFace> fs = Poly.From(brep, tol, false);
+                List<BrepPolyFace> fs = BrepPoly.From(brep, tol, false);
                 if (fs == null)
                 {
                     return !faces.Any(f => !f.IsPlanar(tol) && Enumerable.Range(0, 2).Any(d => f.GetNextDiscontinuity(d, Continuity.G1_continuous, f.Domain(d).T0, f.Domain(d).T1, out double _)));
                 }
-                List<PFace> split = Poly.Merge(fs, (a, b) => a.Src == b.Src, tol);
+                List<BrepPolyFace> split = BrepPoly.Merge(fs, (a, b) => a.Src == b.Src, tol);
                 if (split.Count > brep.Faces.Count)
                 {
-                    Poly.Replace(brep, Poly.Build(split, tol, false, false)[0]);
+                    BrepPoly.Replace(brep, BrepPoly.Build(split, tol, false, false)[0]);
                 }
                 return true;
             }

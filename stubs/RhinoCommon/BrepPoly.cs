@@ -12,7 +12,7 @@ namespace Rhino.Geometry
     /// A planar polygon face: the outer loop runs counter-clockwise about N, the holes after it clockwise.
     /// Src is the index of the brep face it came from.
     /// </summary>
-    internal sealed class PFace
+    internal sealed class BrepPolyFace
     {
         public Vector3d N;
         public List<List<Point3d>> Loops;
@@ -20,14 +20,14 @@ namespace Rhino.Geometry
 
         public Plane Frame => new Plane(Loops[0][0], N);
 
-        public PFace Flipped(int src) => new PFace { N = -N, Loops = Loops.Select(l => Enumerable.Reverse(l).ToList()).ToList(), Src = src };
+        public BrepPolyFace Flipped(int src) => new BrepPolyFace { N = -N, Loops = Loops.Select(l => Enumerable.Reverse(l).ToList()).ToList(), Src = src };
     }
 
     /// <summary>
     /// Polygon work on planar-faced breps: reading and building breps, cutting faces by faces, merging coplanar
     /// faces, classifying points against closed polyhedra, sections and triangulation.
     /// </summary>
-    internal static class Poly
+    internal static class BrepPoly
     {
         /// <summary>
         /// Rhino's default absolute tolerance, for members that take none.
@@ -41,13 +41,13 @@ namespace Rhino.Geometry
         /// Curved loops of planar faces are sampled when sample is true; otherwise, and for any other curved
         /// face, the result is null.
         /// </summary>
-        internal static List<PFace> From(Brep brep, double tol, bool sample)
+        internal static List<BrepPolyFace> From(Brep brep, double tol, bool sample)
         {
             if (brep == null)
             {
                 return null;
             }
-            var faces = new List<PFace>();
+            var faces = new List<BrepPolyFace>();
             foreach (BrepFace face in brep.Faces)
             {
                 if (face.TryGetPlane(out Plane _, tol))
@@ -66,7 +66,7 @@ namespace Rhino.Geometry
                         }
                         loops.Add(pts);
                     }
-                    faces.Add(new PFace { N = Unit(Newell(loops[0])), Loops = loops, Src = face.FaceIndex });
+                    faces.Add(new BrepPolyFace { N = Unit(Newell(loops[0])), Loops = loops, Src = face.FaceIndex });
                 }
                 else if (face.UnderlyingSurface() is NurbsSurface ns && ns.Degree(0) == 1 && ns.Degree(1) == 1 && face.Loops.Count == 1)
                 {
@@ -90,7 +90,7 @@ namespace Rhino.Geometry
                                 q.Reverse();
                                 n = -n;
                             }
-                            faces.Add(new PFace { N = n, Loops = new List<List<Point3d>> { q }, Src = face.FaceIndex });
+                            faces.Add(new BrepPolyFace { N = n, Loops = new List<List<Point3d>> { q }, Src = face.FaceIndex });
                         }
                     }
                 }
@@ -168,7 +168,7 @@ namespace Rhino.Geometry
         /// to agree with their neighbours and closed shells face outward. With split, each connected set of
         /// faces becomes its own brep.
         /// </summary>
-        internal static List<Brep> Build(List<PFace> fs, double tol, bool orient, bool split)
+        internal static List<Brep> Build(List<BrepPolyFace> fs, double tol, bool orient, bool split)
         {
             var V = new List<Point3d>();
             List<List<List<int>>> L = Index(fs, V, tol);
@@ -284,7 +284,7 @@ namespace Rhino.Geometry
         /// The loops of the faces as indices into V: merged vertices, no repeats, and every vertex that lies on
         /// an edge inserted into it.
         /// </summary>
-        internal static List<List<List<int>>> Index(List<PFace> fs, List<Point3d> V, double tol)
+        internal static List<List<List<int>>> Index(List<BrepPolyFace> fs, List<Point3d> V, double tol)
         {
             var L = fs.Select(f => f.Loops.Select(l => l.Select(p => Id(V, p, tol)).ToList()).ToList()).ToList();
             foreach (List<List<int>> loops in L)
@@ -300,7 +300,7 @@ namespace Rhino.Geometry
                         }
                         loop.Add(a);
                         var line = new Line(V[a], V[b]);
-                        var box = new BoundingBox(V[a], V[b]);
+                        var box = new BoundingBox(new[] { V[a], V[b] });
                         box.Inflate(tol);
                         loop.AddRange(Enumerable.Range(0, V.Count)
                             .Where(i => i != a && i != b && box.Contains(V[i]) && line.DistanceTo(V[i], true) < tol)
@@ -344,7 +344,7 @@ namespace Rhino.Geometry
 
         internal static IEnumerable<(T, T)> Pairs<T>(List<T> l) => l.Select((x, i) => (x, l[(i + 1) % l.Count]));
 
-        internal static IEnumerable<Line> Edges(PFace f) => f.Loops.SelectMany(l => Pairs(l).Select(p => new Line(p.Item1, p.Item2)));
+        internal static IEnumerable<Line> Edges(BrepPolyFace f) => f.Loops.SelectMany(l => Pairs(l).Select(p => new Line(p.Item1, p.Item2)));
 
         static IEnumerable<(int a, int b, int c)> Fan(List<int> l) => Enumerable.Range(1, Math.Max(0, l.Count - 2)).Select(i => (l[0], l[i], l[i + 1]));
 
@@ -367,7 +367,7 @@ namespace Rhino.Geometry
             return v;
         }
 
-        internal static double Area(PFace f) => f.Loops.Sum(l => Newell(l) * f.N) / 2;
+        internal static double Area(BrepPolyFace f) => f.Loops.Sum(l => Newell(l) * f.N) / 2;
 
         internal static Point3d To2(Plane pl, Point3d p)
         {
@@ -391,7 +391,7 @@ namespace Rhino.Geometry
         /// <summary>
         /// Whether p, projected on the face's plane, lies inside the face (holes excluded).
         /// </summary>
-        internal static bool In(PFace f, Point3d p)
+        internal static bool In(BrepPolyFace f, Point3d p)
         {
             Plane pl = f.Frame;
             Point3d q = To2(pl, p);
@@ -438,14 +438,14 @@ namespace Rhino.Geometry
             return new Point3d((xs[j] + xs[j + 1]) / 2, y, 0);
         }
 
-        internal static Point3d Interior(PFace f)
+        internal static Point3d Interior(BrepPolyFace f)
         {
             Plane pl = f.Frame;
             Point3d p = Inner(f.Loops.Select(l => l.Select(x => To2(pl, x)).ToList()).ToList());
             return pl.PointAt(p.X, p.Y);
         }
 
-        internal static Point3d Closest(PFace f, Point3d p)
+        internal static Point3d Closest(BrepPolyFace f, Point3d p)
         {
             Point3d q = p - f.N * ((p - f.Loops[0][0]) * f.N);
             return In(f, q) ? q : Edges(f).Select(e => e.ClosestPoint(p, true)).OrderBy(x => x.DistanceTo(p)).First();
@@ -454,7 +454,7 @@ namespace Rhino.Geometry
         /// <summary>
         /// The winding number of a closed polyhedron about p: 1 inside, 0 outside.
         /// </summary>
-        static double Winding(Point3d p, List<PFace> solid)
+        static double Winding(Point3d p, List<BrepPolyFace> solid)
         {
             double w = 0;
             foreach (List<Point3d> l in solid.SelectMany(f => f.Loops))
@@ -473,10 +473,10 @@ namespace Rhino.Geometry
         /// Where p lies against a closed polyhedron: 1 inside, -1 outside, 0 on a face, with same telling whether
         /// that face points the way n does.
         /// </summary>
-        internal static int Where(Point3d p, Vector3d n, List<PFace> solid, double tol, out bool same)
+        internal static int Where(Point3d p, Vector3d n, List<BrepPolyFace> solid, double tol, out bool same)
         {
             same = false;
-            foreach (PFace f in solid)
+            foreach (BrepPolyFace f in solid)
             {
                 if (Math.Abs((p - f.Loops[0][0]) * f.N) < tol && In(f, p))
                 {
@@ -487,7 +487,7 @@ namespace Rhino.Geometry
             return Winding(p, solid) > 0.5 ? 1 : -1;
         }
 
-        internal static double Volume(List<PFace> fs) => fs.SelectMany(f => f.Loops).Sum(l => Enumerable.Range(1, l.Count - 2)
+        internal static double Volume(List<BrepPolyFace> fs) => fs.SelectMany(f => f.Loops).Sum(l => Enumerable.Range(1, l.Count - 2)
             .Sum(i => (Vector3d)l[0] * Vector3d.CrossProduct((Vector3d)l[i], (Vector3d)l[i + 1]))) / 6;
 
         #endregion
@@ -498,7 +498,7 @@ namespace Rhino.Geometry
         /// The parameter intervals of the line o + t d (d of unit length, in the face's plane) that lie on the
         /// face, its boundary included.
         /// </summary>
-        internal static List<Interval> Clip(Point3d o, Vector3d d, PFace f, double tol)
+        internal static List<Interval> Clip(Point3d o, Vector3d d, BrepPolyFace f, double tol)
         {
             Vector3d n = Unit(Vector3d.CrossProduct(f.N, d));
             var ts = new List<double>();
@@ -544,17 +544,17 @@ namespace Rhino.Geometry
             where t1 - t0 > tol
             select new Line(o + d * t0, o + d * t1);
 
-        static bool OnPlane(PFace g, PFace f, double tol) => g.Loops.SelectMany(l => l).All(p => Math.Abs((p - f.Loops[0][0]) * f.N) < tol);
+        static bool OnPlane(BrepPolyFace g, BrepPolyFace f, double tol) => g.Loops.SelectMany(l => l).All(p => Math.Abs((p - f.Loops[0][0]) * f.N) < tol);
 
         /// <summary>
         /// The segments where face g meets face f. For coplanar faces, the parts of g's edges on f (and, with
         /// both, of f's edges on g).
         /// </summary>
-        internal static IEnumerable<Line> Cuts(PFace f, PFace g, double tol, bool both)
+        internal static IEnumerable<Line> Cuts(BrepPolyFace f, BrepPolyFace g, double tol, bool both)
         {
             if (OnPlane(g, f, tol))
             {
-                IEnumerable<Line> On(PFace a, PFace b) => Edges(a).SelectMany(e =>
+                IEnumerable<Line> On(BrepPolyFace a, BrepPolyFace b) => Edges(a).SelectMany(e =>
                 {
                     Vector3d d = Unit(e.Direction);
                     return Common(e.From, d, Clip(e.From, d, b, tol), new List<Interval> { new Interval(0, e.Length) }, tol);
@@ -572,7 +572,7 @@ namespace Rhino.Geometry
         /// <summary>
         /// All segments where the faces of a meet the faces of b.
         /// </summary>
-        internal static List<Line> Cuts(List<PFace> a, List<PFace> b, double tol) => a.SelectMany(f => b.SelectMany(g => Cuts(f, g, tol, true))).ToList();
+        internal static List<Line> Cuts(List<BrepPolyFace> a, List<BrepPolyFace> b, double tol) => a.SelectMany(f => b.SelectMany(g => Cuts(f, g, tol, true))).ToList();
 
         /// <summary>
         /// Joins segments end to end into polylines.
@@ -756,10 +756,10 @@ namespace Rhino.Geometry
         /// Cuts each face of a by the faces of b. Each cut segment is recorded with the normal of the face of b
         /// that made it.
         /// </summary>
-        internal static List<PFace> Cells(List<PFace> a, List<PFace> b, double tol, List<(Line seg, Vector3d n)> cuts)
+        internal static List<BrepPolyFace> Cells(List<BrepPolyFace> a, List<BrepPolyFace> b, double tol, List<(Line seg, Vector3d n)> cuts)
         {
-            var res = new List<PFace>();
-            foreach (PFace f in a)
+            var res = new List<BrepPolyFace>();
+            foreach (BrepPolyFace f in a)
             {
                 var segs = b.SelectMany(g => Cuts(f, g, tol, false).Select(s => (s, g.N))).ToList();
                 cuts?.AddRange(segs);
@@ -769,7 +769,7 @@ namespace Rhino.Geometry
                     continue;
                 }
                 res.AddRange(Arrange(f.Frame, segs.Select(s => s.s).Concat(Edges(f)), p => In(f, p), tol)
-                    .Select(loops => new PFace { N = f.N, Loops = loops, Src = f.Src }));
+                    .Select(loops => new BrepPolyFace { N = f.N, Loops = loops, Src = f.Src }));
             }
             return res;
         }
@@ -777,7 +777,7 @@ namespace Rhino.Geometry
         /// <summary>
         /// Merges neighbouring faces that lie in one plane, face the same way and that ok accepts.
         /// </summary>
-        internal static List<PFace> Merge(List<PFace> fs, Func<PFace, PFace, bool> ok, double tol)
+        internal static List<BrepPolyFace> Merge(List<BrepPolyFace> fs, Func<BrepPolyFace, BrepPolyFace, bool> ok, double tol)
         {
             var V = new List<Point3d>();
             List<List<List<int>>> L = Index(fs, V, tol);
@@ -796,10 +796,10 @@ namespace Rhino.Geometry
                     at[key] = i;
                 }
             }
-            var res = new List<PFace>();
+            var res = new List<BrepPolyFace>();
             foreach (List<int> m in Enumerable.Range(0, fs.Count).GroupBy(Find).Select(g => g.ToList()))
             {
-                PFace f0 = fs[m[0]];
+                BrepPolyFace f0 = fs[m[0]];
                 if (m.Count == 1)
                 {
                     res.Add(f0);
@@ -808,7 +808,7 @@ namespace Rhino.Geometry
                 // The edges two faces of the group share are inside it.
                 var segs = m.SelectMany(i => L[i].SelectMany(Pairs)).GroupBy(e => (Math.Min(e.Item1, e.Item2), Math.Max(e.Item1, e.Item2)))
                     .Where(g => g.Count() == 1).Select(g => new Line(V[g.Key.Item1], V[g.Key.Item2]));
-                res.AddRange(Arrange(f0.Frame, segs, p => m.Any(i => In(fs[i], p)), tol).Select(loops => new PFace { N = f0.N, Loops = loops, Src = f0.Src }));
+                res.AddRange(Arrange(f0.Frame, segs, p => m.Any(i => In(fs[i], p)), tol).Select(loops => new BrepPolyFace { N = f0.N, Loops = loops, Src = f0.Src }));
             }
             return res;
         }
@@ -817,7 +817,7 @@ namespace Rhino.Geometry
         /// Triangles covering a face. Lines through the holes first cut it into parts without holes, which are
         /// then clipped ear by ear.
         /// </summary>
-        internal static IEnumerable<Point3d[]> Triangles(PFace f, double tol)
+        internal static IEnumerable<Point3d[]> Triangles(BrepPolyFace f, double tol)
         {
             Plane pl = f.Frame;
             var parts = new List<List<Point3d>> { f.Loops[0] };

@@ -15,10 +15,10 @@ namespace Rhino.Geometry
             /// </summary>
             public static Mesh[] CreateFromBrep(Brep brep, MeshingParameters meshingParameters)
             {
-                return Poly.From(brep, Poly.Tol, true)?.GroupBy(f => f.Src).Select(g =>
+                return BrepPoly.From(brep, BrepPoly.Tol, true)?.GroupBy(f => f.Src).Select(g =>
                 {
                     var m = new Mesh();
-                    foreach (Point3d[] t in g.SelectMany(f => Poly.Triangles(f, Poly.Tol)))
+                    foreach (Point3d[] t in g.SelectMany(f => BrepPoly.Triangles(f, BrepPoly.Tol)))
                     {
                         int i = m.Vertices.Count;
                         m.Vertices.AddVertices(t);

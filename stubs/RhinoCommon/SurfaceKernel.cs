@@ -18,8 +18,8 @@ namespace Rhino.Geometry
             public bool ClosestPoint(Point3d p, out double u, out double v)
             {
                 Interval du = surface.Domain(0), dv = surface.Domain(1);
-                int n = 8 * Math.Max(surface.SpanCount(0), surface.SpanCount(1));
-                var grid = from i in Enumerable.Range(0, n + 1) from j in Enumerable.Range(0, n + 1) select (du.ParameterAt(i / (double)n), dv.ParameterAt(j / (double)n));
+                int nu = Math.Min(4 * surface.SpanCount(0), 400), nv = Math.Min(4 * surface.SpanCount(1), 400);
+                var grid = from i in Enumerable.Range(0, nu + 1) from j in Enumerable.Range(0, nv + 1) select (du.ParameterAt(i / (double)nu), dv.ParameterAt(j / (double)nv));
                 (u, v) = grid.OrderBy(x => surface.PointAt(x.Item1, x.Item2).DistanceTo(p)).First();
                 for (int k = 0; k < 30; k++)
                 {

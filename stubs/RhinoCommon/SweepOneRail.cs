@@ -21,10 +21,10 @@ namespace Rhino.Geometry
                 return new Brep[0];
             }
             bool closed = rail.IsClosed;
-            List<Point3d> R = Poly.Clean(r.ToList(), 1e-9);
+            List<Point3d> R = BrepPoly.Clean(r.ToList(), 1e-9);
             int segs = closed ? R.Count : R.Count - 1;
-            Vector3d T(int i) => Poly.Unit(R[(i + 1) % R.Count] - R[i % R.Count]);
-            Vector3d Mitre(int i) => !closed && i == 0 ? T(0) : !closed && i == R.Count - 1 ? T(i - 1) : Poly.Unit(T((i + segs - 1) % segs) + T(i % segs));
+            Vector3d T(int i) => BrepPoly.Unit(R[(i + 1) % R.Count] - R[i % R.Count]);
+            Vector3d Mitre(int i) => !closed && i == 0 ? T(0) : !closed && i == R.Count - 1 ? T(i - 1) : BrepPoly.Unit(T((i + segs - 1) % segs) + T(i % segs));
             NurbsCurve cur = crossSection.ToNurbsCurve();
             if (closed)
             {
@@ -117,7 +117,7 @@ namespace Rhino.Geometry
                     }
                     faces.Add(s.ToBrep());
                 }
-                return faces.Count == 1 ? faces.ToArray() : Brep.JoinBreps(faces, Poly.Tol);
+                return faces.Count == 1 ? faces.ToArray() : Brep.JoinBreps(faces, BrepPoly.Tol);
             }
         }
     }
