@@ -331,6 +331,9 @@ namespace Rhino.Geometry
             {
                 return null;
             }
+            // Rhino3dm cannot tell a solid's orientation, so inward solids come here unflipped.
+            List<BrepPolyFace> Outward(List<BrepPolyFace> fs) => BrepPoly.Volume(fs) < 0 ? fs.Select(f => f.Flipped(f.Src)).ToList() : fs;
+            (A, B) = (Outward(A), Outward(B));
             // What stays: a outside b (or on it, facing the other way) and, turned over, b inside a.
             var keep = new List<BrepPolyFace>();
             foreach (BrepPolyFace c in BrepPoly.Cells(A, B, tol, null))

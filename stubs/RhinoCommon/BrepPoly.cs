@@ -64,9 +64,15 @@ namespace Rhino.Geometry
                         {
                             pts.Reverse();
                         }
-                        loops.Add(pts);
+                        if (pts.Count > 2)
+                        {
+                            loops.Add(pts);
+                        }
                     }
-                    faces.Add(new BrepPolyFace { N = Unit(Newell(loops[0])), Loops = loops, Src = face.FaceIndex });
+                    if (loops.Count > 0)
+                    {
+                        faces.Add(new BrepPolyFace { N = Unit(Newell(loops[0])), Loops = loops, Src = face.FaceIndex });
+                    }
                 }
                 else if (face.UnderlyingSurface() is NurbsSurface ns && ns.Degree(0) == 1 && ns.Degree(1) == 1 && face.Loops.Count == 1)
                 {
