@@ -15,7 +15,8 @@ namespace MiveMex.Tests
             Assert.Equal("MiveMex", Host.Info.Name);
             Assert.NotNull(ComponentServer.CategoryIcons["MiveMex"]);
             Assert.Equal('A', ComponentServer.CategorySymbols["MiveMex"]);
-            Assert.All(Host.Objects, o => Assert.Equal("MiveMex", o.Category));
+            Assert.Equal(52, Host.Objects.OfType<Grasshopper.Kernel.GH_Component>().Count());
+            Assert.Equal(16, Host.Objects.OfType<Grasshopper.Kernel.IGH_Param>().Count());
             Assert.Equal(Host.Objects.Count, Host.Objects.Select(o => o.ComponentGuid).Distinct().Count());
         }
     }
