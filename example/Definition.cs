@@ -33,6 +33,8 @@ namespace Example
 
         public Definition()
         {
+            if (Host.Info == null)
+                Host.Load(Host.DefaultPath);
             RhinoDoc.ActiveDoc = new RhinoDoc();
             RhinoGet.Picks.Clear();
             Grasshopper.Instances.ActiveCanvas.Document = Document;
@@ -216,16 +218,19 @@ namespace Example
             if (double.TryParse(text, NumberStyles.Float, Invariant, out double number))
                 return number;
             string[] words = text.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-            Point3d[] points = words.Skip(1).Select(ParsePoint).ToArray();
+            if (words[0] == "color" && words.Length == 2)
+            {
+                int[] c = words[1].Split(',').Select(v => int.TryParse(v, out int i) ? i : -1).ToArray();
+                if ((c.Length == 3 || c.Length == 4) && c.All(i => i >= 0 && i < 256))
+                    return Color.FromArgb(c.Length == 4 ? c[3] : 255, c[0], c[1], c[2]);
+            }
+            Point3d[] points = words.Skip(1).Take(words[0] == "circle" ? 1 : words.Length).Select(ParsePoint).ToArray();
             switch (words[0])
             {
                 case "pt":
                     return points[0];
                 case "vec":
                     return new Vector3d(points[0]);
-                case "color":
-                    int[] c = words[1].Split(',').Select(int.Parse).ToArray();
-                    return c.Length == 4 ? Color.FromArgb(c[3], c[0], c[1], c[2]) : Color.FromArgb(c[0], c[1], c[2]);
                 case "plane":
                     return points.Length == 1 ? new Plane(points[0], Vector3d.XAxis, Vector3d.YAxis)
                         : points.Length == 2 ? new Plane(points[0], new Vector3d(points[1]))
@@ -249,7 +254,9 @@ namespace Example
         private static Point3d ParsePoint(string text)
         {
             double[] xyz = text.Split(',').Select(v => double.TryParse(v, NumberStyles.Float, Invariant, out double d) ? d : double.NaN).ToArray();
-            return xyz.Length == 3 ? new Point3d(xyz[0], xyz[1], xyz[2]) : Point3d.Unset;
+            if (xyz.Length != 3 || xyz.Any(double.IsNaN))
+                throw new FormatException($"'{text}' is not x,y,z");
+            return new Point3d(xyz[0], xyz[1], xyz[2]);
         }
 
         private static Curve AsCurve(object value)
