@@ -919,10 +919,19 @@ namespace MiveMex
       GHList_Write(CurvesAtEnd, writer, "CurvesAtEnd");
       GHList_Write(BaseBreps, writer, "BaseBreps");
 
-      // Only the index and the closed flag are stored beside the geometry, so every other member
-      // is rebuilt when the wall is read back.
+      // The ends, corner regions and bounds are not stored; they are rebuilt when the wall is read
+      // back.
       writer.SetInt32("Index", Index);
       writer.SetBoolean("IsClosed", _isClosed);
+      Geometry_Write(_midCurve, writer, "MidCurve");
+      writer.SetDouble("HalfThickness", _halfThickness);
+      writer.SetDouble("Height", _height);
+      writer.SetInt32("MaterialCount", _materials.Count);
+      writer.SetInt32("ColorCount", _colors.Count);
+      for (int i = 0; i < _materials.Count; i++)
+        writer.SetString("Material" + i, _materials[i]);
+      for (int i = 0; i < _colors.Count; i++)
+        writer.SetDrawingColor("Color" + i, _colors[i]);
 
       return true;
     }
@@ -948,6 +957,12 @@ namespace MiveMex
 
       _index = reader.GetInt32("Index");
       _isClosed = reader.GetBoolean("IsClosed");
+      Geometry_Read(out _midCurve, reader, "MidCurve");
+      _halfThickness = reader.GetDouble("HalfThickness");
+      _height = reader.GetDouble("Height");
+      _materials = Enumerable.Range(0, reader.GetInt32("MaterialCount")).Select(i => reader.GetString("Material" + i)).ToList();
+      _colors = Enumerable.Range(0, reader.GetInt32("ColorCount")).Select(i => reader.GetDrawingColor("Color" + i)).ToList();
+      _tol = new Tol(RhinoDoc.ActiveDoc.ModelAbsoluteTolerance, RhinoDoc.ActiveDoc.ModelAngleToleranceDegrees);
       return true;
     }
 

@@ -494,10 +494,10 @@ namespace MiveMex.Architecture
 
                 NurbsCurve circle = circle_master.ToNurbsCurve();
 
-                // The circle is forced clockwise so that sorting by its parameter orders the walls
-                // the same way at every joint, which the CW/CCW offset choice in the pairing
+                // The circle is forced counter-clockwise so that sorting by its parameter orders the
+                // walls the same way at every joint, which the CW/CCW offset choice in the pairing
                 // relies on.
-                if (circle.ClosedCurveOrientation() == CurveOrientation.CounterClockwise)
+                if (circle.ClosedCurveOrientation() == CurveOrientation.Clockwise)
                     circle.Reverse();
 
                 // A 0..1 domain makes the crossing parameters directly comparable as positions

@@ -1,0 +1,216 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+using Example;
+using GH_IO.Serialization;
+using Grasshopper.Kernel;
+using Grasshopper.Kernel.Types;
+using MiveMex.Architecture;
+using MiveMex.Architecture_GH;
+using MiveMex.Components;
+using MiveMex.GH_Custom;
+using MiveMex.Parameters;
+using Rhino.Geometry;
+using Xunit;
+
+namespace MiveMex.Tests
+{
+    public class WallRoofTests
+    {
+        private const string Walls = "place w Wall2d Construct\n"
+            + "set w.C polyline 0,0,0 4000,0,0 4000,3000,0 ; polyline 2000,0,0 2000,-2000,0\n"
+            + "set w.T \"100,200\"\nset w.H 2800\nset w.M \"Brick, Insulation\"\n";
+        private const string OldSections = "place p1 Material Profile Construct\nset p1.CC polygon 0,0,0 150,0,0 150,3000,0 0,3000,0\n"
+            + "place s1 Material Section Construct\nwire p1.MP s1.MP\nset s1.Pl plane 0,0,0\n"
+            + "place p2 Material Profile Construct\nset p2.CC polygon 150,0,0 250,0,0 250,3000,0 150,3000,0\n"
+            + "place s2 Material Section Construct\nwire p2.MP s2.MP\nset s2.Pl plane 0,0,0\n"
+            + "place d Wall Data from Wall Section (OLD)\nset d.W polyline 0,0,0 5000,0,0 ; polyline 2500,0,0 2500,3000,0\n"
+            + "wire s1.MS d.MS\nwire s2.MS d.MS\nplace m Model Walls (OLD)\nwire d.WD m.WD\n";
+        private const string Roof = "place r0 Roof Segment Data\nset r0.i 0\nset r0.A 45\nplace r3 Roof Segment Data\nset r3.i 3\nset r3.A 90\n"
+            + "place roof Model Roof\nset roof.A 30\nwire r0.R roof.R\nwire r3.R roof.R\n";
+
+        private static List<MaterialBrep> MBreps(Definition def, string port)
+        {
+            return def.Port(port, false).VolatileData.AllData(true).Select(g => ((GH_MaterialBrep)g).Value).ToList();
+        }
+
+        private static List<Brep> Breps(Definition def, string port)
+        {
+            return def.Port(port, false).VolatileData.AllData(true).Select(g => ((GH_Brep)g).Value).ToList();
+        }
+
+        private static IEnumerable<Point3d> Points(Brep brep)
+        {
+            return brep.Vertices.Select(v => v.Location);
+        }
+
+        private static bool Has(Brep brep, double x, double y)
+        {
+            return Points(brep).Any(p => p.DistanceTo(new Point3d(x, y, 0)) < 1e-6);
+        }
+
+        private static IList<string> Warnings(Definition def, string id)
+        {
+            return ((GH_ActiveObject)def.Find(id)).RuntimeMessages(GH_RuntimeMessageLevel.Warning);
+        }
+
+        [Fact]
+        public void WallModelJoinsTheLayersAtTheCornerAndTheTJunctionAndExtrudesThem()
+        {
+            Definition def = Definition.Run(Walls + "place m Wall Model\nwire w.W m.WD");
+
+            List<MaterialBrep> flat = MBreps(def, "m.2D");
+            List<MaterialBrep> solid = MBreps(def, "m.3D");
+            Assert.Equal(new[] { "Brick", "Insulation", "Brick", "Insulation" }, flat.Select(b => b.RhinoMaterialName));
+            // the L-shaped wall's layers are mitred at its corner, the other wall stops at its outer face
+            Assert.True(Has(flat[0].Brep, 3950, 50));
+            Assert.True(Has(flat[1].Brep, 4150, -150));
+            Assert.All(flat.Skip(2), b => Assert.Equal(-150, Points(b.Brep).Max(p => p.Y), 6));
+            Assert.All(solid, b => Assert.True(b.Brep.IsSolid));
+            Assert.Equal(2800, Points(solid[3].Brep).Max(p => p.Z), 6);
+        }
+
+        [Theory]
+        [InlineData(-1, -300, 0)]
+        [InlineData(0, -150, 150)]
+        [InlineData(1, 0, 300)]
+        public void WallCentreSetsWhereTheLayersLieAroundTheBaseCurve(double centre, double minY, double maxY)
+        {
+            Definition def = Definition.Run("place w Wall2d Construct\nset w.C polyline 0,0,0 4000,0,0\nset w.T \"100,200\"\n"
+                + $"set w.Ce {centre}\nplace m Wall Model\nwire w.W m.WD");
+
+            List<Point3d> points = MBreps(def, "m.2D").SelectMany(b => Points(b.Brep)).ToList();
+            Assert.Equal(minY, points.Min(p => p.Y), 6);
+            Assert.Equal(maxY, points.Max(p => p.Y), 6);
+        }
+
+        [Fact]
+        public void ClosedBaseCurveGivesRingLayersAndNoHeightNoSolids()
+        {
+            Definition def = Definition.Run("place w Wall2d Construct\nset w.C polygon 0,0,0 3000,0,0 3000,2000,0 0,2000,0\n"
+                + "set w.T \"100\" ; \"50\"\nplace m Wall Model\nwire w.W m.WD");
+
+            List<MaterialBrep> flat = MBreps(def, "m.2D");
+            Assert.Equal(2, flat.Count);
+            Assert.All(flat, b => Assert.Equal(2, b.Brep.Loops.Count));
+            Assert.Empty(def.Port("m.3D", false).VolatileData.AllData(true));
+        }
+
+        [Fact]
+        public void UnreadableThicknessEndsInTheWarningAndNoWalls()
+        {
+            Definition def = Definition.Run(Walls.Replace("\"100,200\"", "\"100,a\""));
+
+            Assert.Equal(new[] { "There seems to be invalid thickness values provided." }, Warnings(def, "w"));
+            Assert.Empty(def.Port("w.W", false).VolatileData.AllData(true));
+        }
+
+        [Fact]
+        public void Wall2dParameterWrittenAndReadGivesTheSameWalls()
+        {
+            Definition def = Definition.Run(Walls + "place p Wall 2D\nwire w.W p\nplace m Wall Model\nwire p m.WD");
+            var read = def.Port("p", false).VolatileData.AllData(true).Select(goo =>
+            {
+                var chunk = new GH_LooseChunk("Wall");
+                Assert.True(((GH_Wall2d)goo).Write(chunk));
+                var copy = new GH_Wall2d();
+                Assert.True(copy.Read(chunk));
+                return (object)copy;
+            }).ToArray();
+
+            Definition loaded = Definition.Run("place p Wall 2D\nplace m Wall Model\nwire p m.WD");
+            ((Param_Wall2d)loaded.Find("p")).SetPersistentData(read);
+            ((GH_DocumentObject)loaded.Find("p")).ExpireSolution(true);
+
+            List<MaterialBrep> before = MBreps(def, "m.3D"), after = MBreps(loaded, "m.3D");
+            Assert.Equal(before.Select(b => b.RhinoMaterialName), after.Select(b => b.RhinoMaterialName));
+            Assert.Equal(before.Select(b => Points(b.Brep).ToList()), after.Select(b => Points(b.Brep).ToList()));
+        }
+
+        [Fact]
+        public void OldWallToolsSplitTheWallsAndJoinTheTJunction()
+        {
+            Definition def = Definition.Run("place d Wall Data from Dimensions (OLD)\n"
+                + "set d.W polyline 0,0,0 4000,0,0 4000,3000,0 ; polyline 2000,0,0 2000,-2000,0\nset d.H 2800\nset d.T 200\nset d.M \"Brick\"\n"
+                + "place m Model Walls (OLD)\nwire d.WD m.WD");
+
+            List<MaterialBrep> walls = MBreps(def, "m.MB");
+            Assert.Equal(4, walls.Count);
+            Assert.All(walls, b => Assert.Equal("Brick", b.RhinoMaterialName));
+            // the wall split at the T meets at x = 2000; the T wall ends in a point under the other's face
+            Assert.Equal(2000, Points(walls[0].Brep).Max(p => p.X), 6);
+            Assert.Equal(-200 / 3.0, Points(walls[3].Brep).Max(p => p.Y), 6);
+            Assert.True(Has(walls[2].Brep, 4100, -100));
+        }
+
+        [Fact]
+        public void OldWallsCrossingEachOtherAreSplitIntoFourJoinedPieces()
+        {
+            Definition def = Definition.Run("place d Wall Data from Dimensions (OLD)\nset d.W line 0,0,0 4000,0,0 ; line 2000,-2000,0 2000,2000,0\n"
+                + "set d.H 2800\nset d.T 200\nplace m Model Walls (OLD)\nwire d.WD m.WD");
+
+            List<MaterialBrep> walls = MBreps(def, "m.MB");
+            Assert.Equal(4, walls.Count);
+            Assert.All(walls, b => Assert.True(Has(b.Brep, 2000, 0)));
+        }
+
+        [Fact]
+        public void OldSectionsOffTheirPlaneAtAThreeWallJointGiveProblemIntersections()
+        {
+            Definition def = Definition.Run(OldSections + "set d.Pl plane 0,0,0");
+
+            Assert.Single(Warnings(def, "m"));
+            Assert.Empty(def.Port("m.MB", false).VolatileData.AllData(true));
+            Assert.Equal(4, def.Port("m.P!", false).VolatileData.get_Branch(new Grasshopper.Kernel.Data.GH_Path(0)).Count);
+        }
+
+        [Fact]
+        public void OldSectionsWithoutAPlaneEndInTheWarning()
+        {
+            Definition def = Definition.Run(OldSections);
+
+            Assert.Equal(new[] { "You need to plug in a plane if there are more than 1 Material Section object." }, Warnings(def, "d"));
+            Assert.Empty(def.Port("d.WD", false).VolatileData.AllData(true));
+        }
+
+        [Fact]
+        public void RoofTakesTheSegmentAnglesByTheIndicesItShows()
+        {
+            Definition def = Definition.Run(Roof + "set roof.C polygon 0,0,0 8000,0,0 8000,4000,0 4000,4000,0 4000,8000,0 0,8000,0\n"
+                + "menu roof Show Indices\npreview");
+
+            List<Brep> faces = Breps(def, "roof.B");
+            Assert.Equal(6, faces.Count);
+            // segment 0 is the edge x = 0 at 45 degrees; segment 3 the edge y = 4000 from x 4000 to 8000, a gable
+            Assert.All(Points(faces[0]), p => Assert.Equal(p.X, p.Z, 6));
+            Assert.All(Points(faces[3]), p => Assert.Equal(4000, p.Y, 6));
+            Assert.Equal(4000 * System.Math.Tan(System.Math.PI / 6), Points(faces[5]).Max(p => p.Z), 6);
+            Assert.Equal(6, def.Previews.SelectMany(d => d.Drawn).Count(c => c.Method == "Draw2dText"));
+        }
+
+        [Theory]
+        [InlineData("set roof.C polyline 0,0,0 10000,0,0 10000,6000,0", 0, "Curve is not closed!")]
+        [InlineData("set roof.C polygon 0,0,0 10000,0,0 10000,6000,0 0,6000,0\nset r0.A 0", 3, null)]
+        public void RoofNeedsAClosedCurveAndLeavesOutSegmentsAtZeroDegrees(string curve, int count, string warning)
+        {
+            Definition def = Definition.Run(Roof + curve);
+
+            Assert.Equal(count, Breps(def, "roof.B").Count);
+            Assert.Equal(warning == null ? new string[0] : new[] { warning }, Warnings(def, "roof"));
+        }
+
+        [Fact]
+        public void RoofKeepsItsIndexDisplayWhenWrittenAndRead()
+        {
+            Definition def = Definition.Run(Roof + "set roof.C polygon 0,0,0 10000,0,0 10000,6000,0 0,6000,0\nmenu roof Show Indices");
+            var chunk = new GH_LooseChunk("Roof");
+            Assert.True(((Comp_Roof)def.Find("roof")).Write(chunk));
+
+            var roof = new Comp_Roof();
+            Assert.True(roof.Read(chunk));
+            var menu = new ToolStripDropDown();
+            roof.AppendMenuItems(menu);
+            Assert.True(menu.Items.OfType<ToolStripMenuItem>().Single(i => i.Text == "Show Indices").Checked);
+        }
+    }
+}
