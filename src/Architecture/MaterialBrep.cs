@@ -187,7 +187,7 @@ namespace MiveMex.Architecture
       bool vpSelected = Utils_Material.AreMaterialsSimilar(args.Material, Utils_Material.DefaultSelectionMaterial);
 
       DisplayMaterial meshMaterial;
-      if (this.isDefaultColor || vpSelected) { meshMaterial = args.Material; }
+      if (this.isDefaultColor || vpSelected) { meshMaterial = vpSelected || Utils_Material.isDalravioPreviewDocDefault ? args.Material : Utils_Material.DalravioPreviewMaterial; }
       else { meshMaterial = this.PreviewMaterial; }
 
       foreach (var mesh in GetPreviewMeshes())
@@ -205,7 +205,7 @@ namespace MiveMex.Architecture
       bool vpSelected = args.Color == Utils_Material.CurrentDocDefaultWireSelectionColor;
 
       Color wireColor;
-      if (this.isDefaultColor || vpSelected) { wireColor = args.Color; }
+      if (this.isDefaultColor || vpSelected) { wireColor = vpSelected || Utils_Material.isDalravioPreviewDocDefault ? args.Color : Utils_Material.DalravioWireColor; }
       else { wireColor = this.WireColor; }
 
       // Every edge is drawn, naked or not.

@@ -38,6 +38,7 @@ namespace MiveMex.Components
 
 
             //Optional Input params
+            pManager[1].Optional = true;
             pManager[2].Optional = true;
         }
 
