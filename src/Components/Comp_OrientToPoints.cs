@@ -100,13 +100,13 @@ namespace MiveMex.Components
                 var anchorPt = pt1;
 
                 // Both booleans are checked together, giving four cases. Reversed only: the X axis
-                // flips and the anchor becomes pt1 minus (pt2 - pt1), a point mirrored past pt1,
-                // because lineDir is still at full length. Moved only: the object sits on pt2
-                // facing the same way. Both: it stays on pt1 with a flipped X axis.
+                // flips and the anchor becomes pt1 + (pt2 - pt1) = pt2, so the object keeps its
+                // place on the pair. Moved only: the object sits on pt2 facing the same way.
+                // Both: it stays on pt1 with a flipped X axis.
                 if (isOppositeDir & !isChangePos)
                 {
-                    lineDir.Reverse();
                     anchorPt = pt1 + lineDir;
+                    lineDir.Reverse();
                 }
                 else if(!isOppositeDir & isChangePos)
                 {

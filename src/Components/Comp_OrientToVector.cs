@@ -96,9 +96,7 @@ namespace MiveMex.Components
                 if (!isYVectForNewAxis) yVect = Vector3d.CrossProduct(geoPlane.ZAxis, xVect);
                 var geoTransform = Transform.PlaneToPlane(geoPlane, targetPlane);
                 var moveGeo = geo.DuplicateGeometry();
-                // The result of Transform is not assigned back here, unlike in the other orient
-                // components.
-                moveGeo.Transform(geoTransform);
+                moveGeo = moveGeo.Transform(geoTransform);
                 orientedGeo.Add(moveGeo);
                 foreach (double zTranslation in zs)
                 {
