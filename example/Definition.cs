@@ -117,6 +117,8 @@ namespace Example
         {
             GH_DocumentObject prototype = Host.Objects.FirstOrDefault(o => o.Name == name)
                 ?? Host.Objects.FirstOrDefault(o => o.NickName == name)
+                ?? typeof(GH_Document).Assembly.GetTypes().Where(t => !t.IsAbstract && typeof(GH_DocumentObject).IsAssignableFrom(t))
+                    .Select(t => (GH_DocumentObject)Activator.CreateInstance(t)).FirstOrDefault(o => o.Name == name)
                 ?? throw new FormatException($"no component or parameter named '{name}'");
             var obj = (IGH_DocumentObject)Activator.CreateInstance(prototype.GetType());
             Objects[id] = obj;
@@ -272,7 +274,9 @@ namespace Example
         public string Report()
         {
             var text = new StringBuilder();
-            foreach (KeyValuePair<string, IGH_DocumentObject> pair in Objects)
+            IEnumerable<KeyValuePair<string, IGH_DocumentObject>> added = Document.Objects.Except(Objects.Values)
+                .Select(o => new KeyValuePair<string, IGH_DocumentObject>("(added)", o));
+            foreach (KeyValuePair<string, IGH_DocumentObject> pair in Objects.Concat(added))
             {
                 text.AppendLine($"== {pair.Key}: {pair.Value.Name}");
                 IEnumerable<IGH_Param> outputs = pair.Value is IGH_Component component ? component.Params.Output
