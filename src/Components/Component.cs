@@ -123,7 +123,7 @@ namespace MiveMex.Components
             if (removeDups)
             {
                 // this component requires "GH_Point", so use parameter which is made up of items of that type.
-                affectsOutput = Parameters.Utils_Param.RemoveDuplicates_GhPoints(ref targetParam);
+                affectsOutput |= Parameters.Utils_Param.RemoveDuplicates_GhPoints(ref targetParam);
             }
 
             // pre_Add, pre_New and pre_Remove are one-shot requests set from the context menu.
@@ -653,7 +653,7 @@ namespace MiveMex.Components
             // cleared after all steps below, whether or not they ran.
             if (pre_Internalise)
             {
-                affectsOutput = Parameters.Utils_Param.InternaliseAllData(ref targetParam, removeReferenceWhenInternalising);
+                affectsOutput |= Parameters.Utils_Param.InternaliseAllData(ref targetParam, removeReferenceWhenInternalising);
 
 
                 // The source parameter is hidden only when an internalise request is handled, so
@@ -666,7 +666,7 @@ namespace MiveMex.Components
 
             if (pre_BakeRef)
             {
-                affectsOutput = Parameters.Utils_Param.BakeAndRefData(ref targetParam);
+                affectsOutput |= Parameters.Utils_Param.BakeAndRefData(ref targetParam);
             }
 
             // Duplicate removal comes after internalising and baking, so it sees the data those
@@ -674,7 +674,7 @@ namespace MiveMex.Components
             if (removeDups)
             {
                 // this component requires "GH_Point", so use parameter which is made up of items of that type.
-                affectsOutput = Parameters.Utils_Param.RemoveDuplicates_GhPoints(ref targetParam);
+                affectsOutput |= Parameters.Utils_Param.RemoveDuplicates_GhPoints(ref targetParam);
             }
 
             // The flags are cleared here rather than inside each block, so both requests are

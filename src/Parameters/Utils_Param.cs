@@ -319,12 +319,11 @@ namespace MiveMex.Parameters
                 #endregion
                 #region SecondMethod:Valid Geometries - Also catches the Same and not deleted during creation
 
-                // Internal points carry an empty reference ID, so valid internal points are
-                // grouped together by that shared empty ID.
+                // Valid points at the same location are duplicates, internal or referenced.
                 if (geom.IsValid)
                 {
                     var matchingGeometries = pointParam.PersistentData
-                        .Where(x => x.IsValid & x.ReferenceID == geom.ReferenceID).ToList();
+                        .Where(x => x.IsValid & x.Value == geom.Value).ToList();
                     if (matchingGeometries.Count > 1)
                     {
                         foundAny = true;
@@ -489,7 +488,7 @@ namespace MiveMex.Parameters
      (System.Collections.Generic.IEnumerable<Grasshopper.Kernel.Types.GH_Point> PointsToGetFrom,
                 bool bakeRemove)
         {
-            // The reference mode of the current data decides which mode the new picks use.
+            // The picks come back as plain values (below), whether or not the current data is referenced.
             var previousLocalRef = CheckDataIfRef(PointsToGetFrom);
 
             var guidls = new System.Collections.Generic.List<Guid>();
@@ -526,7 +525,7 @@ namespace MiveMex.Parameters
             }
             gH_PreviewUtil.Redraw();
 
-            var Points = GetGhPoints(previousLocalRef)
+            var Points = GetGhPoints(false)
                 .Select(x => x.Value)
                 .ToList();
             gH_PreviewUtil.Clear();
@@ -607,7 +606,7 @@ namespace MiveMex.Parameters
 
             // Converts the picked goo into plain curve values with a helper of
             // Param_DataStructure.
-            var Curves = Param_DataStructure.ValueListFromGeometricGooList<Rhino.Geometry.Curve, Grasshopper.Kernel.Types.GH_Curve>(GetGhCurves(previousLocalRef));
+            var Curves = Param_DataStructure.ValueListFromGeometricGooList<Rhino.Geometry.Curve, Grasshopper.Kernel.Types.GH_Curve>(GetGhCurves(false));
             gH_PreviewUtil.Clear();
             gH_PreviewUtil.Redraw();
             gH_PreviewUtil.Enabled = false;
