@@ -61,7 +61,7 @@ namespace MiveMex.Components
             // Set extrude side and extrude vector
             extrudeSide %= 3;
             extrudeVector = extrudeVector == Vector3d.Unset ?
-                Vector3d.ZAxis : materialSection.Plane.ZAxis;
+                materialSection.Plane.ZAxis : extrudeVector;
 
             Vector3d translationVector = Vector3d.Zero;
 

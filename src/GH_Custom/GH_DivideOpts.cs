@@ -53,9 +53,7 @@ namespace MiveMex.GH_Custom
             string dm = this.Value._DivisionMethod.ToString() + "\n";
             string ie = this.Value._IncludeEnds ? "Including Ends\n" : "";
             string iic = this.Value._IncludeInnerCorners ? "Including Inner Corners\n" : "";
-            // The text reads "No Points" when this flag is true, so the wording is the opposite of
-            // the field name.
-            string pfals = this.Value._PointsAtFirstAndLastSegments ? "No Points At First And Last Segments\n" : "";
+            string pfals = !this.Value._PointsAtFirstAndLastSegments ? "No Points At First And Last Segments\n" : "";
             string oce = "Offset From Curve Ends; " + this.Value._OffsetCurveEnds.ToString() + "\n";
             string occ = "Offset From Curve Inner Corners; " + this.Value._OffsetCurveInnerCorners.ToString();
 

@@ -778,9 +778,8 @@ namespace MiveMex.Geometry {
             return boolRes;
         }
         /// <summary>
-        /// Unlike the other retry methods, this one lowers the tolerance. It starts at
-        /// startingTolerance and divides by 10 up to six times, so 0.01 gives 0.01 down to 1E-07.
-        /// It can return null if every attempt fails.
+        /// Starts at startingTolerance and multiplies it by 10 up to six times, so 0.01 gives 0.01
+        /// up to 1000. It can return null if every attempt fails.
         /// </summary>
         public static Brep[] BooleanDifference_MultiTolerance(Brep brep, List<Brep> NBreps, double startingTolerance) {
 
@@ -794,9 +793,9 @@ namespace MiveMex.Geometry {
 
             int maxLoopN = 7;
             int count = 1;
-            double goodTolerance = startingTolerance * 10;
+            double goodTolerance = startingTolerance / 10;
             while (boolRes == null && count < maxLoopN) {
-                goodTolerance /= 10;
+                goodTolerance *= 10;
                 count++;
 
                 boolRes = Brep.CreateBooleanDifference(initBrepList, interBrepFromDiff, goodTolerance);

@@ -773,11 +773,6 @@ namespace MiveMex.Geometry
                     parameters.Add(crvSegment.Domain[1]);
                 }
 
-                if (i == Segments4Corners.Count() - 1 && divOpts._OffsetCurveEnds != 0d)
-                {
-                    parameters.Add(crvSegment.Domain[1]);
-                }
-
                 // divide and add to the list
                 double length = crvSegment.GetLength();
                 // Example: length 10 and distance 3 leave a remainder. RoundNumberUp makes
