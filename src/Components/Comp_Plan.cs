@@ -101,12 +101,10 @@ namespace MiveMex.Components
                 areaBreps.RemoveAt(areaBreps.Count - 1);
 
 
-            // The outputs are not in registration order: wall breps go to the area output (3) and
-            // area breps go to the wall output (2).
             DA.SetDataList(0, joinAreaCurves);
             DA.SetDataList(1, seperateBrepCurvesCut);
-            DA.SetDataList(2, areaBreps);
-            DA.SetDataList(3, wallBreps);
+            DA.SetDataList(2, wallBreps);
+            DA.SetDataList(3, areaBreps);
         }
         protected override System.Drawing.Bitmap Icon => Properties.Resources._plan_001;
         public override Guid ComponentGuid => new Guid("{f242340a-81e0-4c18-9afa-4f311a7a92f1}");
