@@ -115,6 +115,8 @@ namespace MiveMex.Components
                         column++;
                         continue;
                     }
+                    rowLine.GridPoints.Add(intPoint);
+                    colLine.GridPoints.Add(intPoint);
                     var pth = new GH_Path(row, column);
                     pointTree.Add(intPoint, pth);
                     column++;
