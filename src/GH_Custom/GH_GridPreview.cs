@@ -38,8 +38,7 @@ namespace MiveMex.GH_Custom
         public override string ToString()
         {
             string gpPreview = "Grid Preview Options:\n";
-            // The Name is read directly, so a preview with no linetype set will fail here.
-            gpPreview += this.Value.GH_Linetype.Value.Name + " Linetype,\n";
+            gpPreview += this.Value.GH_Linetype.Value?.Name + " Linetype,\n";
             gpPreview += this.Value.GH_Linetype.IsAddedToRhino ? "(Linetype is added to Rhino)\n" : "";
             gpPreview += "Text Size is " + this.Value.TextSize.ToString() + ",\n";
             gpPreview += "Offset Distance is " + this.Value.OffsetDist.ToString() + ",\n";
