@@ -149,7 +149,7 @@ namespace MiveMex.Architecture
                 // The inner loop stops at the end of the alphabet or at the remaining count,
                 // whichever comes first. When a run starts mid-alphabet it stops before Z only if
                 // the count runs out.
-                int outerIterEnd = remainingCharsCount < charCount ? remainingCharsCount : charCount;
+                int outerIterEnd = Math.Min(indexInCharInterval + remainingCharsCount, charCount);
 
                 for (int innerIterAs0 = indexInCharInterval; innerIterAs0 < outerIterEnd; innerIterAs0++)
                 {

@@ -297,7 +297,7 @@ namespace MiveMex.GH_Custom
             }
             else
             {
-                RhinoDoc.ActiveDoc.Linetypes.Add(ghlinetype.Value);
+                ghlinetype.SetLinetypeIndex(RhinoDoc.ActiveDoc.Linetypes.Add(ghlinetype.Value));
             }
         }
     }

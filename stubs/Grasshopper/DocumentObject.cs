@@ -180,8 +180,11 @@ namespace Grasshopper.Kernel
             _messages.Clear();
         }
 
+        /// <summary>The host's items (Bake, for what can bake), then the object's own.</summary>
         public override bool AppendMenuItems(ToolStripDropDown menu)
         {
+            if (this is IGH_BakeAwareObject bake && bake.IsBakeCapable)
+                Menu_AppendItem(menu, "Bake", (s, e) => bake.BakeGeometry(RhinoDoc.ActiveDoc, new List<Guid>()));
             AppendAdditionalMenuItems(menu);
             return true;
         }
