@@ -162,7 +162,7 @@ set o.Pl plane 0,0,0
 place mo Material Object
 wire o.MO mo
 preview
-menu mp Bake…
+menu mp Bake
 menu ms Bake
 menu mb Bake
 menu mo Bake");
