@@ -1003,7 +1003,7 @@ namespace MiveMex.Architecture
                             double NewIdealMidCurveLength = (formulaLowerLimit - 2 * defaultRiserHeight) * i;
                             log += "\"2*a + b\" needs to be bigger. But the step count can't be smaller.\n" + "Movement Curve Length needs to be at least: " + NewIdealMidCurveLength + ".\n";
 
-                            ifSuccess = true; return;
+                            ifSuccess = false; return;
                         }
                         else if ((isSmall) & (i != defaultStepCount))
                         {
