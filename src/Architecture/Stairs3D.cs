@@ -464,10 +464,9 @@ namespace MiveMex.Architecture
 
         private void GetSideBreps()
         {
-            // The side walls are lofted 100 units upward, which is unscaled, and then trimmed by
-            // TopBrep.
-            BaseSideBrep = GetSingleSideBrep(BaseBottomCurve3D, 100.0);
-            OffsetSideBrep = GetSingleSideBrep(OffsetBottomCurve3D, 100.0);
+            // The side walls are lofted 100 units (scaled) upward and then trimmed by TopBrep.
+            BaseSideBrep = GetSingleSideBrep(BaseBottomCurve3D, 100.0 * ScaleFactor);
+            OffsetSideBrep = GetSingleSideBrep(OffsetBottomCurve3D, 100.0 * ScaleFactor);
         }
 
         private Brep GetSingleSideBrep(Curve sideCurve, double extrusionDist)
@@ -543,11 +542,12 @@ namespace MiveMex.Architecture
         }
 
         /// <summary>
-        /// Geometry is deep-copied so transforming the copy leaves this instance unchanged.
+        /// Geometry is deep-copied so transforming the copy leaves this instance unchanged. The
+        /// bake/preview lists are rebuilt on the copy, as Read does.
         /// </summary>
         public Stairs3D Duplicate()
         {
-            return new Stairs3D
+            var copy = new Stairs3D
             {
                 BaseBottomCurve3D = BaseBottomCurve3D.DuplicateCurve(),
                 OffsetBottomCurve3D = OffsetBottomCurve3D.DuplicateCurve(),
@@ -567,7 +567,11 @@ namespace MiveMex.Architecture
                 StairBrep = StairBrep.DuplicateBrep(),
 
                 Tolerance = Tolerance,
+                ScaleFactor = ScaleFactor,
+                IsCurved = IsCurved,
             };
+            copy.Populate_AllStairBreps();
+            return copy;
         }
 
         /// <summary>
@@ -639,8 +643,9 @@ namespace MiveMex.Architecture
                 return;
             }
 
-            // The meshes are built in the constructor or restored through GetPreviewMeshes. They
-            // are drawn in the preview material.
+            // Meshes missing after a copy or a read are built here; all are drawn in the preview
+            // material.
+            GetPreviewMeshes();
             args.Pipeline.DrawMeshShaded(PreviewMesh_Stairs, args.Material);
 
             foreach (var mesh in PreviewMesh_Risers)

@@ -109,7 +109,8 @@ namespace Rhino.Geometry
         }
 
         /// <summary>
-        /// The corners of a polyline curve, or points sampled within a tenth of tol along any other curve.
+        /// The corners of a polyline curve or of one whose pieces all run straight, or points sampled within a tenth
+        /// of tol along any other curve.
         /// </summary>
         internal static List<Point3d> Points(Curve c, double tol, bool sample)
         {
@@ -123,7 +124,8 @@ namespace Rhino.Geometry
             }
             if (!sample)
             {
-                return null;
+                List<Curve> parts = BrepKernel.Segments(c).ToList();
+                return parts.All(p => p.IsLinear(tol)) ? Clean(parts.Select(p => p.PointAtStart).Append(c.PointAtEnd).ToList(), tol) : null;
             }
             var pts = new List<Point3d>();
             for (int i = 0; i < c.SpanCount; i++)
