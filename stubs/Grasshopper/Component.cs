@@ -369,8 +369,11 @@ namespace Grasshopper.Kernel
             return ((IParam)_component.Params.Output[paramIndex]).Append(data, OutputPath(paramIndex));
         }
 
+        /// <summary>A null list sets nothing.</summary>
         public bool SetDataList(int paramIndex, IEnumerable data)
         {
+            if (data == null)
+                return false;
             var output = (IParam)_component.Params.Output[paramIndex];
             GH_Path path = OutputPath(paramIndex);
             return data.Cast<object>().Aggregate(true, (ok, item) => output.Append(item, path) && ok);
