@@ -6,22 +6,64 @@ using MiveMex.Geometry;
 namespace MiveMex.GH_Custom
 {
     /// <summary>
-    /// Grasshopper wrapper for offset options. A new wrapper holds the default options; a boolean
-    /// cast in gives default options with that offset direction.
+    /// Goo wrapper shared by the option and data types: valid while it holds a value, and cast from
+    /// and to that value as it is.
     /// </summary>
-    public class GH_OffsetOpts : GH_Goo<Options_Offset>
+    public abstract class GH_DataGoo<T> : GH_Goo<T> where T : class
     {
-        public GH_OffsetOpts()
+        protected GH_DataGoo()
         {
-            Value = new Options_Offset();
         }
 
-        public GH_OffsetOpts(Options_Offset options)
+        protected GH_DataGoo(T value)
         {
-            Value = options;
+            Value = value;
         }
 
         public override bool IsValid => Value != null;
+
+        public override string ToString()
+        {
+            return TypeName;
+        }
+
+        public override bool CastFrom(object source)
+        {
+            if (source is T value)
+            {
+                Value = value;
+                return true;
+            }
+            return false;
+        }
+
+        public override bool CastTo<Q>(ref Q target)
+        {
+            if (typeof(Q) == typeof(T))
+            {
+                target = (Q)(object)Value;
+                return true;
+            }
+            target = default(Q);
+            return false;
+        }
+    }
+
+    /// <summary>
+    /// Grasshopper wrapper for offset options. A new wrapper holds the default options; a boolean
+    /// cast in gives default options with that offset direction.
+    /// </summary>
+    public class GH_OffsetOpts : GH_DataGoo<Options_Offset>
+    {
+        public GH_OffsetOpts()
+            : base(new Options_Offset())
+        {
+        }
+
+        public GH_OffsetOpts(Options_Offset options)
+            : base(options)
+        {
+        }
 
         public override string TypeName => "Offset Options";
 
@@ -40,28 +82,12 @@ namespace MiveMex.GH_Custom
 
         public override bool CastFrom(object source)
         {
-            if (source is Options_Offset options)
-            {
-                Value = options;
-                return true;
-            }
             if (source is bool changeDirection)
             {
                 Value = new Options_Offset { ChangeOffsetDirection = changeDirection };
                 return true;
             }
-            return false;
-        }
-
-        public override bool CastTo<Q>(ref Q target)
-        {
-            if (typeof(Q) == typeof(Options_Offset))
-            {
-                target = (Q)(object)Value;
-                return true;
-            }
-            target = default(Q);
-            return false;
+            return base.CastFrom(source);
         }
 
         public override bool Write(GH_IWriter writer)
@@ -80,18 +106,16 @@ namespace MiveMex.GH_Custom
     /// <summary>
     /// Grasshopper wrapper for the data of one roof segment: its index and pitch.
     /// </summary>
-    public class GH_RoofSegData : GH_Goo<RoofSegData>
+    public class GH_RoofSegData : GH_DataGoo<RoofSegData>
     {
         public GH_RoofSegData()
         {
         }
 
         public GH_RoofSegData(RoofSegData data)
+            : base(data)
         {
-            Value = data;
         }
-
-        public override bool IsValid => Value != null;
 
         public override string TypeName => "Roof Segment Data";
 
@@ -106,44 +130,22 @@ namespace MiveMex.GH_Custom
         {
             return "Roof Segment " + Value.index + ": " + Value.angle_degrees + " degrees";
         }
-
-        public override bool CastFrom(object source)
-        {
-            if (source is RoofSegData data)
-            {
-                Value = data;
-                return true;
-            }
-            return false;
-        }
-
-        public override bool CastTo<Q>(ref Q target)
-        {
-            if (typeof(Q) == typeof(RoofSegData))
-            {
-                target = (Q)(object)Value;
-                return true;
-            }
-            target = default(Q);
-            return false;
-        }
     }
 
     /// <summary>
-    /// Grasshopper wrapper for the design data of a staircase.
+    /// Grasshopper wrapper for the design data of a staircase. A copy is handed on, so the
+    /// receiver can set its stair dimensions without changing this data.
     /// </summary>
-    public class GH_Stairs2D_DesignData : GH_Goo<Stairs2D_DesignData>
+    public class GH_Stairs2D_DesignData : GH_DataGoo<Stairs2D_DesignData>
     {
         public GH_Stairs2D_DesignData()
         {
         }
 
         public GH_Stairs2D_DesignData(Stairs2D_DesignData data)
+            : base(data)
         {
-            Value = data;
         }
-
-        public override bool IsValid => Value != null;
 
         public override string TypeName => "Stair Design Data";
 
@@ -154,25 +156,6 @@ namespace MiveMex.GH_Custom
             return new GH_Stairs2D_DesignData(Value.Duplicate());
         }
 
-        public override string ToString()
-        {
-            return "Stair Design Data";
-        }
-
-        public override bool CastFrom(object source)
-        {
-            if (source is Stairs2D_DesignData data)
-            {
-                Value = data;
-                return true;
-            }
-            return false;
-        }
-
-        /// <summary>
-        /// A copy is handed on, so the receiver can set its stair dimensions without changing this
-        /// data.
-        /// </summary>
         public override bool CastTo<Q>(ref Q target)
         {
             if (typeof(Q) == typeof(Stairs2D_DesignData))
@@ -180,8 +163,7 @@ namespace MiveMex.GH_Custom
                 target = (Q)(object)Value.Duplicate();
                 return true;
             }
-            target = default(Q);
-            return false;
+            return base.CastTo(ref target);
         }
 
         public override bool Write(GH_IWriter writer)
@@ -200,18 +182,16 @@ namespace MiveMex.GH_Custom
     /// <summary>
     /// Grasshopper wrapper for the wall data of the old wall tools.
     /// </summary>
-    public class GH_WallData : GH_Goo<WallData_old>
+    public class GH_WallData : GH_DataGoo<WallData_old>
     {
         public GH_WallData()
         {
         }
 
         public GH_WallData(WallData_old data)
+            : base(data)
         {
-            Value = data;
         }
-
-        public override bool IsValid => Value != null;
 
         public override string TypeName => "Wall Data";
 
@@ -220,32 +200,6 @@ namespace MiveMex.GH_Custom
         public override IGH_Goo Duplicate()
         {
             return new GH_WallData(Value.Duplicate());
-        }
-
-        public override string ToString()
-        {
-            return "Wall Data";
-        }
-
-        public override bool CastFrom(object source)
-        {
-            if (source is WallData_old data)
-            {
-                Value = data;
-                return true;
-            }
-            return false;
-        }
-
-        public override bool CastTo<Q>(ref Q target)
-        {
-            if (typeof(Q) == typeof(WallData_old))
-            {
-                target = (Q)(object)Value;
-                return true;
-            }
-            target = default(Q);
-            return false;
         }
     }
 }

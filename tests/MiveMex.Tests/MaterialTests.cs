@@ -233,6 +233,25 @@ menu mo Bake");
             Assert.Equal(material, Out<MaterialBrep>(def, "b.MB").Single().RhinoMaterialName);
         }
 
+        [Fact]
+        public void MaterialInputsTakeTheCurvesBrepsAndProfilesTheirDescriptionsName()
+        {
+            Definition def = Definition.Run(@"place s Material Section Construct
+set s.MP polygon 0,0,0 10,0,0 10,20,0 0,20,0
+place e Profile Extrude To Sides
+wire s.MS e.C
+set e.D 4
+place w Wall Data from Wall Section (OLD)
+set w.MS polygon 0,0,0 10,0,0 10,20,0 0,20,0
+set w.W line 0,0,0 100,0,0
+place mo Material Object Deconstruct
+set mo.MO box 0,0,0 1,1,1");
+
+            Assert.Equal(4, Out<MaterialBrep>(def, "e.MB").Single().Brep.GetBoundingBox(Plane.WorldXY).Diagonal.Z, 6);
+            Assert.Single(Out<WallData_old>(def, "w.WD"));
+            Assert.Equal("Generic Material", Out<MaterialBrep>(def, "mo.MB").Single().RhinoMaterialName);
+        }
+
         [Theory]
         [InlineData("place m Material Brep Construct\nset m.M \"Timber\"", "m", GH_RuntimeMessageLevel.Warning, "Input parameter B failed to collect data")]
         [InlineData("place m Default Material Preview\nset m.W color 1,1,1 ; color 2,2,2", "m", GH_RuntimeMessageLevel.Error, "There shouldn't be more than one color in each of the input parameters!")]
