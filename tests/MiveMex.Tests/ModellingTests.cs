@@ -245,11 +245,13 @@ wire s.MS w.C");
         }
 
         [Fact]
-        public void OrientSweepWarnsWhenTheProfileIsNoMaterialSection()
+        public void OrientSweepWarnsWhenTheProfileIsNoSection()
         {
-            Definition def = Definition.Run(WallSection + @"place w Profile Orient-Sweep
+            Definition def = Definition.Run(@"place b Material Brep Construct
+set b.B box 0,0,0 1,1,1
+place w Profile Orient-Sweep
 set w.R polyline 0,0,0 10,0,0
-wire p.MP w.C");
+wire b.MB w.C");
 
             Assert.Empty(def.Port("w.MB", false).VolatileData.AllData(true));
             Assert.Contains("Profile parameter is empty or not valid.", ((GH_ActiveObject)def.Find("w")).RuntimeMessages(GH_RuntimeMessageLevel.Warning));
