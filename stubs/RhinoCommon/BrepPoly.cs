@@ -266,8 +266,8 @@ namespace Rhino.Geometry
             {
                 var pl = new Plane(V[L[f][0][0]], N[f]);
                 var uv = L[f].SelectMany(l => l).Distinct().ToDictionary(i => i, i => To2(pl, V[i]));
-                var ux = new Interval(uv.Values.Min(p => p.X) - 1, uv.Values.Max(p => p.X) + 1);
-                var vx = new Interval(uv.Values.Min(p => p.Y) - 1, uv.Values.Max(p => p.Y) + 1);
+                var ux = new Interval(uv.Values.Min(p => p.X), uv.Values.Max(p => p.X));
+                var vx = new Interval(uv.Values.Min(p => p.Y), uv.Values.Max(p => p.Y));
                 BrepFace face = b.Faces.Add(b.AddSurface(new PlaneSurface(pl, ux, vx)));
                 for (int k = 0; k < L[f].Count; k++)
                 {
