@@ -6,6 +6,8 @@ using Grasshopper.Kernel.Types;
 using Rhino.Geometry;
 using Xunit;
 
+using static MiveMex.Tests.Outputs;
+
 namespace MiveMex.Tests
 {
     public class DrawingTests
@@ -16,11 +18,6 @@ set p.B2J box 0,0,0 10,1,3 ; box 0,5,0 10,6,3 ; box 0,0,0 1,6,3 ; box 9,0,0 10,6
 set p.Pt pt 0,0,1
 set p.Pl plane 0,20,0
 ";
-
-        private static List<T> Out<T>(Definition def, string port)
-        {
-            return def.Port(port, false).VolatileData.AllData(true).Select(g => ((GH_Goo<T>)g).Value).ToList();
-        }
 
         private static double[] MinMax(BoundingBox box)
         {

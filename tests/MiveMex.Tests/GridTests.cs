@@ -12,6 +12,8 @@ using Rhino.DocObjects;
 using Rhino.Geometry;
 using Xunit;
 
+using static MiveMex.Tests.Outputs;
+
 namespace MiveMex.Tests
 {
     public class GridTests
@@ -54,11 +56,6 @@ wire o.O g.O
         private static void Near(Point3d expected, Point3d actual)
         {
             Assert.True(expected.DistanceTo(actual) < 1e-9, $"expected {expected}, got {actual}");
-        }
-
-        private static List<string> Messages(Definition def, string id, GH_RuntimeMessageLevel level)
-        {
-            return ((GH_ActiveObject)def.Find(id)).RuntimeMessages(level).ToList();
         }
 
         [Fact]

@@ -11,6 +11,8 @@ using Rhino.DocObjects;
 using Rhino.Geometry;
 using Xunit;
 
+using static MiveMex.Tests.Outputs;
+
 namespace MiveMex.Tests
 {
     public class MaterialTests
@@ -28,16 +30,6 @@ set b.B box 0,0,0 10,10,3 ; box 0,0,3 10,10,3.2
 set b.M ""Timber""
 set b.C color 160,110,60
 ";
-
-        private static List<T> Out<T>(Definition def, string port)
-        {
-            return def.Port(port, false).VolatileData.AllData(false).Select(g => g == null ? default : ((GH_Goo<T>)g).Value).ToList();
-        }
-
-        private static IList<string> Messages(Definition def, string id, GH_RuntimeMessageLevel level)
-        {
-            return ((GH_ActiveObject)def.Find(id)).RuntimeMessages(level);
-        }
 
         [Fact]
         public void ProfileDeconstructGivesBackWhatWentIntoConstruct()

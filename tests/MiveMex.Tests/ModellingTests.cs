@@ -8,6 +8,8 @@ using MiveMex.Architecture;
 using Rhino.Geometry;
 using Xunit;
 
+using static MiveMex.Tests.Outputs;
+
 namespace MiveMex.Tests
 {
     public class ModellingTests
@@ -30,11 +32,6 @@ set a.H 3
 set a.M ""Concrete""
 set a.Pl plane 0,0,0 ; plane 0,5,0
 ";
-
-        private static List<T> Out<T>(Definition def, string port)
-        {
-            return def.Port(port, false).VolatileData.AllData(true).Select(g => ((GH_Goo<T>)g).Value).ToList();
-        }
 
         private static List<Point3d> Vertices(Curve curve)
         {

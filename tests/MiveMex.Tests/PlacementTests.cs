@@ -7,6 +7,8 @@ using MiveMex.Architecture;
 using Rhino.Geometry;
 using Xunit;
 
+using static MiveMex.Tests.Outputs;
+
 namespace MiveMex.Tests
 {
     public class PlacementTests
@@ -23,11 +25,6 @@ set o.Pl plane 0,0,0
 place p Material Brep Construct
 set p.B box 450,-1000,950 550,-900,1050 ; box 750,-1000,1450 850,-950,1550
 ";
-
-        private static List<T> Out<T>(Definition def, string port)
-        {
-            return def.Port(port, false).VolatileData.AllData(true).Select(g => ((GH_Goo<T>)g).Value).ToList();
-        }
 
         private static List<BoundingBox> Boxes(Definition def, string port)
         {

@@ -13,6 +13,8 @@ using Rhino;
 using Rhino.Geometry;
 using Xunit;
 
+using static MiveMex.Tests.Outputs;
+
 namespace MiveMex.Tests
 {
     public class StairTests
@@ -30,11 +32,6 @@ namespace MiveMex.Tests
         private static List<T> Items<T>(Definition def, string port)
         {
             return def.Port(port, false).VolatileData.AllData(true).Cast<T>().ToList();
-        }
-
-        private static IList<string> Messages(Definition def, string id, GH_RuntimeMessageLevel level)
-        {
-            return ((GH_ActiveObject)def.Find(id)).RuntimeMessages(level);
         }
 
         [Fact]
