@@ -62,6 +62,7 @@ namespace MiveMex.Components
             extrudeSide %= 3;
             extrudeVector = extrudeVector == Vector3d.Unset ?
                 materialSection.Plane.ZAxis : extrudeVector;
+            extrudeVector.Unitize();
 
             Vector3d translationVector = Vector3d.Zero;
 

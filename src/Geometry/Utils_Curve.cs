@@ -918,9 +918,7 @@ namespace MiveMex.Geometry
                         if (forwardLength >= distance)
                         {
                             forwardParams = forward.DivideCurve_Reverse(distance).ToList();
-                            forwardParams.RemoveAt(0); // mid param
                             reverseParams = reverse.DivideByLength(distance, false).ToList();
-                            reverseParams.RemoveAt(reverseParams.Count - 1); // mid param
                         }
 
                         parameters.AddRange(forwardParams);
@@ -1862,7 +1860,7 @@ namespace MiveMex.Geometry
                 // curves that are offset from the start/began are removed if the intersection was outside the range of the crv0 // works for bulidings
                 if (CurveInters.Any())
                 {
-                    IntersectionEvent inter = Utils_Intersection.GetIntersection_ClosestToCurvesStart(crv0, CurveInters);
+                    IntersectionEvent inter = CurveInters[0];
                     // check if the current index is for the crvs at the end of the curve
                     if ((index == 0) & (inter.ParameterA < Curves[index].Domain[0]))
                     {
@@ -1871,7 +1869,7 @@ namespace MiveMex.Geometry
                         rulerBehavior4OffsetCurveBeginningSegments = true;
                     }
                     // check if the curve is at the end of the curve for the segment which was passed first
-                    else if (index == Curves.Count - 1 & inter.ParameterB > Curves[index + 1].Domain[1])
+                    else if (index == Curves.Count - 2 & inter.ParameterB > Curves[index + 1].Domain[1])
                     {
                         Curves.RemoveAt(Curves.Count - 1);
                         rulerBehavior4OffsetCurveBeginningSegments = true;

@@ -16,22 +16,7 @@ namespace MiveMex.Geometry
             firstVect.Unitize();
             secondVect.Unitize();
             zVector.Unitize();
-            var FirstLine = Utils_Curve.LineCurve(Point3d.Origin, firstVect, 1);
-            var SecondLine = Utils_Curve.LineCurve(Point3d.Origin, secondVect, 1);
-            var circle = new Circle(Point3d.Origin, 0.5);
-            var circleCrv = circle.ToNurbsCurve();
-            // Throws if the circle and line do not meet, e.g. for a vector along Z.
-            var FirstInters = Rhino.Geometry.Intersect.Intersection.CurveCurve(circleCrv, FirstLine, tol, tol)[0];
-            circleCrv.ChangeClosedCurveSeam(FirstInters.ParameterA);
-            // Domain is rescaled to 0..360 so the second hit's parameter reads as degrees from the
-            // first vector.
-            circleCrv.Domain = new Interval(0, 360);
-            var toRadian = 0;
-            var SecondAngle = Rhino.Geometry.Intersect.Intersection.CurveCurve(circleCrv, SecondLine, tol, tol)[0].ParameterA - toRadian;
-
             double angle = RhinoMath.ToDegrees(Vector3d.VectorAngle(firstVect, secondVect, zVector));
-            if (SecondAngle < 0)
-                angle += 360;
 
             // A full turn is folded back to zero so results stay in [0,360).
             if (angle == 360)
