@@ -143,7 +143,8 @@ namespace Example
         private void SetValues(IGH_Param param, string text)
         {
             object[] values = text.Split(';').Select(v => v.Trim()).Where(v => v.Length > 0).Select(Value).ToArray();
-            param.GetType().GetMethod("SetPersistentData", new[] { typeof(object[]) }).Invoke(param, new object[] { values });
+            (param.GetType().GetMethod("SetPersistentData", new[] { typeof(object[]) })
+                ?? throw new FormatException($"'{param.Name}' holds no persistent data")).Invoke(param, new object[] { values });
             ((GH_DocumentObject)param).ExpireSolution(false);
         }
 
@@ -160,7 +161,7 @@ namespace Example
         private object Pick(string text)
         {
             if (text.StartsWith("@"))
-                return text.Split(' ').Select(n => ((IGH_GeometricGoo)Value(n)).ReferenceID).ToArray();
+                return text.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(n => ((IGH_GeometricGoo)Value(n)).ReferenceID).ToArray();
             object value = Value(text);
             return value is PolylineCurve polyline ? polyline.ToPolyline() : value;
         }

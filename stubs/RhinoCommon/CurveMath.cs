@@ -110,7 +110,7 @@ namespace Rhino.Geometry
                 return best < double.MaxValue;
             }
 
-            /// <summary>Explodes polycurves and polylines; any other curve gives an empty array.</summary>
+            /// <summary>Explodes polycurves, polylines and other curves at their kinks; a curve without kinks is duplicated.</summary>
             public Curve[] DuplicateSegments()
             {
                 var list = new List<Curve>();
@@ -129,6 +129,10 @@ namespace Rhino.Geometry
                     {
                         list.Add(new LineCurve(new Line(pl.Point(i), pl.Point(i + 1)), pl.Parameter(i), pl.Parameter(i + 1)));
                     }
+                }
+                else
+                {
+                    list.AddRange(BrepKernel.Segments(curve));
                 }
                 return list.ToArray();
             }

@@ -76,7 +76,7 @@ namespace MiveMex.Tests
         [InlineData(1, 0, 300)]
         public void WallCentreSetsWhereTheLayersLieAroundTheBaseCurve(double centre, double minY, double maxY)
         {
-            Definition def = Definition.Run("place w Wall2d Construct\nset w.C polyline 0,0,0 4000,0,0\nset w.T \"100,200\"\n"
+            Definition def = Definition.Run("place w Wall2d Construct\nset w.C line 0,0,0 4000,0,0\nset w.T \"100,200\"\n"
                 + $"set w.Ce {centre}\nplace m Wall Model\nwire w.W m.WD");
 
             List<Point3d> points = MBreps(def, "m.2D").SelectMany(b => Points(b.Brep)).ToList();
