@@ -787,6 +787,14 @@ namespace MiveMex
       else
         curve1 = midCrv;
 
+      // A positive centre mirrors the layers, so the last thickness is the first layer; the
+      // materials and colours are mirrored with them, unset layers keeping the defaults.
+      if (centerLocation > 0)
+      {
+        int n = thicknesses.Length;
+        materials = Enumerable.Range(1, n).Select(i => materials.ElementAtOrDefault(n - i) ?? MaterialDefaults.GenericMaterial).ToList();
+        colors = Enumerable.Range(1, n).Select(i => n - i < colors.Count ? colors[n - i] : Utils_Material.CurrentDocDefaultPreviewColor).ToList();
+      }
       wall2d = new Wall2d(midCrv, curve1, offsetCurves, width, wallHeight, materials, colors, index, tol);
       logger.AddLog(LogType.Success, 2, "Wall " + index.ToString() + " is produced.");
       return true;

@@ -303,7 +303,7 @@ namespace MiveMex.Architecture
       var mat = GH_Material.CreateStandardMaterial(DefaultDalravioNegativeColor);
       // The alpha of 30 matches the alpha of the negative colour, so the shaded transparency
       // agrees with it.
-      mat.Transparency = Utils_Material.TransparencyFromAlpha(30);
+      mat.Transparency = 1.0 - 30 / 255.0;
 
       return mat;
     }

@@ -57,8 +57,7 @@ namespace MiveMex.Components
             pManager.AddCurveParameter("Base Side Top Curve", "BTC", "", GH_ParamAccess.item);
             pManager.AddCurveParameter("Base Side Bottom Curve", "BBC", "", GH_ParamAccess.item);
             pManager.AddCurveParameter("Offset Side Top Curve", "OTC", "", GH_ParamAccess.item);
-            // This output reads OffsetBottomCurve3D in SolveInstance, whatever its label says.
-            pManager.AddCurveParameter("Base Side Bottom Curve", "OBC", "", GH_ParamAccess.item);
+            pManager.AddCurveParameter("Offset Side Bottom Curve", "OBC", "", GH_ParamAccess.item);
         }
 
         protected override void SolveInstance(IGH_DataAccess DA)

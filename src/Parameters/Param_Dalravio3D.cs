@@ -93,9 +93,8 @@ namespace MiveMex.Parameters
                 new GH_PreviewWireArgs(viewport, display, args.WireColour, defaultCrvThick) :
                 new GH_PreviewWireArgs(viewport, display, args.WireColour_Selected, defaultCrvThick);
 
-            // Unlike baking and box collection, nulls are not skipped here, so a null item in
-            // m_data would throw during drawing.
-            foreach (T goo in m_data.ToArray()) goo.DrawViewportWires(previewWArgs);
+            // Null items are skipped, as in baking and box collection.
+            foreach (T goo in m_data.ToArray()) goo?.DrawViewportWires(previewWArgs);
         }
 
         public virtual void DrawViewportMeshes(IGH_PreviewArgs args)
@@ -111,7 +110,7 @@ namespace MiveMex.Parameters
                 new GH_PreviewMeshArgs(viewport, display, args.ShadeMaterial, meshPars) : 
                 new GH_PreviewMeshArgs(viewport, display, args.ShadeMaterial_Selected, meshPars);
 
-            foreach (T goo in m_data.ToArray()) goo.DrawViewportMeshes(previewMArgs);
+            foreach (T goo in m_data.ToArray()) goo?.DrawViewportMeshes(previewMArgs);
         }
 
         protected override void OnVolatileDataCollected()

@@ -112,7 +112,7 @@ namespace MiveMex.Parameters
 
             base.Preview_DrawWires(args);
 
-            if (!_previewNegativeBrepOn && !_previewDirectionOn)
+            if (!_previewNegativeBrepOn && !_previewDirectionOn && !_previewRefPtOn)
                 return;
 
           
@@ -138,6 +138,9 @@ namespace MiveMex.Parameters
 
             if(_previewDirectionOn)
                 materialObjectsVarieties.ForEach(x => x.Value.DrawDirectionWires(args, previewColor));
+
+            if(_previewRefPtOn)
+                materialObjectsVarieties.ForEach(x => args.Display.DrawPoint(x.Value.Plane.Origin, PointStyle.X, 5f, previewColor));
 
         }
 

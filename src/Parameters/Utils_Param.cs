@@ -629,6 +629,7 @@ namespace MiveMex.Parameters
 
             System.Collections.Generic.List<Guid> guidls = new System.Collections.Generic.List<Guid>();
             System.Collections.Generic.List<Guid> PointGuids2Remove = new System.Collections.Generic.List<Guid>();
+            System.Collections.Generic.Dictionary<Guid, Grasshopper.Kernel.Types.GH_Point> bakedPoints = new System.Collections.Generic.Dictionary<Guid, Grasshopper.Kernel.Types.GH_Point>();
 
             goos.ForEach(x => GH_Points.Add(x as Grasshopper.Kernel.Types.GH_Point));
 
@@ -640,10 +641,13 @@ namespace MiveMex.Parameters
                 }
                 else
                 {
-                    // Internal points are baked so the user can select them. Those IDs go into
-                    // guidls, and the points are not deleted in this method.
+                    // Internal points are baked so the user can select them; the baked copies are
+                    // deleted once picking ends.
                     if (geom.IsGeometryLoaded)
+                    {
                         guidls.Add(Rhino.RhinoDoc.ActiveDoc.Objects.AddPoint(geom.Value));
+                        bakedPoints.Add(guidls.Last(), geom);
+                    }
                 }
             }
 
@@ -661,12 +665,12 @@ namespace MiveMex.Parameters
                 PointGuids2Remove.Add(OBJ.ObjectId);
             }
 
-            // Matching is by reference ID alone, so only referenced points can ever be matched and
-            // removed.
-            foreach (var item in GH_Points.Where(x => PointGuids2Remove.Contains(x.ReferenceID)).ToArray())
+            // Referenced points match by reference ID, internal points by the ID of their baked copy.
+            foreach (var item in GH_Points.Where(x => PointGuids2Remove.Contains(x.ReferenceID)).Concat(PointGuids2Remove.Where(bakedPoints.ContainsKey).Select(x => bakedPoints[x])).ToArray())
             {
                 pointParam.PersistentData.RemoveData(item);
             }
+            bakedPoints.Keys.ToList().ForEach(x => Rhino.RhinoDoc.ActiveDoc.Objects.Delete(x, true));
 
             // Clears the data so that an emptied parameter is left with no persistent data, not an
             // empty data tree.

@@ -32,7 +32,8 @@ namespace Rhino.Input
 
     /// <summary>
     /// Prompts for objects and polylines. Each queued pick answers one prompt: a Polyline for GetPolyline,
-    /// the ids of the picked document objects (Guid[]) for GetMultipleObjects, a Point3d for GetPoint.
+    /// the ids of the picked document objects (Guid[]) or a click (Point3d) on point objects for
+    /// GetMultipleObjects, a Point3d for GetPoint.
     /// </summary>
     public static class RhinoGet
     {
@@ -55,7 +56,10 @@ namespace Rhino.Input
         public static Commands.Result GetMultipleObjects(string prompt, bool acceptNothing, ObjectType filter, out ObjRef[] rhObjects)
         {
             rhObjects = null;
-            if (!Next(out Guid[] ids))
+            Guid[] ids;
+            if (Next(out Point3d click))
+                ids = RhinoDoc.ActiveDoc.Objects.Where(x => !x.IsHidden && x.Geometry is Point p && p.Location.DistanceTo(click) <= RhinoDoc.ActiveDoc.ModelAbsoluteTolerance).Select(x => x.Id).ToArray();
+            else if (!Next(out ids))
                 return Commands.Result.Cancel;
             rhObjects = ids.Select(id => RhinoDoc.ActiveDoc.Objects.FindId(id))
                 .Where(x => x != null && (x.Geometry.ObjectType & filter) != 0)

@@ -40,6 +40,7 @@ namespace MiveMex.Tests
 
             Assert.Equal(new[] { "{0} point (5, 0, 0) (referenced)", "{0} point (1, 2, 0) (referenced)", "{0} point (3, 4, 0) (referenced)" },
                 Items(def.Port("p", false)));
+            Assert.Equal(new[] { "{0} point (7, 0, 0)" }, Items(def.Port("ip", false)));
             Assert.Equal(5, RhinoDoc.ActiveDoc.Objects.Count());
         }
 

@@ -77,11 +77,13 @@ namespace MiveMex.Tests
         public void WallCentreSetsWhereTheLayersLieAroundTheBaseCurve(double centre, double minY, double maxY)
         {
             Definition def = Definition.Run("place w Wall2d Construct\nset w.C line 0,0,0 4000,0,0\nset w.T \"100,200\"\n"
-                + $"set w.Ce {centre}\nplace m Wall Model\nwire w.W m.WD");
+                + $"set w.M \"Thin\" ; \"Thick\"\nset w.Ce {centre}\nplace m Wall Model\nwire w.W m.WD");
 
             List<Point3d> points = MBreps(def, "m.2D").SelectMany(b => Points(b.Brep)).ToList();
             Assert.Equal(minY, points.Min(p => p.Y), 6);
             Assert.Equal(maxY, points.Max(p => p.Y), 6);
+            List<double> thin = Points(MBreps(def, "m.2D").Single(b => b.RhinoMaterialName == "Thin").Brep).Select(p => p.Y).ToList();
+            Assert.Equal(100, thin.Max() - thin.Min(), 6);
         }
 
         [Fact]
