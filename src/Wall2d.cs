@@ -792,8 +792,9 @@ namespace MiveMex
       if (centerLocation > 0)
       {
         int n = thicknesses.Length;
-        materials = Enumerable.Range(1, n).Select(i => materials.ElementAtOrDefault(n - i) ?? MaterialDefaults.GenericMaterial).ToList();
-        colors = Enumerable.Range(1, n).Select(i => n - i < colors.Count ? colors[n - i] : Utils_Material.CurrentDocDefaultPreviewColor).ToList();
+        List<T> Mirrored<T>(List<T> items, T unset) => Enumerable.Range(1, n).Select(i => n - i < items.Count ? items[n - i] : unset).ToList();
+        materials = Mirrored(materials, MaterialDefaults.GenericMaterial);
+        colors = Mirrored(colors, Utils_Material.CurrentDocDefaultPreviewColor);
       }
       wall2d = new Wall2d(midCrv, curve1, offsetCurves, width, wallHeight, materials, colors, index, tol);
       logger.AddLog(LogType.Success, 2, "Wall " + index.ToString() + " is produced.");
