@@ -1,6 +1,5 @@
 using Rhino;
 using Rhino.Geometry;
-using Rhino.Geometry.Intersect;
 using System;
 using MiveMex.Utils;
 

@@ -619,8 +619,8 @@ namespace MiveMex.Parameters
         }
 
         /// <summary>
-        /// Removes stored points whose reference ID matches a point the user selects. Always
-        /// returns true.
+        /// Removes stored points that the user selects: referenced points by their reference ID,
+        /// internal points through a temporary baked copy. Always returns true.
         /// </summary>
         public static bool RemovePoints(ref Grasshopper.Kernel.Parameters.Param_Point pointParam)
         {
