@@ -31,11 +31,12 @@ namespace MiveMex.GH_Custom
         }
 
         /// <summary>
-        /// Copies each field into this instance's value, so the duplicate does not share the
+        /// Copies each field into a new value of this instance, so the duplicate does not share the
         /// source's options object.
         /// </summary>
         public GH_DivideOpts(GH_DivideOpts gh_divOpts)
         {
+            this.Value = new Options_Divide();
             this.Value._DivisionMethod = gh_divOpts.Value._DivisionMethod;
             this.Value._IncludeEnds = gh_divOpts.Value._IncludeEnds;
             this.Value._IncludeInnerCorners = gh_divOpts.Value._IncludeInnerCorners;

@@ -20,9 +20,8 @@ namespace MiveMex.GH_Custom
         /// </summary>
         public override IGH_Goo Duplicate()
         {
-            // The copy writes through dup.Value, so this needs the parameterless constructor to
-            // have created a GridPreview.
-            var dup = new GH_GridPreview();
+            // The copy writes through dup.Value, so a new GridPreview is given to it first.
+            var dup = new GH_GridPreview { Value = new GridPreview() };
 
             dup.Value.GH_Linetype = this.Value.GH_Linetype.Duplicate() as GH_Linetype;
             dup.Value.TextSize = this.Value.TextSize;
@@ -31,6 +30,14 @@ namespace MiveMex.GH_Custom
             dup.Value.IsColumnNumbers = this.Value.IsColumnNumbers;
             dup.Value.FirstRowMinY = this.Value.FirstRowMinY;
             dup.Value.FirstColumnMinX = this.Value.FirstColumnMinX;
+            dup.Value.StartingRowNumber = this.Value.StartingRowNumber;
+            dup.Value.StartingColumnNumber = this.Value.StartingColumnNumber;
+            dup.Value.AreLabelsRepeated = this.Value.AreLabelsRepeated;
+            dup.Value.AreLabelsParallelToGrid = this.Value.AreLabelsParallelToGrid;
+            dup.Value.PrefixRow = this.Value.PrefixRow;
+            dup.Value.PrefixColumn = this.Value.PrefixColumn;
+            dup.Value.SuffixRow = this.Value.SuffixRow;
+            dup.Value.SuffixColumn = this.Value.SuffixColumn;
 
             return dup;
         }

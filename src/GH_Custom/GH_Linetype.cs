@@ -120,7 +120,7 @@ namespace MiveMex.GH_Custom
         public override bool CastFrom(object source)
         {
             // A non-zero number becomes a dash of that length followed by a gap of half that
-            // length; zero tries to clear the value.
+            // length; zero gives no linetype, so the cast fails.
             if (source is GH_Number ghNum)
             {
                 if (ghNum.Value != 0)
@@ -131,9 +131,9 @@ namespace MiveMex.GH_Custom
                 else
                 {
                     // SetValue ignores null, so casting zero leaves any earlier linetype in place
-                    // but still reports success.
+                    // and reports failure.
                     SetValue(null);
-                    return true;
+                    return false;
                 }
             }
 
@@ -274,7 +274,8 @@ namespace MiveMex.GH_Custom
             linetype.Name = name;
             int count = LinetypeSegmentDists.Count();
             List<bool> isSolids = SolidBooleans.ToList(); //This is copy if already a list or a new list from an IEnumerable.
-            while (isSolids.Count<bool>() < LinetypeSegmentDists.Count<double>()) isSolids.AddRange(isSolids);
+            // The flags repeat to cover every length; with no flags at all, segments alternate solid and empty.
+            while (isSolids.Count<bool>() < LinetypeSegmentDists.Count<double>()) isSolids.AddRange(isSolids.Any() ? isSolids : new List<bool> { true, false });
 
             for (int i = 0; i < count; i++) linetype.AppendSegment(LinetypeSegmentDists.ElementAt(i), isSolids[i]);
 

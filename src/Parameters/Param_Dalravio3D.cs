@@ -81,7 +81,7 @@ namespace MiveMex.Parameters
             Utils_Material.SetCurrentDocColors(args.Document);
             // Display colours are refreshed before this early return, so they update even when
             // nothing is drawn.
-            if (!args.Display.SupportsShading) return;
+            // Wires are drawn in every display mode, wireframe included; only meshes need shading.
             if (_hidden) return;
 
             RhinoViewport viewport = args.Viewport;

@@ -138,14 +138,14 @@ namespace MiveMex.Parameters
 
         /// <summary>
         /// For each selected point, records the branch path and index of every exact match in
-        /// PointDataTree. Each hit gets its own new branch numbered from the current branch count,
-        /// so new entries sit after existing ones; two selected points {1}, {2} appended to a tree
-        /// with 3 branches land on {3} and {4}.
+        /// PointDataTree. Each hit gets its own new branch numbered after the highest existing
+        /// branch, so new entries sit after existing ones; two selected points {1}, {2} appended to
+        /// a tree with branches {0} to {2} land on {3} and {4}.
         /// </summary>
         public static void GetPointPaths(ref DataTree<GH_Path> PointPathTree, ref DataTree<int> PointIndiceTree,
             IEnumerable<Point3d> SelectedPoints, DataTree<Point3d> PointDataTree)
         {
-            var counter = PointIndiceTree.Paths.Count;
+            var counter = PointIndiceTree.Paths.Select(x => x[0] + 1).DefaultIfEmpty(0).Max();
             foreach (var point in SelectedPoints)
             {
                 foreach (var path in PointDataTree.Paths)
@@ -173,7 +173,7 @@ namespace MiveMex.Parameters
         public static void GetCurvePaths(ref DataTree<GH_Path> CurvePaths, ref DataTree<int> CurveIndices,
             IEnumerable<Curve> SelectedCurves, DataTree<Curve> CurveDataTree)
         {
-            var counter = CurvePaths.Paths.Count;
+            var counter = CurvePaths.Paths.Select(x => x[0] + 1).DefaultIfEmpty(0).Max();
             foreach (var curve in SelectedCurves)
             {
                 foreach(var path in CurveDataTree.Paths)

@@ -88,8 +88,8 @@ namespace MiveMex.Parameters
             }
 
             // All branches are flattened into one list because drawing does not depend on the tree
-            // path.
-            List<GH_MaterialObject> materialObjectsVarieties = m_data.Branches.SelectMany(x => x).ToList();
+            // path; null items are skipped.
+            List<GH_MaterialObject> materialObjectsVarieties = m_data.Branches.SelectMany(x => x).Where(x => x != null).ToList();
 
             if(_previewNegativeBrepOn)
                 materialObjectsVarieties.ForEach(x => x.Value.DrawNegativeMeshes(args, displayMaterial));
@@ -103,10 +103,7 @@ namespace MiveMex.Parameters
         public override void DrawViewportWires(IGH_PreviewArgs args)
         {
 
-            if (!args.Display.SupportsShading)
-            {
-                return;
-            }
+            // Wires are drawn in every display mode, wireframe included; only meshes need shading.
 
             Architecture.Utils_Material.SetCurrentDocColors(args.Document);
 
@@ -130,7 +127,7 @@ namespace MiveMex.Parameters
             }
 
 
-            List<GH_MaterialObject> materialObjectsVarieties = m_data.ToList();
+            List<GH_MaterialObject> materialObjectsVarieties = m_data.Where(x => x != null).ToList();
 
 
             if(_previewNegativeBrepOn)
@@ -155,9 +152,9 @@ namespace MiveMex.Parameters
             string materialName = MaterialDefaults.NegativeBrepMaterialName;
             ObjectAttributes objAttributes = Utils_Material.GetBakeAttributes(RhinoDoc.ActiveDoc, layerName, materialName);
 
-            // Every negative brep of every item is added to the active document, not necessarily
-            // the one the definition belongs to.
-            m_data.SelectMany(x => x.Value.NegativeBreps).ToList()
+            // Every negative brep of every non-null item is added to the active document, not
+            // necessarily the one the definition belongs to.
+            m_data.Where(x => x != null).SelectMany(x => x.Value.NegativeBreps).ToList()
                 .ForEach(y => RhinoDoc.ActiveDoc.Objects.AddBrep(y, objAttributes));
 
         }

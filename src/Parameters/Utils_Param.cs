@@ -127,12 +127,12 @@ namespace MiveMex.Parameters
                 else
                 {
                     Grasshopper.Kernel.IGH_Param param1 = param.Recipients[0];
-                    CheckParamType<T>(param1);
-                    CheckParamIfFloating(param1);
+                    bool isType = CheckParamType<T>(param1);
+                    bool isFloating = CheckParamIfFloating(param1);
 
-                    // Only the source count decides the result here; a recipient of another type
-                    // or kind still passes when it has a single source.
-                    if (param1.SourceCount != 1)
+                    // The recipient must be a floating parameter of type T with this output as its
+                    // only source.
+                    if (!isType || !isFloating || param1.SourceCount != 1)
                     {
                         log = $"The parameter connected to the output of this component should be floating, {parameterType} parameter and it should not have any other source.";
                         return false;
@@ -282,8 +282,8 @@ namespace MiveMex.Parameters
         /// </summary>
         public static bool RemoveDuplicates_GhPoints(ref Grasshopper.Kernel.Parameters.Param_Point pointParam)
         {
-            // Works on a flattened snapshot, so items removed from the parameter can still be
-            // visited by the loop.
+            // Works on a flattened snapshot; each duplicate removed from the parameter is taken
+            // out of it too, so the loop visits every kept item.
             var goos = pointParam.PersistentData.AllData(true).ToList();
 
             System.Collections.Generic.List<Grasshopper.Kernel.Types.GH_Point> removedPoints = new System.Collections.Generic.List<Grasshopper.Kernel.Types.GH_Point>();
@@ -310,7 +310,7 @@ namespace MiveMex.Parameters
                         {
                             pointParam.PersistentData.RemoveData(name);
 
-                            goos.Remove(geom);
+                            goos.Remove(name);
                         }
                     }
 
@@ -335,7 +335,7 @@ namespace MiveMex.Parameters
                         {
                             pointParam.PersistentData.RemoveData(name);
 
-                            goos.Remove(geom);
+                            goos.Remove(name);
                         }
                     }
                 }

@@ -250,6 +250,34 @@ set c.M? true");
             Assert.Equal(2, moved.PointAtStart.DistanceTo(second.PointAtStart), 6);
         }
 
+        [Fact]
+        public void ZeroIsNoLinetypeAndLengthsWithoutSolidFlagsAlternateSolidAndEmpty()
+        {
+            var def = Definition.Run("place n Number\nset n 0\nplace lp Linetype\nwire n lp");
+
+            Assert.Empty(def.Port("lp", false).VolatileData.AllData(true));
+            Assert.NotEmpty(Messages(def, "lp", GH_RuntimeMessageLevel.Error));
+            GH_Linetype linetype = null;
+            var thread = new System.Threading.Thread(() => linetype = GH_Linetype.NewLinetype(new[] { 2.0, 1, 3 }, new bool[0], "x")) { IsBackground = true };
+            thread.Start();
+            Assert.True(thread.Join(10000));
+            Assert.Equal(new[] { true, false, true }, linetype.AreSegmentsSolid);
+        }
+
+        [Fact]
+        public void GridPreviewOptionsDuplicateIntoAnEqualCopyAndGridWiresShowInWireframe()
+        {
+            var def = Definition.Run(GridFromLines + "set o.R 3\nset o.pR \"R\"\nplace gl Grid Line\nwire g.S gl\nplace gp Grid Point\nwire g.P gp");
+
+            var options = (GH_GridPreview)def.Port("o.O", false).VolatileData.AllData(true).Single();
+            var copy = (GH_GridPreview)options.Duplicate();
+            Assert.NotSame(options.Value, copy.Value);
+            Assert.Equal(options.ToString(), copy.ToString());
+            Assert.Equal((3, "R"), (copy.Value.StartingRowNumber, copy.Value.PrefixRow));
+            Assert.Equal(10, WireframeWires(def, "gl").Count(d => d.Method == "DrawCurve"));
+            Assert.Equal(8, WireframeWires(def, "gp").Count(d => d.Method == "DrawPoint"));
+        }
+
         [Theory]
         [InlineData(true, false, true, "1 2 3", "pZs pAAs pBBs")]
         [InlineData(false, false, false, "Y Z AA", "Z AA AB")]

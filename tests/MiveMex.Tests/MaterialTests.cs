@@ -199,6 +199,27 @@ menu mo Bake");
                 data.VolatileData.AllData(true).Select(g => ((IGH_PreviewData)g).ClippingBox));
         }
 
+        [Fact]
+        public void MaterialObjectSkipsANullItemAndDrawsItsNegativesInWireframe()
+        {
+            Definition def = Definition.Run(TwoBreps + @"place o Material Object Construct
+wire b.MB o.MB
+set o.Pl plane 0,0,0
+set o.NB box 2,2,-1 4,4,4
+place c Curve
+set c line 0,0,0 1,0,0
+place mo Material Object
+wire o.MO mo
+wire c mo
+menu mo Show NegativeBreps
+preview
+menu mo Bake NegativeBreps");
+
+            Assert.Single(def.Previews[def.Objects.Keys.ToList().IndexOf("mo")].Drawn, d => d.Method == "DrawBrepWires");
+            Assert.Single(RhinoDoc.ActiveDoc.Objects);
+            Assert.Single(WireframeWires(def, "mo"), d => d.Method == "DrawBrepWires");
+        }
+
         [Theory]
         [InlineData("", 5, 10, "Generic Material")]
         [InlineData("set p.Pl plane 1,2,0\nset p.M \"Glass\"", 1, 2, "Glass")]

@@ -149,6 +149,17 @@ wire o.O d.O");
             Assert.DoesNotContain("No Points", def.Port("o.O", false).VolatileData.AllData(true).Single().ToString());
         }
 
+        [Fact]
+        public void DivideOptionsDuplicateIntoAnEqualCopy()
+        {
+            Definition def = Definition.Run("place o Divide Curve Options\nset o.E true\nset o.Oe 0.5");
+
+            var options = (MiveMex.GH_Custom.GH_DivideOpts)def.Port("o.O", false).VolatileData.AllData(true).Single();
+            var copy = (MiveMex.GH_Custom.GH_DivideOpts)options.Duplicate();
+            Assert.NotSame(options.Value, copy.Value);
+            Assert.Equal(options.ToString(), copy.ToString());
+        }
+
         [Theory]
         [InlineData("0", new[] { 2.5, 5, 7.5 })]
         [InlineData("1", new[] { 10 / 3.0, 20 / 3.0 })]

@@ -113,6 +113,36 @@ namespace MiveMex.Tests
         }
 
         [Fact]
+        public void RemoveDuplicatesFindsEveryRepeatInOnePassWhateverItsPlaceInTheList()
+        {
+            Definition def = Definition.Run("place p Point\nset p pt 0,0,0 ; pt 1,0,0 ; pt 0,0,0 ; pt 2,0,0 ; pt 1,0,0 ; pt 2,0,0");
+            var param = (Param_Point)def.Find("p");
+
+            Assert.True(MiveMex.Parameters.Utils_Param.RemoveDuplicates_GhPoints(ref param));
+            Assert.Equal(new[] { 0.0, 1, 2 }, param.PersistentData.AllData(true).Select(g => ((Grasshopper.Kernel.Types.GH_Point)g).Value.X));
+        }
+
+        [Fact]
+        public void CheckParamOutputPassesOnlyAFloatingRecipientOfTheType()
+        {
+            Definition def = Definition.Run("place o Divide Curve Options\nplace d Divide Curve Segments\nset d.C line 0,0,0 9,0,0\nset d.L 3\n"
+                + "wire o.O d.O\nplace p Point\nwire d.Pt p");
+
+            Assert.False(MiveMex.Parameters.Utils_Param.CheckParamOutput<Param_Point>(def.Port("o.O", false), "Point", out string log));
+            Assert.Contains("should be floating", log);
+            Assert.True(MiveMex.Parameters.Utils_Param.CheckParamOutput<Param_Point>(def.Port("d.Pt", false), "Point", out log));
+        }
+
+        [Fact]
+        public void SelectedPointsGetNewPathsAfterTheRegionsEvenWhereARepeatLeftAGap()
+        {
+            Definition def = Definition.Run("place pp Get Point Paths\nset pp.P pt 1,1,0 ; pt 1,1,0 ; pt 3,1,0 ; pt 12,1,0\n"
+                + "set pp.C polygon 0,0,0 4,0,0 4,2,0 0,2,0\nset pp.S true\nsolve\npick pt 12,1,0\nset pp.S false");
+
+            Assert.Equal(new[] { "{0} 0", "{2} 2", "{3} 3" }, Items(def.Document.Objects.OfType<Param_Integer>().Single()));
+        }
+
+        [Fact]
         public void InternaliseKeepsRhinoObjectsByDefaultAndRefreshesWithRemoveDuplicatesOn()
         {
             Definition def = Definition.Run("ref a pt 0,0,0\nref b pt 5,0,0\nplace p Point\nset p @a ; @b ; pt 7,0,0\n"
