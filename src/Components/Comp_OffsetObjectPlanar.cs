@@ -76,8 +76,8 @@ namespace MiveMex.Components
             foreach (var objRef in objRefs)
             {
                 // Transform returns the moved goo, so the list can be rebuilt with the output in
-                // the same order as the input.
-                var objOut = objRef.Transform(translation);
+                // the same order as the input. A duplicate is moved, so the input stays unchanged.
+                var objOut = objRef.DuplicateGeometry().Transform(translation);
                 objRefsOutput.Add(objOut);
             }
 

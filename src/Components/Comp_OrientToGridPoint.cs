@@ -75,6 +75,8 @@ namespace MiveMex.Components
             bool isYVectForNewAxis = DA.GetData(3, ref yVect);
             DA.GetDataList(4, zs);
             DA.GetData(5, ref isParallelToRow);
+            // Unitized so the height offsets below are in model units.
+            yVect.Unitize();
 
             var orientedGeo = new List<IGH_GeometricGoo>();
             bool doAllHavePlanes = ObjectWithPlane.DoAllHavePlanes(geos);

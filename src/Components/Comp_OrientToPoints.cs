@@ -31,7 +31,7 @@ namespace MiveMex.Components
 
         protected override void RegisterInputParams(GH_InputParamManager pManager)
         {
-            pManager.AddGeometryParameter("Geometry", "G", "Geometry to orient to provided Z vector and the X vector produced from the given points.", GH_ParamAccess.item);
+            pManager.AddGeometryParameter("Geometry", "G", "Geometry to orient to provided Z vector and the X vector produced from the given points.", GH_ParamAccess.list);
             pManager.AddPlaneParameter("Geometry Plane", "Pl", "Plane to use as the base plane for the provided geometry. If the geometry provided is a Material Object or a Material Section with a plane data, the plane data inside can be used.", GH_ParamAccess.item);
             pManager.AddPointParameter("Placement Points on XY", "Pt", "Even number of points for determining the X-axis of the orientation plane. These points need to be located on the XY plane, otherwise, their Z values will be removed.", GH_ParamAccess.list);
             pManager.AddVectorParameter("New Y-Axis", "Y'", "Y vector of the orientation plane. If nothing is plugged in, then the geometry will only be moved and rotated around it's Z-Axis. But if a vector is provided, then the geometry will be oriented accordingly.", GH_ParamAccess.item);

@@ -84,9 +84,8 @@ namespace MiveMex.Components
             isAllObjectsWithPlane = (isGeoPlaneInput) ? false : true;
             xVect.Unitize();
             yVect.Unitize();
-            // The target plane is built once, before the loop, from the input or default Y axis.
-            // The per-object Y computed below only sets the height offset direction, not this
-            // plane.
+            // The target plane is built once, before the loop, from the input Y axis. Without
+            // one it is rebuilt below for each object from that object's computed Y.
             var targetPlane = new Plane(pointOnXY, xVect, yVect);
             // 3. EXPRESS THE VARIABLE
             foreach (IGH_GeometricGoo geo in geos)
@@ -94,6 +93,8 @@ namespace MiveMex.Components
                 var geoPlane = (isAllObjectsWithPlane) ? (geo as IObjectWithPlane).Plane : geoPl;
 
                 if (!isYVectForNewAxis) yVect = Vector3d.CrossProduct(geoPlane.ZAxis, xVect);
+                // So without a Y input the object is only moved and turned about its own Z axis.
+                if (!isYVectForNewAxis) targetPlane = new Plane(pointOnXY, xVect, yVect);
                 var geoTransform = Transform.PlaneToPlane(geoPlane, targetPlane);
                 var moveGeo = geo.DuplicateGeometry();
                 moveGeo = moveGeo.Transform(geoTransform);
