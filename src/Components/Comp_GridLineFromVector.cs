@@ -129,10 +129,10 @@ namespace MiveMex.Components
             double absTol = RhinoDoc.ActiveDoc.ModelAbsoluteTolerance;
             double unitScaleFactor = DocSettings.UnitScaleFactorFromUnitSystem(RhinoDoc.ActiveDoc.ModelUnitSystem);
 
-            // Z cross direction gives the horizontal perpendicular to step along; it keeps the
-            // length of Direction, so the spacing is Distance times that length. For example, a
-            // direction of length 2 with Distance 5 gives steps of 10.
+            // Z cross direction gives the horizontal perpendicular to step along; it is
+            // unitized, so the spacing is Distance whatever the length or slope of Direction.
             Vector3d moveVec = Vector3d.CrossProduct(Vector3d.ZAxis, direction);
+            moveVec.Unitize();
             // Flipping the step vector mirrors the series of lines to the other side of the
             // anchor.
             moveVec = isChangeDir == true ? -moveVec : moveVec;

@@ -76,9 +76,9 @@ namespace MiveMex.Components
             // OPTIONS
             double rowStart = preview.FirstRowMinY ? 0.0 : (rowAmount - 1) * rowDist;
             double columnStart = preview.FirstColumnMinX ? 0.0 : (columnAmount - 1) * colDist;
-            // The shift is added in world X and Y, not along the plane axes, so it lines up with
-            // the flipped axes only when the plane is aligned with world XY.
-            plane.Origin += new Vector3d(columnStart, rowStart, 0.0);
+            // The shift runs along the plane axes, so the flipped first row or column lands on
+            // the far side of the grid in any plane.
+            plane.Origin += plane.XAxis * columnStart + plane.YAxis * rowStart;
             Vector3d rowVec = preview.FirstColumnMinX ? plane.XAxis : -plane.XAxis;
             Vector3d colVec = preview.FirstRowMinY ? plane.YAxis : -plane.YAxis;
             Vector3d rowOffsetVec = preview.FirstRowMinY ? plane.YAxis : -plane.YAxis;

@@ -108,11 +108,18 @@ namespace MiveMex.Components
                 return;
             }
             // On the release (true to false) the linetype is added, overwriting any existing one
-            // with the same name. pre_AddLinetype is never reset here, so every later solution
-            // with the button off runs this branch again.
+            // with the same name. pre_AddLinetype is reset here, so later solutions with the
+            // button off leave Rhino's linetype alone.
             if (pre_AddLinetype & !(bool)doAdd) // If changed by user
             {
                 GH_Linetype.AddOverwrite_LinetypeToRhino(ref myl);
+                pre_AddLinetype = false;
+            }
+            // A later solution takes the index of the linetype of the same name in Rhino, so its
+            // output still bakes with it.
+            else if (myl.IsAddedToRhino)
+            {
+                myl.SetLinetypeIndex(RhinoDoc.ActiveDoc.Linetypes.First(x => x.Name == myl.Name).LinetypeIndex);
             }
 
             DA.SetData(0, myl);
