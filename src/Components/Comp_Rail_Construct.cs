@@ -87,9 +87,9 @@ namespace MiveMex.Components
                 }
                 else
                 {
-                    // DivideByLength returns null when the curve cannot be divided, and ToList on
-                    // null throws.
-                    ts = crv.DivideByLength(distToDividePoints, true).ToList();
+                    // DivideByLength returns null when the curve cannot be divided, for example
+                    // when it is shorter than the distance; such a curve gets no balusters.
+                    ts = crv.DivideByLength(distToDividePoints, true)?.ToList() ?? ts;
                 }
 
                 foreach (double tp in ts)

@@ -56,7 +56,7 @@ namespace MiveMex.Components
             pManager[5].Optional = true;
             pManager[6].Optional = true;
             // Every input is optional, so with nothing connected the component still outputs
-            // defaults, here for centimeters.
+            // defaults, here for the Rhino document's unit.
             pManager[7].Optional = true;
 
         }
@@ -75,7 +75,7 @@ namespace MiveMex.Components
         protected override void SolveInstance(IGH_DataAccess DA)
         {
             // Declare placeholder variables and assign initial invalid data.
-            string stair_unit = "Centimeters";
+            string stair_unit = RhinoDoc.ActiveDoc.ModelUnitSystem.ToString();
             // NaN marks "not supplied", so any real number, including 0, overrides a default and
             // only missing inputs keep the unit's defaults.
             var max_riser = double.NaN;

@@ -74,6 +74,15 @@ namespace MiveMex.Tests
         }
 
         [Fact]
+        public void DesignDataWithoutAUnitTakesTheDocumentUnit()
+        {
+            Definition def = Definition.Run(Design(Straight).Replace("set d.Unit \"Millimeters\"", ""));
+
+            Assert.Equal(180, Items<GH_Stairs2D_DesignData>(def, "d.D").Single().Value.MaxRiserHeight);
+            Assert.Equal(17, Items<GH_Stairs2D>(def, "s.2D").Single().Value.RiserCurves.Count);
+        }
+
+        [Fact]
         public void Model3dClosesTheStraightStairBetweenItsSidesAndUnderside()
         {
             Definition def = Definition.Run(Design(Straight + " ; " + LShaped, "set d.T 260")
@@ -138,6 +147,16 @@ namespace MiveMex.Tests
             List<Brep> copies = Items<GH_MaterialBrep>(def, "r.BB").Select(g => g.Value.Brep).ToList();
             Assert.Equal(balusters, copies.Count);
             Assert.Contains(copies, c => c.GetBoundingBox(true).Center.EpsilonEquals(new Point3d(3000, 1000, 410), 1e-6));
+        }
+
+        [Fact]
+        public void ARailShorterThanTheDistanceGetsItsRailButNoBalusters()
+        {
+            Definition def = Definition.Run(Rail + "wire o.MO r.MO\nset r.C polyline 0,0,900 3000,0,900 3000,2000,900 ; line 0,3000,900 500,3000,900");
+
+            Assert.Equal(4, Items<GH_MaterialBrep>(def, "r.RB").Count);
+            Assert.Equal(6, Items<GH_MaterialBrep>(def, "r.BB").Count);
+            Assert.Empty(Messages(def, "r", GH_RuntimeMessageLevel.Error));
         }
 
         [Fact]
