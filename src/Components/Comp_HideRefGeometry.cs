@@ -94,6 +94,11 @@ namespace MiveMex.Components
                 {
                     // The lookup goes by reference ID in the active document.
                     var obj = RhinoDoc.ActiveDoc.Objects.FindId(geometry.ReferenceID);
+                    // Internalised items and deleted Rhino objects have nothing to hide or show.
+                    if (obj == null)
+                    {
+                        continue;
+                    }
                     // The current hidden state is checked first, so Hide is only called on visible
                     // objects and Show only on hidden ones.
                     if (showHideGeo && !obj.IsHidden)

@@ -163,6 +163,16 @@ namespace MiveMex.Tests
         }
 
         [Fact]
+        public void ShowHideHidesTheReferencedItemsAndSkipsALaterInternalOne()
+        {
+            Definition def = Definition.Run("ref a pt 0,0,0\nplace g Geometry\nset g @a ; pt 1,0,0\n"
+                + "place h Show/Hide Reference Geometry\nwire g h.G");
+
+            Assert.Equal(new[] { "point (0, 0, 0) hidden" }, Rhino());
+            Assert.Empty(((GH_ActiveObject)def.Find("h")).RuntimeMessages(GH_RuntimeMessageLevel.Error));
+        }
+
+        [Fact]
         public void ShowHideLeavesInternalGeometryAloneButStillHidesTheParameter()
         {
             Definition def = Definition.Run("ref a pt 0,0,0\nplace g Geometry\nset g pt 1,0,0 ; @a\n"
