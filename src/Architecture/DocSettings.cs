@@ -86,19 +86,19 @@ namespace MiveMex.Architecture
     }
 
     /// <summary>
-    /// Converts a Curve Length to a Value in Milimeters by dividing the length by it's domain and then multiplying by the Scale Factor
+    /// Converts a tenth of a Milimeter of Curve Length to the Curve's Domain by dividing the domain by the length and then multiplying by the Scale Factor
     /// </summary>
-    /// <param name="curve">The curve to measure the length in mm</param>
-    /// <param name="scaleFactor">Scale Factor to multiply the Length by</param>
-    /// <returns>Returns the equivalent length in milimeters</returns>
+    /// <param name="curve">The curve whose domain the tenth of a milimeter is measured in</param>
+    /// <param name="scaleFactor">Scale Factor (document units per centimetre) to multiply by</param>
+    /// <returns>Returns the domain step that spans a tenth of a milimeter of the curve's length</returns>
     public static double TenthOfMilimeterInCurveDomain(Curve curve, double scaleFactor)
     {
       double DocMilimeters = curve.GetLength();
       double DomainMilimeters = curve.Domain.Length;
 
-      // Length per unit of parameter, scaled and divided by 100; e.g. length 200 over domain 100
-      // with factor 10 gives 2*10/100 = 0.2.
-      var CurveApproxScale = (DocMilimeters / DomainMilimeters) * scaleFactor / 100;
+      // Parameter per unit of length, scaled and divided by 100; e.g. domain 100 over length 200
+      // with factor 10 gives 0.5*10/100 = 0.05.
+      var CurveApproxScale = (DomainMilimeters / DocMilimeters) * scaleFactor / 100;
       return CurveApproxScale;
     }
 

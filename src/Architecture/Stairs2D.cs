@@ -389,7 +389,7 @@ namespace MiveMex.Architecture
                     }
 
                     // getting left values
-                    if (BackJammedAt_LParam <= testLPar_Left_End)
+                    if (BackJammedAt_LParam <= testLPar_Left_Start)
                     {
                         availLengthOnCurve_FromBackLParam_To_ShortSegStart = clp_Left.AvailableLength;
                         lengthOnCurve_FromBackLParam_To_ShortSegStart = this.StartLParam - clp_Left.EndLParam;
@@ -405,7 +405,7 @@ namespace MiveMex.Architecture
                     }
 
                     // getting right values
-                    if (FrontJammedAt_LParam >= testLPar_Right_Start)
+                    if (FrontJammedAt_LParam >= testLPar_Right_End)
                     {
                         availLengthOnCurve_FromFrontLParam_To_ShortSegEnd = clp_Right.AvailableLength;
                         lengthOnCurve_FromFrontLParam_To_ShortSegEnd = clp_Right.StartLParam - this.EndLParam;
@@ -800,7 +800,7 @@ namespace MiveMex.Architecture
                         shortSegment.CombineShortCurveSegments(previousShortSegment, CurveDict);
                         ShortSegments[i] = shortSegment;
                         ShortSegments.RemoveAt(i - 1);
-                        i--;
+                        i -= 2;
                     }
                     else ShortSegments[i] = shortSegment;
                 }
@@ -1376,7 +1376,7 @@ namespace MiveMex.Architecture
                 OffsetCurve = OffsetCurve.DuplicateCurve(),
 
                 DesignData = DesignData.Duplicate(),
-                StairData = StairData.Duplicate(),
+                StairData = StairData?.Duplicate(),
 
                 RiserCurves = RiserCurves.Select(x => x.DuplicateCurve()).ToList(),
                 StepCurves = StepCurves.Select(x => x.DuplicateCurve()).ToList(),
@@ -1423,11 +1423,11 @@ namespace MiveMex.Architecture
             double ratio = BaseCurve.GetLength() / curveLenght;
 
             this.DesignData.MultiplyEachValue(ratio);
-            this.StairData.MultiplyEachValue(ratio);
+            this.StairData?.MultiplyEachValue(ratio);
 
             // Curve length is taken from the transformed middle curve instead of the ratio.
             DesignData.CurveLength = MiddleCurve.GetLength();
-            StairData.CurveLength = MiddleCurve.GetLength();
+            if (StairData != null) StairData.CurveLength = MiddleCurve.GetLength();
         }
 
         /// <summary>
@@ -1503,7 +1503,7 @@ namespace MiveMex.Architecture
             writer.SetDouble("ScaleFactor", ScaleFactor);
 
             DesignData.Write(writer, "DesignData");
-            StairData.Write(writer, "StairData");
+            StairData?.Write(writer, "StairData");
 
             return true;
         }
@@ -1537,7 +1537,7 @@ namespace MiveMex.Architecture
             ScaleFactor = reader.GetDouble("ScaleFactor");
 
             DesignData = Stairs2D_DesignData.Read(reader, "DesignData");
-            StairData = StairProperties.Read(reader, "StairData");
+            StairData = reader.ChunkExists("StairData") ? StairProperties.Read(reader, "StairData") : null;
 
             return true;
         }

@@ -35,8 +35,8 @@ namespace MiveMex.Architecture {
             FormulaUpperLimit = 64.0 * scaleFactor;
         }
         public Stairs2D_DesignData Duplicate() {
-            // The copy shares the same OffsetOptions instance, so a change to the duplicate's
-            // offset options also shows on the source.
+            // The copy gets its own OffsetOptions, so a change to the duplicate's offset options
+            // leaves the source as it is.
             return new Stairs2D_DesignData() {
                 StairHeight = StairHeight,
                 StairWidth = StairWidth,
@@ -50,19 +50,20 @@ namespace MiveMex.Architecture {
                 ChangeDirection = ChangeDirection,
                 IgnoreFormula = IgnoreFormula,
                 AllowCurveChange = AllowCurveChange,
-                OffsetOptions = OffsetOptions,
+                OffsetOptions = OffsetOptions.Duplicate(),
                 scaleFactor = scaleFactor,
             };
 
         }
 
         /// <summary>
-        /// CurveLength, CorrectionCount and the flags are not scaled here, so CurveLength keeps its
-        /// old units after a rescale.
+        /// Every length is scaled, CurveLength too, so they all keep the same units after a
+        /// rescale; CorrectionCount and the flags are not scaled.
         /// </summary>
         public void MultiplyEachValue(double ratio) {
             StairHeight *= ratio;
             StairWidth *= ratio;
+            CurveLength *= ratio;
             MaxRiserHeight *= ratio;
             MinTreadWidth *= ratio;
             ShortestEdge *= ratio;

@@ -590,6 +590,8 @@ namespace MiveMex.Architecture
             FlatTreadBreps.ForEach(x => x.Transform(xform));
             FlatRiserBreps.ForEach(x => x.Transform(xform));
 
+            BaseSideBrep.Transform(xform);
+            OffsetSideBrep.Transform(xform);
             BottomBrep.Transform(xform);
             TopBrep.Transform(xform);
             StairBrep.Transform(xform);
@@ -738,6 +740,9 @@ namespace MiveMex.Architecture
             Utils_Mesh.DestroyMesh(PreviewMesh_Stairs);
             Utils_Mesh.DestroyMesh(PreviewMesh_Treads);
             Utils_Mesh.DestroyMesh(PreviewMesh_Risers);
+            PreviewMesh_Stairs = null;
+            PreviewMesh_Treads = null;
+            PreviewMesh_Risers = null;
         }
 
         /// <summary>

@@ -9,6 +9,7 @@ using Grasshopper.Kernel.Types;
 using MiveMex.Architecture;
 using MiveMex.Components;
 using MiveMex.GH_Custom;
+using MiveMex.Geometry;
 using Rhino;
 using Rhino.Geometry;
 using Xunit;
@@ -115,6 +116,110 @@ namespace MiveMex.Tests
             Assert.Single(read3.Value.AllStairBreps_forBake);
             Assert.Equal(281.25, read2.Value.StairData.TreadWidth);
             Assert.Equal(16, read2.Value.StepCurves.Count);
+        }
+
+        [Fact]
+        public void AFailedDesignIsCopiedMovedSavedAndReadWithoutStairData()
+        {
+            var data = new Stairs2D_DesignData(UnitSystem.Millimeters) { StairHeight = 3000, StairWidth = 1000 };
+            var failed = new Stairs2D(new LineCurve(Point3d.Origin, new Point3d(3000, 0, 0)), data, 0.001, out bool success);
+            Assert.False(success);
+
+            Stairs2D copy = failed.Duplicate();
+            copy.Transform(Transform.Translation(0, 0, 100));
+            var chunk = new GH_LooseChunk("stairs");
+            Assert.True(copy.Write(chunk));
+            var read = new Stairs2D();
+            Assert.True(read.Read(chunk));
+            Assert.Null(read.StairData);
+            Assert.Equal(100, read.BaseCurve.PointAtStart.Z);
+        }
+
+        [Fact]
+        public void DesignDataCopiesItsOffsetOptionsAndRescalesEveryLength()
+        {
+            var data = new Stairs2D_DesignData(UnitSystem.Millimeters) { StairHeight = 3000, CurveLength = 4500 };
+            Stairs2D_DesignData copy = data.Duplicate();
+            copy.OffsetOptions.ChangeOffsetDirection = true;
+            copy.MultiplyEachValue(2);
+
+            Assert.False(data.OffsetOptions.ChangeOffsetDirection);
+            Assert.Equal(new[] { 6000, 9000.0 }, new[] { copy.StairHeight, copy.CurveLength });
+        }
+
+        [Fact]
+        public void ATenthOfAMillimetreIsMeasuredInTheCurvesDomain()
+        {
+            Curve curve = new LineCurve(Point3d.Origin, new Point3d(200, 0, 0));
+            curve.Domain = new Interval(0, 100);
+
+            Assert.Equal(0.05, DocSettings.TenthOfMilimeterInCurveDomain(curve, DocSettings.UnitScaleFactorFromUnitSystem(UnitSystem.Millimeters)), 9);
+        }
+
+        /// <summary>The stair edges of a 100 long line between the given lengths, shortest edge 10.</summary>
+        private static Dictionary<Stairs2D.CurveName, List<CurveLParams>> Edges(params double[] ends)
+        {
+            Curve line = new LineCurve(Point3d.Origin, new Point3d(100, 0, 0));
+            List<CurveLParams> edges = Enumerable.Range(1, ends.Length - 1).Select(i => new CurveLParams(line, ends[i - 1], ends[i], 10, 0.001)).ToList();
+            return new Dictionary<Stairs2D.CurveName, List<CurveLParams>> { { Stairs2D.CurveName.BaseCurve, edges } };
+        }
+
+        [Theory]
+        [InlineData(new[] { 0, 10, 30, 35, 47, 100.0 }, 2, 28, 100, 28, 58)]
+        [InlineData(new[] { 0, 30, 35, 100.0 }, 1, 0, 37, 25, 35)]
+        public void AShortEdgeGrowsNoFurtherThanALimitInsideItsNeighbour(double[] ends, int index, double back, double front, double grownBack, double grownFront)
+        {
+            var edges = Edges(ends);
+            var run = new Stairs2D.ShortCurveSegment(index, edges[Stairs2D.CurveName.BaseCurve][index], Stairs2D.CurveName.BaseCurve, 10)
+            {
+                BackJammedAt_LParam = back,
+                FrontJammedAt_LParam = front,
+            };
+            run.SolveExtensions(edges, out bool _, out bool _);
+
+            Assert.Equal(grownBack, run.Wants2GrowBack_LParam, 9);
+            Assert.Equal(grownFront, run.Wants2GrowFront_LParam, 9);
+        }
+
+        [Fact]
+        public void AShortEdgeMergedWithThePreviousOneIsSolvedAgain()
+        {
+            var edges = Edges(0, 30, 35, 47, 52, 100);
+            List<CurveLParams> line = edges[Stairs2D.CurveName.BaseCurve];
+            var runs = new List<Stairs2D.ShortCurveSegment>
+            {
+                new Stairs2D.ShortCurveSegment(1, line[1], Stairs2D.CurveName.BaseCurve, 10) { BackJammedAt_LParam = 0, FrontJammedAt_LParam = 47, isFrontCombinePossible = true },
+                new Stairs2D.ShortCurveSegment(3, line[3], Stairs2D.CurveName.BaseCurve, 10) { BackJammedAt_LParam = 47, FrontJammedAt_LParam = 100, isBackCombinePossible = true },
+            };
+            Stairs2D.ShortCurveSegment.SolveExtensions_List(ref runs, edges);
+
+            Stairs2D.ShortCurveSegment merged = runs.Single();
+            Assert.Equal(30 - 8 * 20 / 58.0, merged.Wants2GrowBack_LParam, 9);
+            Assert.Equal(52 + 8 * 38 / 58.0, merged.Wants2GrowFront_LParam, 9);
+        }
+
+        [Fact]
+        public void Stairs3dPreviewMeshesAreBuiltAgainAfterTheyAreDestroyed()
+        {
+            Definition def = Definition.Run(Design(Straight) + "place m Staircase 3D Model\nwire s.2D m.2D");
+
+            GH_Stairs3D stair = Items<GH_Stairs3D>(def, "m.3D").Single();
+            stair.GetPreviewMeshes();
+            stair.DestroyPreviewMeshes();
+            Mesh[] meshes = stair.GetPreviewMeshes();
+            Assert.Equal(33, meshes.Length);
+            Assert.All(meshes, m => Assert.True(m.IsValid));
+        }
+
+        [Fact]
+        public void AMovedStairs3dMovesItsSideBrepsToo()
+        {
+            Definition def = Definition.Run(Design(Straight) + "place m Staircase 3D Model\nwire s.2D m.2D");
+
+            Stairs3D stair = Items<GH_Stairs3D>(def, "m.3D").Single().Value;
+            var moved = (GH_Stairs3D)new GH_Stairs3D { Value = stair }.Transform(Transform.Translation(0, 0, 1000));
+            Assert.Equal(stair.BaseSideBrep.GetBoundingBox(true).Min.Z + 1000, moved.Value.BaseSideBrep.GetBoundingBox(true).Min.Z, 6);
+            Assert.Equal(stair.OffsetSideBrep.GetBoundingBox(true).Max.Z + 1000, moved.Value.OffsetSideBrep.GetBoundingBox(true).Max.Z, 6);
         }
 
         private const string Rail = "place p Material Profile Construct\nset p.CC polygon -25,-50,0 25,-50,0 25,0,0 -25,0,0\nset p.M \"Oak\"\n"
