@@ -123,11 +123,11 @@ namespace MiveMex.Architecture
       // The list passed in is always emptied first; its earlier contents are discarded.
       Params.Clear();
       // Only floating parameters of exactly this type count; subclasses and parameters embedded in
-      // components are skipped.
+      // components are skipped. They are looked for on the side they were connected to.
       foreach (
         var param
         in
-          param2connect.Recipients
+          (toInput ? param2connect.Recipients : param2connect.Sources)
           .Where(x => (x.GetType() == typeof(Param_StructurePath) && x.Kind == GH_ParamKind.floating))
           .ToList()
         )
@@ -194,7 +194,7 @@ namespace MiveMex.Architecture
       foreach (
         var param
         in
-          param2connect.Recipients
+          (toInput ? param2connect.Recipients : param2connect.Sources)
           .Where(x => (x.GetType() == typeof(Param_Integer) && x.Kind == GH_ParamKind.floating))
           .ToList()
         )

@@ -41,7 +41,7 @@ namespace MiveMex.Architecture
             {
                 // Overlapping closed outlines are merged first, so the planar faces do not stack
                 // on top of each other.
-                List<Brep> NestErectedWall = new List<Brep>(Brep.CreatePlanarBreps(Curve.CreateBooleanUnion(ClosedCrvs, tol), tol));
+                List<Brep> NestErectedWall = new List<Brep>(Brep.CreatePlanarBreps(Curve.CreateBooleanUnion(ClosedCrvs, tol), tol) ?? new Brep[0]);
 
                 for (int i = 0; i < NestErectedWall.Count; i++)
                 {
@@ -68,7 +68,7 @@ namespace MiveMex.Architecture
                     Curve[] planCurves = Curve.JoinCurves(wallBrep.Edges.ToArray());
                     foreach (var planCrv in planCurves)
                     {
-                        AreaBreps.AddRange(Brep.CreatePlanarBreps(planCrv, tol));
+                        AreaBreps.AddRange(Brep.CreatePlanarBreps(planCrv, tol) ?? new Brep[0]);
                     }
                     ClosedCurves.AddRange(planCurves);
                 }
@@ -114,7 +114,7 @@ namespace MiveMex.Architecture
                             Point3d[] points;
                             Intersection.BrepBrep(cuttingBrep, arrayBrep, tol, out planCurves, out points);
 
-                            Brep[] planBreps = Brep.CreatePlanarBreps(Curve.JoinCurves(planCurves), tol);
+                            Brep[] planBreps = Brep.CreatePlanarBreps(Curve.JoinCurves(planCurves), tol) ?? new Brep[0];
 
                             BrepsOnPlane.AddRange(planBreps);
                             brepsAtSectionSide.AddRange(planBreps);

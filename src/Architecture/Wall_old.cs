@@ -367,6 +367,7 @@ namespace MiveMex.Architecture
                 aWall.EndIntersects.Add(aIntersection);
                 bWall.EndIntersects.Add(bIntersection);
 
+                this.scaleFactor = scaleFactor;
                 tolerance = tol;
             }
 

@@ -1,9 +1,13 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Example;
 using Grasshopper.Kernel;
+using Grasshopper.Kernel.Data;
+using Grasshopper.Kernel.Types;
 using Grasshopper.Kernel.Parameters;
+using MiveMex.Architecture;
 using Rhino;
 using Xunit;
 
@@ -160,6 +164,24 @@ namespace MiveMex.Tests
                     Assert.Contains(warning, string.Concat(Warnings(def, id)));
             }
             Assert.Equal(warning == null ? 1 : 0, def.Port("pp.I", false).VolatileData.AllData(true).Count());
+        }
+
+        [Fact]
+        public void RefreshingParametersWiredAsSourcesFindsThemInsteadOfAddingMore()
+        {
+            Definition def = Definition.Run("place p Point");
+            IGH_Param target = def.Port("p", false);
+            var paths = new List<Param_StructurePath>();
+            var indices = new List<Param_Integer>();
+            for (int i = 0; i < 2; i++)
+            {
+                DocMethods.RefreshOrAddParameters(ref paths, target, new GH_Structure<GH_StructurePath>(), false, 60f);
+                DocMethods.RefreshOrAddParameters(ref indices, target, new GH_Structure<GH_Integer>(), false, 60f);
+            }
+
+            Assert.Single(def.Document.Objects.OfType<Param_StructurePath>());
+            Assert.Single(def.Document.Objects.OfType<Param_Integer>());
+            Assert.Equal(2, target.Sources.Count);
         }
 
         [Fact]

@@ -176,6 +176,19 @@ namespace MiveMex.Tests
         }
 
         [Fact]
+        public void OldWallJointsCutFromBelowTheWallsByTheirScale()
+        {
+            Definition def = Definition.Run("place d Wall Data from Dimensions (OLD)\nset d.W line 0,0,0 4000,0,0 ; line 4000,0,0 4000,3000,0\n"
+                + "set d.H 2800\nset d.T 200");
+            List<Wall_old> walls = def.Port("d.WD", false).VolatileData.AllData(true).SelectMany(g => ((GH_WallData)g).Value.WallsFromWallData(10, 0.001)).ToList();
+
+            var joint = new Wall_old.Intersection(new Point3d(4000, 0, 0), walls[0], walls[1], Wall_old.IntersectionType.End, Wall_old.IntersectionType.Start, 10, 0.001);
+            joint.SolveIntersections();
+            Assert.Equal(2, joint.Curves.Count);
+            Assert.All(joint.Curves, c => Assert.Equal(-100, c.PointAtStart.Z, 9));
+        }
+
+        [Fact]
         public void RoofTakesTheSegmentAnglesByTheIndicesItShows()
         {
             Definition def = Definition.Run(Roof + "set roof.C polygon 0,0,0 8000,0,0 8000,4000,0 4000,4000,0 4000,8000,0 0,8000,0\n"
