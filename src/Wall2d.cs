@@ -726,8 +726,10 @@ namespace MiveMex
           else
           {
             // Non-linear segments are approximated by chords about divide_distance long. The true
-            // end point is appended when the division stops short of it.
+            // end point is appended when the division stops short of it; a segment shorter than
+            // divide_distance, which DivideByLength leaves null, becomes one chord.
             crv.DivideByLength(divide_distance, true, out var polyPoint);
+            polyPoint ??= new Point3d[] { crv.PointAtStart };
             if (polyPoint.Last() != crv.PointAtEnd)
               polyPoint = polyPoint.Append(crv.PointAtEnd).ToArray();
 
@@ -760,11 +762,12 @@ namespace MiveMex
 
       foreach (var dist in offsetDistances)
       {
-        // A failed offset is only logged and then dropped, so offsetCurves can be shorter than
-        // offsetDistances.
+        // A failed offset fails the wall, so no layer is dropped and none takes another's
+        // material.
         if (!Utils_PolySegment.OffsetCurve(baseLines, closed, dist, out var result, logger, tol.dim))
         {
           logger.AddLog(LogType.Warning, 2, "Warning: An offset operation has failed.");
+          return false;
         }
         else
         {
@@ -911,10 +914,18 @@ namespace MiveMex
       this.CurvesAtStart.ForEach(x => x.Transform(xform));
       this.CurvesAtEnd.ForEach(x => x.Transform(xform));
       this.BaseBreps.ForEach(x => x.Transform(xform));
+      // The mid curve is the base curve itself when the wall is centred, so it is moved only when
+      // it is a curve of its own.
+      if (!ReferenceEquals(_midCurve, _baseCurve))
+        _midCurve.Transform(xform);
 
-      // The wall ends depend on the curves, so they are rebuilt after the geometry has moved.
+      // The wall ends, corner regions and bounds depend on the curves, so they are rebuilt after
+      // the geometry has moved, and the preview meshes are rebuilt from the moved breps.
       WallEnds[0] = new WallStart(this, _tol);
       WallEnds[1] = new WallEnd(this, _tol);
+      _cornerRegions = CornerRegion.ProduceCornerRegions(_midCurve, _halfThickness);
+      AssignIntervals();
+      PreviewMeshes = null;
     }
     #endregion
 

@@ -117,8 +117,9 @@ namespace MiveMex
                         Distinct().Where(x => x != curveToSplit.Domain[0] & x != curveToSplit.Domain[1]).
                         OrderBy(x => x).ToArray();
 
-                    //Split the curve
-                    Curve[] curveSplitted = curveToSplit.Split(splitParams);
+                    //Split the curve; a failed split (null) goes to the catch below with the
+                    //curve still in the list
+                    Curve[] curveSplitted = curveToSplit.Split(splitParams) ?? throw new InvalidOperationException("Split failed.");
 
                     //Remove the split curve from the list and add the new curves
                     Curves.Remove(curveToSplit);
@@ -128,8 +129,8 @@ namespace MiveMex
                 //Catch the exception if it happens and log it
                 catch (Exception)
                 {
-                    // When a split throws, the curve has not yet been removed, so the unsplit
-                    // curve stays in Curves.
+                    // When a split throws or fails, the curve has not yet been removed, so the
+                    // unsplit curve stays in Curves.
                     logger.AddLog(LogType.Warning, 1, "Some split operations failed!");
                 }
             }
@@ -248,12 +249,14 @@ namespace MiveMex
         private static void SolveAllEndIntersections(List<Wall2d> Wall2ds, Logger logger, Tol tol)
         {
             // Walls with closed base curves have no free ends and are left out. Ends already
-            // joined mid-wall are also left out. Sorting by sortTotal puts ends at nearly the same
-            // place next to each other, which the scan below depends on.
+            // joined mid-wall are also left out. Sorting by sortTotal, then sortX, puts ends at
+            // nearly the same place next to each other, which the scan below depends on; sortTotal
+            // alone would let an end elsewhere on the same X + Y line, such as (700,-700) beside
+            // (0,0), fall between them.
             List<IWallEnd> wallEndsNotSolved =
                 Wall2ds.Where(x => !x.BaseCurve.IsClosed).
                     SelectMany(x => x.WallEnds).Where(x => !x.DoesIntersect).
-                    OrderBy(x => x.sortTotal).ToList();
+                    OrderBy(x => x.sortTotal).ThenBy(x => x.sortX).ToList();
             while (wallEndsNotSolved.Any())
             {
                 IWallEnd iterator = wallEndsNotSolved[0];
@@ -295,10 +298,10 @@ namespace MiveMex
         {
             Point3d pointAtEnd = wallEnds[0].EndPoint;
 
-            // The ends are sorted by the X part of their angular direction, so neighbours in the
-            // list are the walls to be joined side to side around the joint. Each end's left side
-            // is joined to the next end's right side. The last end's left side is joined to the
-            // first end's right side to close the ring.
+            // The ends are sorted by their angle from the X axis (0 to 360, counter-clockwise), so
+            // neighbours in the list are the walls to be joined side to side around the joint.
+            // Each end's left side is joined to the next end's right side. The last end's left
+            // side is joined to the first end's right side to close the ring.
             List<IWallEnd> orderedCWwallEnds = wallEnds.
                 OrderBy(x => x.TangentAnglularDir.XY_X).ToList();
 
@@ -430,6 +433,8 @@ namespace MiveMex
             private bool _isLEFT;
 
             private bool _intersectionConflict;
+
+            private bool _isSolvedWithoutPieceAtStart;
 
             private int _wallIndex;
 
@@ -624,9 +629,9 @@ namespace MiveMex
                     _cuttingArgs_E);
 
                 // If the S side was already solved by SolveAdjacentIntersectingMidIntersections,
-                // that call put a segment at index 0. The mid piece then goes after it at index 1;
-                // otherwise it goes first.
-                int newIndex = 1;
+                // that call put a segment at index 0, unless the other end lay inside this one.
+                // The mid piece then goes after it at index 1; otherwise it goes first.
+                int newIndex = _isSolvedWithoutPieceAtStart ? 0 : 1;
                 //Join both poly curves
                 if (!IsSolved_S)
                 {
@@ -707,6 +712,7 @@ namespace MiveMex
                         polySegment_S1.Reverse();
 
                     midInter0.TempPolySegmentsAtEnd.Add(polySegment_S1);
+                    midInter1._isSolvedWithoutPieceAtStart = true;
 
                     midInter0._args_E = args_endToStart0;
                     midInter0._cuttingArgs_E = midInter1._cuttingArgs_S;

@@ -8,8 +8,7 @@ public struct Tol
     public int digits;
     
     /// <summary>
-    /// digits follows the same rules as Utils_Math.GetToleranceDigits, including the exceptions;
-    /// param is fixed at 1e-6.
+    /// digits follows the same rules as Utils_Math.GetToleranceDigits; param is fixed at 1e-6.
     /// </summary>
     public Tol(double tolerance, double angle)
     {
@@ -21,7 +20,10 @@ public struct Tol
 
     public static int GetToleranceDigits(double tol)
     {
-        var splitted = tol.ToString().Split('.')[1].ToCharArray();
+        // Fixed-point text in the invariant culture, so 1e-5 reads 0.00001 and a whole number has
+        // no decimals at all.
+        var parts = tol.ToString("0.###############", System.Globalization.CultureInfo.InvariantCulture).Split('.');
+        var splitted = parts.Length > 1 ? parts[1].ToCharArray() : new char[0];
         int digits = 0;
         int index = 0;
         while (splitted.Length > 0)

@@ -41,13 +41,15 @@ public static class Utils_Math
     }
 
     /// <summary>
-    /// Counts decimals up to the first non-zero digit: 0.001 gives 3. Uses the current culture's
-    /// ToString, so a tol without a '.' in its text (an integer, exponent form or comma separator)
-    /// throws. A fraction of only zeros runs past the array and throws.
+    /// Counts decimals up to the first non-zero digit: 0.001 and 0.0015 give 3, 1e-5 gives 5 and a
+    /// whole number gives 0, in any culture.
     /// </summary>
     public static int GetToleranceDigits(double tol)
     {
-        var splitted = tol.ToString().Split('.')[1].ToCharArray();
+        // Fixed-point text in the invariant culture, so 1e-5 reads 0.00001 and a whole number has
+        // no decimals at all.
+        var parts = tol.ToString("0.###############", System.Globalization.CultureInfo.InvariantCulture).Split('.');
+        var splitted = parts.Length > 1 ? parts[1].ToCharArray() : new char[0];
         int digits = 0;
         int index = 0;
         while (splitted.Length > 0)

@@ -130,6 +130,126 @@ namespace MiveMex.Tests
         }
 
         [Fact]
+        public void WallEndsMeetingAtAPointWithAnotherEndOnTheSameXPlusYLineAreJoined()
+        {
+            Definition def = Definition.Run("place w Wall2d Construct\nset w.C line 0,0,0 1000,0,0 ; line 700,-700,0 0,0,0\n"
+                + "set w.T \"200\"\nplace m Wall Model\nwire w.W m.WD");
+
+            List<MaterialBrep> flat = MBreps(def, "m.2D");
+            Assert.Equal(2, flat.Count);
+            Assert.All(flat, b => Assert.True(Has(b.Brep, 0, 0)));
+        }
+
+        [Fact]
+        public void TwoWallsEndingOnAWallWithTheFirstInsideTheSecondAreBothJoined()
+        {
+            Definition def = Definition.Run("place w Wall2d Construct\nset w.C line 0,0,0 10000,0,0 ; line 3000,3000,0 5000,0,0 ; line 5000,3000,0 5050,0,0\n"
+                + "set w.T \"200\"\nplace m Wall Model\nwire w.W m.WD");
+
+            List<MaterialBrep> flat = MBreps(def, "m.2D");
+            Assert.Equal(3, flat.Count);
+            // the slanted wall stops at the other one's face, which runs on down to the cut wall
+            Assert.True(Points(flat[1].Brep).All(p => p.X < 4950));
+            Assert.Equal(100, Points(flat[2].Brep).Min(p => p.Y), 6);
+        }
+
+        [Fact]
+        public void AWallWithALayerThatCannotBeOffsetIsNotMade()
+        {
+            Definition def = Definition.Run("place w Wall2d Construct\nset w.C polyline 0,0,0 1000,0,0 1000,100,0 0,100,0\n"
+                + "set w.T \"40,20\"\nset w.M \"A, B\"\nset w.Ce 1");
+
+            Assert.Empty(def.Port("w.W", false).VolatileData.AllData(true));
+        }
+
+        [Fact]
+        public void AnArcShorterThanTheSegmentLengthGivesAWallOnItsChord()
+        {
+            Definition def = Definition.Run("place w Wall2d Construct\nset w.C arc 0,0,0 10,5,0 20,0,0\nset w.T \"2\"\nplace m Wall Model\nwire w.W m.WD");
+
+            Assert.True(Has(MBreps(def, "m.2D").Single().Brep, 20, -1));
+        }
+
+        [Theory]
+        [InlineData(0.00001, "en-US")]
+        [InlineData(1, "en-US")]
+        [InlineData(0.001, "de-DE")]
+        public void WallsAreMadeAtAnyDocumentToleranceAndCulture(double tolerance, string culture)
+        {
+            Definition def = Definition.Run(Walls + "place m Wall Model\nwire w.W m.WD");
+            var before = System.Globalization.CultureInfo.CurrentCulture;
+            try
+            {
+                System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo(culture);
+                Rhino.RhinoDoc.ActiveDoc.ModelAbsoluteTolerance = tolerance;
+                ((GH_DocumentObject)def.Find("w")).ExpireSolution(true);
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = before;
+            }
+
+            Assert.Equal(4, MBreps(def, "m.2D").Count);
+        }
+
+        [Fact]
+        public void MovingAWallMovesItsBoundingBox()
+        {
+            Definition def = Definition.Run(Walls);
+            var wall = (GH_Wall2d)def.Port("w.W", false).VolatileData.AllData(true).First();
+
+            var moved = (GH_Wall2d)wall.Transform(Transform.Translation(0, 0, 1000));
+            Assert.Equal(1000, moved.Boundingbox.Min.Z, 6);
+            Assert.Equal(wall.Boundingbox.Max.X, moved.Boundingbox.Max.X, 6);
+        }
+
+        [Theory]
+        [InlineData(-1, 0, -1, 0)]
+        [InlineData(0, 1, 0, 1)]
+        [InlineData(0, -1, 0, -1)]
+        [InlineData(-1, -1, -0.7071067811865476, -0.7071067811865476)]
+        public void AngularDirectionGivesBackItsOwnVector(double x, double y, double ux, double uy)
+        {
+            Vector3d vector = AngularDirection2d.VectorFromAngularDirection2d(new AngularDirection2d(new Vector3d(x, y, 0)));
+
+            Assert.Equal(ux, vector.X, 9);
+            Assert.Equal(uy, vector.Y, 9);
+        }
+
+        [Fact]
+        public void PolySegmentIntersectionTellsOnWhichCuttingSegmentItHits()
+        {
+            var cutting = new PolySegment(new List<LineSegment> { new LineSegment(new Point3d(0, 0, 0), new Point3d(10, 0, 0)),
+                new LineSegment(new Point3d(10, 0, 0), new Point3d(10, 10, 0)) });
+            var connecting = new PolySegment(new LineSegment(new Point3d(5, 5, 0), new Point3d(15, 5, 0)));
+
+            Assert.True(PolySegment.IntersectPolyCurves(connecting, cutting, false, out ConnectionArgs connectingArgs, out ConnectionArgs cuttingArgs));
+            Assert.Equal(new Point3d(10, 5, 0), cutting.PointAtConnection(cuttingArgs, true));
+            Assert.Equal(new Point3d(10, 5, 0), connecting.PointAtConnection(connectingArgs, false));
+        }
+
+        [Fact]
+        public void PolySegmentTrimmedAtItsOtherEndKeepsJustThatEnd()
+        {
+            var line = new PolySegment(new LineSegment(new Point3d(0, 0, 0), new Point3d(10, 0, 0)));
+            Assert.Equal(new Point3d(0, 0, 0), line.PerformConnectionOnDuplicate(new ConnectionArgs(0, true, 0), false).PointAtEnd);
+            Assert.Equal(new Point3d(10, 0, 0), line.PerformConnectionOnDuplicate(new ConnectionArgs(1, true, 0), new ConnectionArgs(1, true, 0)).PointAtStart);
+
+            Assert.True(line.PerformConnection(new ConnectionArgs(1, true, 0), true));
+            Assert.Equal(new Point3d(10, 0, 0), line.PointAtStart);
+        }
+
+        [Fact]
+        public void LoggerMessagesStayTheSameWhenReadTwice()
+        {
+            var logger = new Logger();
+            logger.AddLog(LogType.Warning, 0, "a");
+            logger.GetMessages();
+
+            Assert.Equal(new[] { "", "a" }, logger.GetMessages());
+        }
+
+        [Fact]
         public void OldWallToolsSplitTheWallsAndJoinTheTJunction()
         {
             Definition def = Definition.Run("place d Wall Data from Dimensions (OLD)\n"
