@@ -154,14 +154,14 @@ namespace MiveMex
         }
 
         /// <summary>
-        /// Builds the vector from the tangent with X fixed at +1, so directions between 90 and 270
-        /// come back pointing the other way, and at 90 or 270 the tangent is effectively unbounded.
+        /// Builds the unit vector from the cosine and sine of the angle, so every direction from 0
+        /// to 360 comes back pointing its own way.
         /// </summary>
         public static Vector3d VectorFromAngularDirection2d(AngularDirection2d angular)
         {
             var degree = angular.XY_X;
-            double degree_mTan = Math.Tan(Rhino.RhinoMath.ToRadians(degree));
-            var degree_vect = new Vector3d(1.0, degree_mTan, 0.0);
+            double degree_rad = Rhino.RhinoMath.ToRadians(degree);
+            var degree_vect = new Vector3d(Math.Cos(degree_rad), Math.Sin(degree_rad), 0.0);
             degree_vect.Unitize();
             return degree_vect;
         }

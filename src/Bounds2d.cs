@@ -16,8 +16,8 @@ namespace MiveMex
             lines = new Line[2];
 
             lines[0] = new Line(bounds.min, bounds.max);
-            // The second diagonal is set at Z = 0 while the first keeps the box's Z values.
-            lines[1] = new Line(new Point3d(bounds.min.X, bounds.max.Y, 0), new Point3d(bounds.max.X, bounds.min.Y, 0));
+            // The second diagonal keeps the box's Z values like the first.
+            lines[1] = new Line(new Point3d(bounds.min.X, bounds.max.Y, bounds.min.Z), new Point3d(bounds.max.X, bounds.min.Y, bounds.max.Z));
         }
 
         //Intersection in both lines

@@ -26,13 +26,13 @@ public class Folder_Library
     {
         List<string> fileList = new List<string>();
         if (ifFiles)
-            fileList = Directory.GetDirectories(directory)
-            .Select(subPath => Path.GetFileName(subPath))
+            fileList = Directory.GetFiles(directory)
+            .Select(subPath => Path.GetFileNameWithoutExtension(subPath))
             .Prepend("None")
             .ToList();
         else
             fileList = Directory.GetDirectories(directory)
-            .Select(subPath => { string temp = Path.GetFileName(subPath); return temp.Remove(temp.Length - 3); })
+            .Select(subPath => Path.GetFileName(subPath))
             .Prepend("None")
             .ToList();
 

@@ -612,9 +612,10 @@ namespace MiveMex
             else
             {
                 Point3d[] divisions;
-                // The result of DivideByLength is not checked, so divisions may be null when the
-                // length is too short.
+                // DivideByLength gives null when the curve is shorter than divide_distance; the
+                // start point alone then stands for it, so one chord spans the curve.
                 segment.DivideByLength(divide_distance, true, out divisions);
+                divisions ??= new Point3d[] { segment.PointAtStart };
 
                 //Somehow first and last are not at extremes always
                 if(divisions.Last() != segment.PointAtEnd)

@@ -42,12 +42,13 @@ public class Logger()
     }
 
     /// <summary>
-    /// Each call inserts another empty entry at the front of the stored list and returns that live
-    /// list, not a copy.
+    /// Returns a copy of the messages with an empty entry at the front; the stored list, kept
+    /// parallel to the types, is left unchanged.
     /// </summary>
     public List<string> GetMessages()
     {
-        _messages.Insert(0, "");
-        return _messages;
+        List<string> messages = new List<string>(_messages);
+        messages.Insert(0, "");
+        return messages;
     }
 }

@@ -599,7 +599,7 @@ namespace MiveMex
                 return false;
 
             // Move ConnectionArgs to Segment which it is a part to.
-            if (isStart && trimArgs.Value == 1)
+            if (isStart && trimArgs.Value == 1 && trimArgs.index < Segments.Count - 1)
             {
                 // For a start trim, value 1 is the end of this segment, which is the start of the
                 // next one, so the kept part starts there.
@@ -607,7 +607,7 @@ namespace MiveMex
                 trimArgs.Value = 0;
             }
 
-            if (!isStart && trimArgs.Value == 0)
+            if (!isStart && trimArgs.Value == 0 && trimArgs.index > 0)
             {
                 // For an end trim, value 0 is the start of this segment, so the kept part ends at
                 // the end of the previous one.
@@ -661,13 +661,13 @@ namespace MiveMex
             }
 
             // Move ConnectionArgs to Segment which it is a part to.
-            if (startArgs.Value == 1)
+            if (startArgs.Value == 1 && startArgs.index < Segments.Count - 1)
             {
                 startArgs.index++;
                 startArgs.Value = 0;
             }
 
-            if (endArgs.Value == 0)
+            if (endArgs.Value == 0 && endArgs.index > 0)
             {
                 endArgs.index--;
                 endArgs.Value = 1;
@@ -711,13 +711,13 @@ namespace MiveMex
                 return null;
 
             // Move ConnectionArgs to Segment which it is a part to.
-            if (isStart && trimArgs.Value == 1)
+            if (isStart && trimArgs.Value == 1 && trimArgs.index < Segments.Count - 1)
             {
                 trimArgs.index++;
                 trimArgs.Value = 0;
             }
 
-            if (!isStart && trimArgs.Value == 0)
+            if (!isStart && trimArgs.Value == 0 && trimArgs.index > 0)
             {
                 trimArgs.index--;
                 trimArgs.Value = 1;
@@ -765,13 +765,13 @@ namespace MiveMex
             }
 
             // Move ConnectionArgs to Segment which it is a part to.
-            if (startArgs.Value == 1)
+            if (startArgs.Value == 1 && startArgs.index < Segments.Count - 1)
             {
                 startArgs.index++;
                 startArgs.Value = 0;
             }
 
-            if (endArgs.Value == 0)
+            if (endArgs.Value == 0 && endArgs.index > 0)
             {
                 endArgs.index--;
                 endArgs.Value = 1;
@@ -835,6 +835,10 @@ namespace MiveMex
                     double newkValue = Math.Abs(param - connectionArgs0.Value);
                     if(newkValue < kValue)
                     {
+                        // The segment-level result carries no chain position, so the indices are
+                        // set here as in the other connect methods.
+                        connectionArgs0.index = isConnectingStart ? 0 : connectingPolyCurve.Segments.Count - 1;
+                        connectionArgs1.index = i;
                         connectingArgs = connectionArgs0;
                         cuttingArgs = connectionArgs1;
                         kValue = newkValue;

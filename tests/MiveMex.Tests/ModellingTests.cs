@@ -314,6 +314,23 @@ set d.D? true");
             Assert.Contains("Some of the difference operations were not successful!", ((GH_ActiveObject)def.Find("d")).RuntimeMessages(GH_RuntimeMessageLevel.Warning));
         }
 
+        [Fact]
+        public void OffsetOfACurveShorterThanTheDivideDistanceIsOneChord()
+        {
+            var arc = new Arc(new Point3d(0, 0, 0), new Point3d(5, 2, 0), new Point3d(10, 0, 0)).ToNurbsCurve();
+
+            LineSegment[] offset = LineSegment.ProduceOffsetLineSegment(arc, 1, 50, 0.001);
+            Assert.Equal(new[] { new Point3d(0, -1, 0), new Point3d(10, -1, 0) }, new[] { offset.Single().Line.From, offset.Single().Line.To });
+        }
+
+        [Fact]
+        public void RayAtTheHeightOfARaisedBoxCrossesItsSecondDiagonal()
+        {
+            var bounds = new Bounds2d(new Bounds(new Point3d(0, 0, 10), new Point3d(10, 10, 10)));
+
+            Assert.True(Bounds2d.DoesIntersectWithRay(bounds, new Line(new Point3d(1, 8, 10), new Point3d(1, 9, 10)), 0.001));
+        }
+
         private class DoubleComparer : IEqualityComparer<double>
         {
             private readonly double _tol;

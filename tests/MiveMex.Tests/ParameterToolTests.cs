@@ -162,6 +162,23 @@ namespace MiveMex.Tests
             Assert.Equal(warning == null ? 1 : 0, def.Port("pp.I", false).VolatileData.AllData(true).Count());
         }
 
+        [Theory]
+        [InlineData(true, "None", "a", "b")]
+        [InlineData(false, "None", "f")]
+        public void LibraryValueListListsFilesWithoutExtensionsOrFolders(bool ifFiles, params string[] names)
+        {
+            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            Directory.CreateDirectory(Path.Combine(folder, "f"));
+            File.WriteAllText(Path.Combine(folder, "a.gh"), "");
+            File.WriteAllText(Path.Combine(folder, "b.gh"), "");
+            Definition def = Definition.Run("place p Curve");
+            var param = (IGH_Param)def.Find("p");
+
+            Assert.True(Folder_Library.Add_Check_Update_ValueList(param, folder, ifFiles, "Library", "L", 0));
+            Assert.Equal(names, ((Grasshopper.Kernel.Special.GH_ValueList)param.Sources[0]).ListItems.Select(i => i.Name).OrderBy(n => n == "None" ? "" : n));
+            Directory.Delete(folder, true);
+        }
+
         [Fact]
         public void ShowHideLeavesInternalGeometryAloneButStillHidesTheParameter()
         {
