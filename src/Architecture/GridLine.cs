@@ -260,8 +260,9 @@ namespace MiveMex.Architecture
             GridPoint firstGridPoint = GridPoints.First();
             GridPoint lastGridPoint = GridPoints.Last();
 
-            // A single grid point, or no source curve, gives a straight line from the first point
-            // to the last. For one point this line has zero length.
+            // No source curve gives a straight line from the first point to the last. A single grid
+            // point gives a line of the tolerance's length along the grid line, centred on the
+            // point, which the preview then extends by the offset at both ends.
             if (Curve != null && GridPoints.Count() != 1)
             {
                 double firstParam;
@@ -311,6 +312,18 @@ namespace MiveMex.Architecture
                     gCurve = new Line(firstGridPoint.Point, lastGridPoint.Point).ToNurbsCurve();
                     gCurve.Domain = new Interval(0, gCurve.GetLength());
                 }
+            }
+            else if (GridPoints.Count() == 1)
+            {
+                Vector3d along = Direction;
+                if (Curve != null)
+                {
+                    Curve.ClosestPoint(firstGridPoint.Point, out double param);
+                    along = Curve.TangentAt(param);
+                }
+                along.Unitize();
+                gCurve = new Line(firstGridPoint.Point - along * tolerance / 2, firstGridPoint.Point + along * tolerance / 2).ToNurbsCurve();
+                gCurve.Domain = new Interval(0, gCurve.GetLength());
             }
             else
             {
@@ -505,7 +518,7 @@ namespace MiveMex.Architecture
             {
                 // The label centre sits one text size back from the start, against the start
                 // direction. The circle around it uses the text size as its radius.
-                Vector3d moveVec = this.Direction * -textSize;
+                Vector3d moveVec = this.Direction / this.Direction.Length * -textSize;
                 pos = this.AnchorPt + moveVec;
             }
             else
@@ -519,11 +532,12 @@ namespace MiveMex.Architecture
             Plane textPlane = new Plane(pos, Vector3d.ZAxis);
 
             // Parallel labels use the start point itself as the plane origin, not the offset
-            // position.
+            // position. Without a curve, the anchor point and the direction stand for them.
             if (this.GridPreviewOpts.AreLabelsParallelToGrid)
             {
-                Vector3d horizVec = Vector3d.CrossProduct(this.Curve.TangentAtStart, Vector3d.ZAxis);
-                textPlane = new Plane(this.Curve.PointAtStart, horizVec, this.Curve.TangentAtStart);
+                Vector3d startTangent = this.Curve?.TangentAtStart ?? this.Direction;
+                Vector3d horizVec = Vector3d.CrossProduct(startTangent, Vector3d.ZAxis);
+                textPlane = new Plane(this.Curve?.PointAtStart ?? this.AnchorPt, horizVec, startTangent);
             }
 
             TextEntity number = new TextEntity();
@@ -962,11 +976,11 @@ namespace MiveMex.Architecture
         /// </summary>
         public bool BakeGeometry(RhinoDoc doc, ObjectAttributes att, out Guid obj_guid)
         {
-            // The linetype is only applied when it exists in the Rhino document. Otherwise the
-            // curve bakes with the default attributes.
+            // The curve bakes with the given attributes. The linetype is only applied over them
+            // when it exists in the Rhino document.
             if (this.GridPreviewOpts.GH_Linetype.IsAddedToRhino)
             {
-                ObjectAttributes ltAtt = new ObjectAttributes();
+                ObjectAttributes ltAtt = att.Duplicate();
                 ltAtt.LinetypeIndex = this.GridPreviewOpts.GH_Linetype.Value.LinetypeIndex;
                 ltAtt.LinetypeSource = ObjectLinetypeSource.LinetypeFromObject;
 
@@ -975,7 +989,7 @@ namespace MiveMex.Architecture
             }
             else
             {
-                obj_guid = doc.Objects.AddCurve(Curve);
+                obj_guid = doc.Objects.AddCurve(Curve, att);
             }
 
             return true;
@@ -988,7 +1002,9 @@ namespace MiveMex.Architecture
         public bool Write(GH_IWriter writer)
         {
             GH_Custom.Serialization.Write.Point(writer, AnchorPt, "Pt");
-            GH_Custom.Serialization.Write.Curve(writer, Curve);
+            GH_Custom.Serialization.Write.Vector(writer, Direction, "Dir");
+            // A grid line from a direction has no curve to write.
+            if (Curve != null) GH_Custom.Serialization.Write.Curve(writer, Curve);
             // The start end is stored under the "negative" key and the end end under the
             // "positive" key. Read uses the same pairing.
             GH_Custom.Serialization.Write.Boolean(writer, IsStartInfinite, Key_IsInfiniteNegative);
@@ -1002,13 +1018,16 @@ namespace MiveMex.Architecture
 
         public bool Read(GH_IReader reader)
         {
-            // Only the anchor, curve and three flags round-trip. Direction, rays and preview data
-            // come back at their defaults.
+            // The anchor, direction, curve and three flags round-trip, and the rays are rebuilt
+            // from them. Preview data comes back at its defaults, and files saved without a
+            // direction keep it Unset.
             AnchorPt = GH_Custom.Serialization.Read.Point(reader, "Pt");
-            Curve = GH_Custom.Serialization.Read.Curve(reader);
+            if (reader.ItemExists("DirVectx")) Direction = GH_Custom.Serialization.Read.Vector(reader, "Dir");
+            Curve = reader.ItemExists(GH_Custom.Serialization.Keys.Curve) ? GH_Custom.Serialization.Read.Curve(reader) : null;
             IsStartInfinite = GH_Custom.Serialization.Read.Boolean(reader, Key_IsInfiniteNegative);
             IsEndInfinite = GH_Custom.Serialization.Read.Boolean(reader, Key_IsInfinitePositive);
             IsLabelNumbers = GH_Custom.Serialization.Read.Boolean(reader, Key_IsLabelNumbers);
+            ProduceInfiniteLines();
 
             return true;
         }
