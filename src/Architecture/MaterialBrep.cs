@@ -153,6 +153,7 @@ namespace MiveMex.Architecture
     public void DestroyPreviewMeshes()
     {
       Utils_Mesh.DestroyMesh(PreviewMesh);
+      PreviewMesh = null;
     }
 
     public bool BakeGeometry(RhinoDoc doc, ObjectAttributes att, out Guid obj_guid)
@@ -169,8 +170,7 @@ namespace MiveMex.Architecture
 
       ObjectAttributes attributes = Utils_Material.AttributeFrom_NameColor(doc, fullLayerName, subLayerName, Color);
 
-      // The returned object id is not passed back, so obj_guid always stays empty.
-      doc.Objects.AddBrep(Brep, attributes);
+      obj_guid = doc.Objects.AddBrep(Brep, attributes);
 
       return true;
     }
@@ -199,8 +199,6 @@ namespace MiveMex.Architecture
     public void DrawViewportWires(GH_PreviewWireArgs args)
     {
       if (Brep == null) { return; }
-
-      if (!args.Pipeline.SupportsShading) { return; }
 
       bool vpSelected = args.Color == Utils_Material.CurrentDocDefaultWireSelectionColor;
 

@@ -175,6 +175,13 @@ namespace MiveMex.Architecture
         /// </summary>
         public void Transform(Transform xform)
         {
+            // A missing arrow is rebuilt before anything moves, so the one transform below
+            // places it with the breps and the plane.
+            if (DirectionGeometry == null)
+            {
+                DirectionGeometry = GetDirectionGeometry();
+            }
+
             for (int i=0; i < MBreps.Count; i++)
             {
                 MBreps[i].Brep.Transform(xform);
@@ -182,13 +189,6 @@ namespace MiveMex.Architecture
             for (int i = 0; i < NegativeBreps.Count; i++)
             {
                 NegativeBreps[i].Transform(xform);
-            }
-
-            // A missing arrow is rebuilt from the breps after they have moved but before the plane
-            // moves, so it is built against the old plane and then transformed once more below.
-            if (DirectionGeometry == null)
-            {
-                DirectionGeometry = GetDirectionGeometry();
             }
 
             Plane.Transform(xform);
@@ -308,10 +308,9 @@ namespace MiveMex.Architecture
 
                 Point3d pointA = pointList[firstCornerIndex];
                 Point3d pointB = pointList[lastCornerIndex];
-                // Only X and Y of the world corners are kept, and Z is set to the plane origin
-                // height.
-                Point3d pointA_inside = new Point3d(pointA.X, pointA.Y, Plane.Origin.Z); // this is to discount the offset of Z since the points must be in plane
-                Point3d pointB_inside = new Point3d(pointB.X, pointB.Y, Plane.Origin.Z);
+                // The world corners are projected into the object's plane.
+                Point3d pointA_inside = Plane.ClosestPoint(pointA); // this is to discount the offset of Z since the points must be in plane
+                Point3d pointB_inside = Plane.ClosestPoint(pointB);
 
                 Line lineProjection = new Line(pointA_inside, pointB_inside);
 
@@ -414,14 +413,13 @@ namespace MiveMex.Architecture
 
         public void DrawViewportMeshes(GH_PreviewMeshArgs args)
         {
-            // Wireframe-only displays skip both meshes and wires here.
+            // Wireframe-only displays skip the meshes here; the wires are still drawn.
             if (!args.Pipeline.SupportsShading) return;
             foreach (var mbrep in MBreps) { mbrep.DrawViewportMeshes(args); }
         }
 
         public void DrawViewportWires(GH_PreviewWireArgs args)
         {
-            if (!args.Pipeline.SupportsShading) return;
             foreach (var mbrep in MBreps) { mbrep.DrawViewportWires(args); }
         }
 

@@ -117,11 +117,11 @@ namespace MiveMex.Architecture
         #region methods
 
         /// <summary>
-        /// Needs ClosedPlanarCurve to be set; an empty profile has none.
+        /// An empty profile has no ClosedPlanarCurve and gives an empty box.
         /// </summary>
         public BoundingBox GetBoundingBox(bool accurate)
         {
-            return ClosedPlanarCurve.GetBoundingBox(accurate);
+            return ClosedPlanarCurve?.GetBoundingBox(accurate) ?? BoundingBox.Empty;
         }
 
         public BoundingBox GetBoundingBox(Transform xform)
@@ -151,11 +151,12 @@ namespace MiveMex.Architecture
 
         /// <summary>
         /// Goes through the plane constructor, so the copy is re-checked and its curve reversed
-        /// once more; the custom colour is only carried over if it was set.
+        /// once more; the custom colour is only carried over if it was set. A profile without a
+        /// curve copies as an empty one.
         /// </summary>
         public MaterialProfile Duplicate()
         {
-            MaterialProfile dup = new MaterialProfile(ClosedPlanarCurve.DuplicateCurve(), MaterialName, Plane);
+            MaterialProfile dup = ClosedPlanarCurve == null ? new MaterialProfile() : new MaterialProfile(ClosedPlanarCurve.DuplicateCurve(), MaterialName, Plane);
             if (!isDefaultColor) dup.Color = Color;
             
             return dup;
@@ -190,6 +191,7 @@ namespace MiveMex.Architecture
             Serialization.Geometry_Read<Curve>(out ClosedPlanarCurve, reader, "ClosedPlanarCurve");
             Serialization.Plane_Read(out Plane, reader, "Plane");
             this.MaterialName = reader.GetString("MaterialName");
+            isEmpty = ClosedPlanarCurve == null;
             return true;
         }
 
