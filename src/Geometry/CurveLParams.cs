@@ -91,9 +91,10 @@ namespace MiveMex.Geometry
             else
             {
                 // At a domain end only one split is needed. curves[0] is the part before the cut.
+                // With both ends at the domain ends the piece is the whole curve.
                 if (startParam == mainCurve.Domain[0])
                 {
-                    Curve = mainCurve.Split(endParam)[0];
+                    Curve = endParam == mainCurve.Domain[1] ? mainCurve.DuplicateCurve() : mainCurve.Split(endParam)[0];
                     StartLParam = 0.0;
                 }
                 else if (endParam == mainCurve.Domain[1])
@@ -115,9 +116,11 @@ namespace MiveMex.Geometry
                 Length = Curve.GetLength();
 
             }
-            // In the reversed branch this recomputes EndLParam as StartLParam + Length, which
-            // replaces the value set above.
-            EndLParam = StartLParam + Length;
+            // The reversed branch has set EndLParam already, before StartLParam.
+            if (!isReverse)
+            {
+                EndLParam = StartLParam + Length;
+            }
 
 
         }

@@ -95,11 +95,12 @@ namespace MiveMex.Geometry
 
 
         /// <summary>
-        /// Turns each angle by 180 and keeps it within the range 0 to 360.
+        /// Negates the elevation and turns the heading by 180, keeping each within the range 0 to
+        /// 360.
         /// </summary>
         public void Reverse()
         {
-            O_XY = (O_XY < 180) ? O_XY + 180 : O_XY - 180;
+            O_XY = (O_XY == 0) ? O_XY : 360 - O_XY;
             XY_X = (XY_X < 180) ? XY_X + 180 : XY_X - 180;
         }
 

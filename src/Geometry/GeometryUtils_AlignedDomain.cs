@@ -72,8 +72,8 @@ namespace MiveMex.Geometry
         }
 
         /// <summary>
-        /// Uses strict comparisons, and only checks whether this box's ends fall inside the other
-        /// one's. Equal intervals, or ones that only touch, do not count as intersecting.
+        /// Checks on each axis whether this box's ends fall inside the other one's, or the other
+        /// one starts inside this one. Intervals that only touch do not count as intersecting.
         /// </summary>
         public bool Intersects(AlignedBrep brepParam)
         {
@@ -87,9 +87,10 @@ namespace MiveMex.Geometry
             bool yIntervalx1 = _DomainV[1] > brepParam._DomainV[0] && _DomainV[1] < brepParam._DomainV[1];
 
 
-            bool heightOverlaps = dIntervalx0 || dIntervalx1;
-            bool areaXOverlaps = xIntervalx0 || xIntervalx1;
-            bool areaYOverlaps = yIntervalx0 || yIntervalx1;
+            // The other interval starting inside this one catches this one enclosing it.
+            bool heightOverlaps = dIntervalx0 || dIntervalx1 || brepParam._DomainD[0] >= _DomainD[0] && brepParam._DomainD[0] < _DomainD[1];
+            bool areaXOverlaps = xIntervalx0 || xIntervalx1 || brepParam._DomainU[0] >= _DomainU[0] && brepParam._DomainU[0] < _DomainU[1];
+            bool areaYOverlaps = yIntervalx0 || yIntervalx1 || brepParam._DomainV[0] >= _DomainV[0] && brepParam._DomainV[0] < _DomainV[1];
 
             bool intersects = heightOverlaps && areaXOverlaps && areaYOverlaps;
             return intersects;

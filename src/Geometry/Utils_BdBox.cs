@@ -24,10 +24,10 @@ namespace MiveMex.Geometry
             if (Xin1 && Yin1) return true;
 
 
-            // Containment catches one box enclosing the other, where neither Min nor Max corner
-            // falls strictly inside.
-            if (bdBox0.Contains(bdBox1)) return true;
-            if (bdBox1.Contains(bdBox0)) return true;
+            // Overlap on both plan axes catches one box enclosing the other and cross-shaped
+            // overlaps, where neither Min nor Max corner falls strictly inside.
+            var Xover = Xin0 || Xin1 || bdBox1.Min.X >= bdBox0.Min.X & bdBox1.Min.X < bdBox0.Max.X;
+            if (Xover && (Yin0 || Yin1 || bdBox1.Min.Y >= bdBox0.Min.Y & bdBox1.Min.Y < bdBox0.Max.Y)) return true;
 
 
             return false;

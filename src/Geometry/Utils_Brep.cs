@@ -187,6 +187,8 @@ namespace MiveMex.Geometry {
                 {
                     List<Brep> sameFamilyWallBreps = splitBrep.Split(brep2split, tolerance).ToList();
                     List<Brep> doorSplittedBreps = brep2split.Split(splitBrep, tolerance).ToList();
+                    // When splitBrep does not split there is no piece to join, so the result is empty.
+                    if (!sameFamilyWallBreps.Any()) { return splitedWallProcessList.ToArray(); }
 
                     List<Point3d> curvesPtns = new List<Point3d>();
                     foreach (Curve crv in intCurves)
@@ -278,8 +280,9 @@ namespace MiveMex.Geometry {
                             // corner point.
                             Brep[] sameFamilyBrepsIntCrvClosestPt = sameFamilyBreps.Where(x => intCrvPt.DistanceTo(x.ClosestPoint(intCrvPt)) < tol).ToArray();
                             // This takes the first match. If no splitter piece lies within tol of
-                            // the point, indexing [0] throws.
-                            Brep closestBrepToIntCrv = splittedBreps.Where(x => splittingBrepClosestPt.DistanceTo(x.ClosestPoint(splittingBrepClosestPt)) < tol).ToArray()[0];
+                            // the point, as when the splitter did not split, nothing is joined.
+                            Brep closestBrepToIntCrv = splittedBreps.Where(x => splittingBrepClosestPt.DistanceTo(x.ClosestPoint(splittingBrepClosestPt)) < tol).FirstOrDefault();
+                            if (closestBrepToIntCrv == null) { continue; }
 
                             foreach (Brep wallSameFamily in sameFamilyBrepsIntCrvClosestPt) {
                                 int index = sameFamilyBreps.IndexOf(wallSameFamily);
@@ -342,7 +345,8 @@ namespace MiveMex.Geometry {
                             Point3d intCrvPt = joinedCrv.PointAtStart;
 
                             Brep[] sameFamilyBrepsIntCrvClosestPt = sameFamilyBreps.Where(x => intCrvPt.DistanceTo(x.ClosestPoint(intCrvPt)) < tol).ToArray();
-                            Brep closestBrepToIntCrv = splittedBreps.Where(x => splittingBrepClosestPt.DistanceTo(x.ClosestPoint(splittingBrepClosestPt)) < tol).ToArray()[0];
+                            Brep closestBrepToIntCrv = splittedBreps.Where(x => splittingBrepClosestPt.DistanceTo(x.ClosestPoint(splittingBrepClosestPt)) < tol).FirstOrDefault();
+                            if (closestBrepToIntCrv == null) { continue; }
 
                             foreach (Brep wallSameFamily in sameFamilyBrepsIntCrvClosestPt) {
                                 int index = sameFamilyBreps.IndexOf(wallSameFamily);
@@ -394,6 +398,7 @@ namespace MiveMex.Geometry {
                     // First pass: the host is cut by each splitter that meets it, and only the
                     // piece nearest checkClosestPoint is kept for the next splitter.
                     List<Brep> hostBrepSplittedSorted = brep2split.Split(splittingBrep, tol).ToList();
+                    if (!hostBrepSplittedSorted.Any()) { continue; }
                     hostBrepSplittedSorted.Sort((x, y) => {
                         Vector3d reference = new Vector3d(checkClosestPoint - x.ClosestPoint(checkClosestPoint));
                         double distReference = reference.Length;
@@ -430,8 +435,9 @@ namespace MiveMex.Geometry {
 
                         // The splitter piece lying at the averaged corner point of the
                         // intersection curve is the one joined to the host. If nothing is within
-                        // tol, indexing [0] throws.
-                        Brep closestBrepToIntCrv = splittedBreps.Where(x => new Vector3d(pointOnSplittingBrep - x.ClosestPoint(pointOnSplittingBrep)).Length < tol).ToArray()[0];
+                        // tol, as when the splitter did not split, nothing is joined.
+                        Brep closestBrepToIntCrv = splittedBreps.Where(x => new Vector3d(pointOnSplittingBrep - x.ClosestPoint(pointOnSplittingBrep)).Length < tol).FirstOrDefault();
+                        if (closestBrepToIntCrv == null) { continue; }
 
                         Brep joinedBrep = Brep.JoinBreps(new Brep[] { brep2split, closestBrepToIntCrv }, tol)[0];
                         brep2split = joinedBrep;

@@ -199,7 +199,7 @@ namespace MiveMex.Geometry
             }
             // Finalize and Join the curve
             PolyCurve polycrv = new PolyCurve();
-            foreach (Curve c in Curves)
+            foreach (Curve c in curves)
             {
                 polycrv.Append(c);
             }
@@ -226,8 +226,8 @@ namespace MiveMex.Geometry
                     segments.RemoveAt(i + 1);
                 }
             }
-            // The wrap-around pair, last to first, is checked once after the loop.
-            if (segments.Last().TangentAtEnd == segments.First().TangentAtStart)
+            // On a closed curve the wrap-around pair, last to first, is checked once after the loop.
+            if (curve.IsClosed && segments.Last().TangentAtEnd == segments.First().TangentAtStart)
             {
                 segments.Last().SetEndPoint(segments.First().PointAtEnd);
                 segments.RemoveAt(0);
@@ -432,7 +432,9 @@ namespace MiveMex.Geometry
         {
             double distTol = tol / 100;
             var SelfIntersections = Intersection.CurveSelf(curve, tol);
-            foreach (IntersectionEvent selfInter in SelfIntersections.ToList())
+            // Taken from the curve end backwards, so removing a loop leaves the parameters of the
+            // crossings before it unchanged on the re-joined curve.
+            foreach (IntersectionEvent selfInter in SelfIntersections.OrderByDescending(x => Math.Max(x.ParameterA, x.ParameterB)))
             {
                 if (!selfInter.IsPoint) continue; // Self intersections could be an overlap instead of a point
                 // distTol is one hundredth of tol, so only practically coincident hits count as a

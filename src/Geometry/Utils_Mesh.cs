@@ -41,8 +41,10 @@ namespace MiveMex.Geometry
 
             for (int i = 0; i < Breps.Count; i++)
             {
-                // Throws if meshing fails, since a null result is passed straight to ToArray.
-                var meshingEnumerable = Mesh.CreateFromBrep(Breps[i], meshingParameters).ToArray();
+                // A brep that fails to mesh leaves null in its place, as the single overload returns.
+                var meshingEnumerable = Mesh.CreateFromBrep(Breps[i], meshingParameters)?.ToArray();
+                if (meshingEnumerable == null)
+                    continue;
                 var mesh = new Mesh();
                 mesh.Append(meshingEnumerable);
                 output[i] = mesh;

@@ -117,6 +117,19 @@ wire o.O d.O");
         }
 
         [Fact]
+        public void OffsetCurveMergesAStraightRunAndRemovesEveryLoopOfItsCorners()
+        {
+            Definition def = Definition.Run(@"place d Offset Curve
+set d.C polyline 0,0,0 5,0,0 10,0,0 10,10,0 ; polyline 0,0,0 1,6,0 3,4,0 5,0,0 6,6,0 7,6,0 10,4,0
+set d.D 1.5");
+
+            List<Curve> curves = Out<Curve>(def, "d.C");
+            Assert.Equal(new[] { new Point3d(0, -1.5, 0), new Point3d(11.5, -1.5, 0), new Point3d(11.5, 10, 0) }, Vertices(curves[0]), new PointComparer(1e-9));
+            Assert.Equal(new[] { new Point3d(1.4796, -0.2466, 0), new Point3d(1.9713, 2.7034, 0), new Point3d(5.7213, -4.7966, 0), new Point3d(7.1982, 4.0651, 0), new Point3d(9.1679, 2.7519, 0) },
+                Vertices(curves[1]), new PointComparer(1e-3));
+        }
+
+        [Fact]
         public void DivideCurveSegmentsDividesEachSegmentWithTheDefaultOptions()
         {
             Definition def = Definition.Run(@"place o Divide Curve Options

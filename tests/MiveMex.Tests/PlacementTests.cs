@@ -4,6 +4,7 @@ using Example;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Types;
 using MiveMex.Architecture;
+using MiveMex.Geometry;
 using Rhino.Geometry;
 using Xunit;
 
@@ -192,6 +193,18 @@ set v.V vec 0,1,0
 set v.F? {onlyIntersecting.ToString().ToLower()}");
 
             Assert.Equal(backs, Boxes(def, "v.B").Select(b => System.Math.Round(b.Max.Y, 6)));
+        }
+
+        [Fact]
+        public void OverlapChecksFindACrossAndAnEnclosedBoxAtAnotherHeight()
+        {
+            Assert.True(Box(0, 4, 0, 10, 6, 1).BdBoxIntersectsXY_a3d(Box(4, 0, 0, 6, 10, 1)));
+            Assert.True(Box(0, 0, 0, 10, 10, 1).BdBoxIntersectsXY_a3d(Box(2, 2, 5, 8, 8, 6)));
+            Assert.False(Box(0, 0, 0, 10, 10, 1).BdBoxIntersectsXY_a3d(Box(10, 0, 0, 20, 10, 1)));
+
+            var outer = new AlignedBrep(new Box(Plane.WorldXY, new Interval(0, 10), new Interval(0, 10), new Interval(0, 3)).ToBrep(), Plane.WorldXY);
+            var inner = new AlignedBrep(new Box(Plane.WorldXY, new Interval(2, 8), new Interval(2, 8), new Interval(1, 2)).ToBrep(), Plane.WorldXY);
+            Assert.True(outer.Intersects(inner));
         }
 
         [Fact]

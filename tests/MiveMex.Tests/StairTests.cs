@@ -9,6 +9,7 @@ using Grasshopper.Kernel.Types;
 using MiveMex.Architecture;
 using MiveMex.Components;
 using MiveMex.GH_Custom;
+using MiveMex.Geometry;
 using Rhino;
 using Rhino.Geometry;
 using Xunit;
@@ -62,6 +63,26 @@ namespace MiveMex.Tests
             Assert.Equal(risers, stairs.Sum(s => s.Value.RiserCurves.Count));
             Assert.Equal(risers == 0 ? 1 : 0, Messages(def, "s", GH_RuntimeMessageLevel.Warning).Count);
             Assert.Empty(Messages(def, "s", GH_RuntimeMessageLevel.Error));
+        }
+
+        [Fact]
+        public void AOneStepStairIsDesignedAndAPieceGivenBackwardsEndsBeforeItStarts()
+        {
+            Definition def = Definition.Run(Design("line 0,0,0 300,0,0", "", 170));
+
+            Assert.Empty(Messages(def, "s", GH_RuntimeMessageLevel.Error));
+            Assert.Equal(2, Items<GH_Stairs2D>(def, "s.2D").Single().Value.RiserCurves.Count);
+            var piece = new CurveLParams(new LineCurve(new Point3d(0, 0, 0), new Point3d(10, 0, 0)), 5, 2, 0.001);
+            Assert.Equal(new[] { 5.0, 2.0, 3.0 }, new[] { piece.StartLParam, piece.EndLParam, piece.Length });
+        }
+
+        [Fact]
+        public void PreviewMeshesOfSeveralBrepsLeaveABrepThatDoesNotMeshEmpty()
+        {
+            Mesh[] meshes = Utils_Mesh.MeshFromBrep(new List<Brep> { new Sphere(Point3d.Origin, 1).ToBrep(), new Box(Plane.WorldXY, new Interval(0, 1), new Interval(0, 1), new Interval(0, 1)).ToBrep() }, null);
+
+            Assert.Null(meshes[0]);
+            Assert.Equal(12, meshes[1].Faces.Count);
         }
 
         [Fact]

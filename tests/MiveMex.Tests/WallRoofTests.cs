@@ -9,6 +9,7 @@ using MiveMex.Architecture;
 using MiveMex.Architecture_GH;
 using MiveMex.Components;
 using MiveMex.GH_Custom;
+using MiveMex.Geometry;
 using MiveMex.Parameters;
 using Rhino.Geometry;
 using Xunit;
@@ -199,6 +200,31 @@ namespace MiveMex.Tests
 
             Assert.Equal(count, Breps(def, "roof.B").Count);
             Assert.Equal(warning == null ? new string[0] : new[] { warning }, Warnings(def, "roof"));
+        }
+
+        [Fact]
+        public void RoofHelpersKeepAnOpenCurveAndReverseADirectionUpsideDown()
+        {
+            Curve open = Utils_Curve.FixCurve(new PolylineCurve(new[] { new Point3d(0, 0, 0), new Point3d(10, 0, 0), new Point3d(10, 10, 0), new Point3d(20, 10, 0) }), 0.001);
+            Assert.Equal(new Point3d(0, 0, 0), open.PointAtStart);
+            Assert.Equal(new Point3d(20, 10, 0), open.PointAtEnd);
+
+            var direction = new AngularDirection(new Vector3d(1, 0, 1));
+            direction.Reverse();
+            Assert.True(direction.AreParallel(new AngularDirection(new Vector3d(-1, 0, -1)), 1e-9));
+        }
+
+        [Fact]
+        public void SplitBooleanWithASplitterThatDoesNotSplitGivesNothingToJoin()
+        {
+            Brep block = new Box(Plane.WorldXY, new Interval(0, 10), new Interval(0, 10), new Interval(0, 10)).ToBrep();
+            Brep panel = new PlaneSurface(new Plane(new Point3d(5, 0, 0), Vector3d.YAxis, Vector3d.ZAxis), new Interval(-5, 5), new Interval(4, 6)).ToBrep();
+
+            Assert.Empty(Utils_Brep.Split_Boolean(panel, block, 0.001));
+            Assert.Equal(2, Utils_Brep.Split_Boolean(panel, new[] { block }, 0.001).Length);
+            Assert.Equal(2, Utils_Brep.Split_Boolean(new[] { panel }, new[] { block }, 0.001).Length);
+            Assert.NotNull(Utils_Brep.Split_Boolean_GetOneBrep(panel, new[] { block }, new Point3d(5, -5, 5), 0.001));
+            Assert.Same(block, Utils_Brep.Split_Boolean_GetOneBrep(block, new[] { panel }, Point3d.Origin, 0.001));
         }
 
         [Fact]
