@@ -860,6 +860,7 @@ namespace MiveMex
     public void DestroyPreviewMeshes()
     {
       Utils_Mesh.DestroyMesh(PreviewMeshes);
+      PreviewMeshes = null;
     }
 
     /// <summary>
@@ -1011,9 +1012,6 @@ namespace MiveMex
 
     public void DrawViewportWires(GH_PreviewWireArgs args)
     {
-      if (!args.Pipeline.SupportsShading)
-        return;
-
       foreach (var brep in BaseBreps) 
         brep.DrawViewportWires(args);
     }

@@ -204,6 +204,19 @@ namespace MiveMex.Tests
             Assert.Equal(wall.Boundingbox.Max.X, moved.Boundingbox.Max.X, 6);
         }
 
+        [Fact]
+        public void AWallDrawsItsEdgesWithoutShadingAndIsMeshedAgainAfterItsMeshesAreDestroyed()
+        {
+            Definition def = Definition.Run(Walls + "place p Wall 2D\nwire w.W p");
+            List<Wall2d> walls = def.Port("p", false).VolatileData.AllData(true).Select(g => ((GH_Wall2d)g).Value).ToList();
+            // as Wall Model does to the walls it is given
+            Wall2dSolver.SolveIntersections(walls, new Utils.Tol(0.001, 1));
+            Assert.NotEmpty(Outputs.WireframeWires(def, "p"));
+
+            walls[0].DestroyPreviewMeshes();
+            Assert.All(walls[0].GetPreviewMeshes(), m => Assert.True(m.IsValid));
+        }
+
         [Theory]
         [InlineData(-1, 0, -1, 0)]
         [InlineData(0, 1, 0, 1)]
