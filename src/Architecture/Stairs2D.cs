@@ -931,7 +931,10 @@ namespace MiveMex.Architecture
             // 480 with a minimum tread of 28 gives 17.
             double maxStepCounterForTreadWidth = movementCurveLength / minTreadWidth;
 
-            int minStepCounter = Convert.ToInt32(Math.Ceiling(maxStepCounterForRiserHeight));
+            // A height within one riser asks for no tread, but a stair needs one. Without the rule
+            // at least one is used; with it the search below may start at none, which gives no
+            // candidate.
+            int minStepCounter = Math.Max(ignoreFormula ? 1 : 0, Convert.ToInt32(Math.Ceiling(maxStepCounterForRiserHeight)));
             int maxStepCounter = Convert.ToInt32(Math.Floor(maxStepCounterForTreadWidth));
 
             double defaultRiserHeight = designStairHeight / (minStepCounter + 1);
@@ -1018,9 +1021,10 @@ namespace MiveMex.Architecture
                         else
                         {
                             // The tread is shrunk until the sum reaches the upper limit, which is
-                            // kept only if it still meets the minimum tread width.
+                            // kept only if it still meets the minimum tread width and there is a
+                            // tread at all.
                             double new_TreadWidth4Temporary = formulaUpperLimit - 2 * defaultRiserHeight;
-                            if (new_TreadWidth4Temporary >= minTreadWidth)
+                            if (new_TreadWidth4Temporary >= minTreadWidth & i > 0)
                             {
                                 Stairs2D.StairProperties stairProperties = new StairProperties(defaultRiserHeight, new_TreadWidth4Temporary, i);
                                 stairProperties.CorrectionCount = DesignData.CorrectionCount; stairProperties.ShortestEdge = shortestEdge;

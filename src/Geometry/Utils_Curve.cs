@@ -728,6 +728,9 @@ namespace MiveMex.Geometry
             // offset ends and add the new ends
             if (divOpts._OffsetCurveEnds != 0d)
             {
+                // Offsets that meet or cross leave nothing between them to divide, so only the
+                // ends already added are returned.
+                if (2 * divOpts._OffsetCurveEnds >= curve.GetLength()) return parameters;
                 // DivideByLength gives the point at that length from the start. Splitting there
                 // removes the offset length from the start end.
                 double offset_t = curve.DivideByLength(divOpts._OffsetCurveEnds, false)[0];
@@ -758,6 +761,9 @@ namespace MiveMex.Geometry
                 // offset segment corner points if needed
                 if (divOpts._OffsetCurveInnerCorners != 0d && i != Segments4Corners.Count - 1)
                 {
+                    // A segment no longer than the corner offset lies wholly within it and gets
+                    // no points; so does what the end offset leaves, at the start offset.
+                    if (crvSegment.GetLength() <= divOpts._OffsetCurveInnerCorners) continue;
                     Curve crv_r = crvSegment.DuplicateCurve();
                     crv_r.Reverse();
                     var offset_t = -crv_r.DivideByLength(divOpts._OffsetCurveInnerCorners, false)[0];
@@ -765,6 +771,7 @@ namespace MiveMex.Geometry
                 }
                 if (divOpts._OffsetCurveInnerCorners != 0d && i != 0)
                 {
+                    if (crvSegment.GetLength() <= divOpts._OffsetCurveInnerCorners) continue;
                     var offset_t = crvSegment.DivideByLength(divOpts._OffsetCurveInnerCorners, false)[0];
                     crvSegment = crvSegment.Split(offset_t)[1];
                     parameters.Add(crvSegment.Domain[0]);

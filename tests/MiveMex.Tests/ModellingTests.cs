@@ -192,6 +192,20 @@ wire o.O d.O");
             Assert.Equal(xs, Out<Point3d>(def, "d.Pt").Select(p => p.X), new DoubleComparer(1e-9));
         }
 
+        [Theory]
+        [InlineData("set o.E true\nset o.Oe 20", new[] { 0, 10.0 }, new[] { 0, 7.0 })]
+        [InlineData("set o.E true\nset o.Oe 10", new[] { 0, 10.0 }, new[] { 0, 7.0 })]
+        [InlineData("set o.Oc 8", new[] { 2, 10.0 }, new[] { 0, 0.0 })]
+        [InlineData("set o.Oc 12", new[] { 10.0 }, new[] { 0.0 })]
+        public void OffsetsLongerThanWhatTheyCutLeaveNoPointsThere(string options, double[] xs, double[] ys)
+        {
+            Definition def = Definition.Run($"place o Divide Curve Options\n{options}\nplace d Divide Curve Segments\nset d.C polyline 0,0,0 10,0,0 10,7,0\nset d.L 3\nwire o.O d.O");
+
+            Assert.Empty(Messages(def, "d", GH_RuntimeMessageLevel.Error));
+            Assert.Equal(xs, Out<Point3d>(def, "d.Pt").Select(p => p.X), new DoubleComparer(1e-9));
+            Assert.Equal(ys, Out<Point3d>(def, "d.Pt").Select(p => p.Y), new DoubleComparer(1e-9));
+        }
+
         [Fact]
         public void FirstAndLastSegmentsAreLeftUndividedWhenAsked()
         {

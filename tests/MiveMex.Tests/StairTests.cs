@@ -55,6 +55,9 @@ namespace MiveMex.Tests
         [InlineData(6000, 3000, "set d.F true", 17)]
         [InlineData(3000, 3000, "", 0)]
         [InlineData(1200, 1000, "set d.T 200", 0)]
+        [InlineData(250, 170, "", 0)]
+        [InlineData(250, 170, "set d.F true", 0)]
+        [InlineData(300, 170, "set d.F true", 2)]
         public void StepCountFollowsTheRiserTreadAndFormulaRules(double length, double height, string data, int risers)
         {
             Definition def = Definition.Run(Design($"line 0,0,0 {length},0,0", data, height));
