@@ -134,8 +134,7 @@ namespace MiveMex
 
         public Curve ProduceCurve()
         {
-            var lineCurve = new LineCurve(Line);
-            return lineCurve;
+            return new LineCurve(Line);
         }
 
         //lineSeg is the other line segment with which this shows possible intersection
@@ -269,9 +268,9 @@ namespace MiveMex
             if (!Intersection.LineLine(lineToConnect, lineSegToCut.Line, out param0, out param1, tol, false))
             {
                 //Check if the previous to lines are colinear then the parameters will be extrem
-                double line0_1, line1_0;
+                double fromParam0on1, toParam0on1;
                 bool isOverlapping;
-                if (Utils_Line.AreParallelLinesColinear(lineToConnect, lineSegToCut.Line, out line0_1, out line1_0, out isOverlapping))
+                if (Utils_Line.AreParallelLinesColinear(lineToConnect, lineSegToCut.Line, out fromParam0on1, out toParam0on1, out isOverlapping))
                 {
                     // Overlapping collinear lines are not joined by extension.
                     if (isOverlapping) { return false; }
@@ -280,18 +279,18 @@ namespace MiveMex
                     if (isStart)
                     {
                         //Colinear line1 is at extension direction (isStart)
-                        if (line0_1 < 0) { return false; }
+                        if (fromParam0on1 < 0) { return false; }
                         // For collinear lines the cut point on the other line is its nearer end
                         // and the extension reaches as far as that.
-                        param1 = Math.Max(line0_1, line1_0);
-                        param0 = Math.Min(line0_1, line1_0);
+                        param1 = Math.Max(fromParam0on1, toParam0on1);
+                        param0 = Math.Min(fromParam0on1, toParam0on1);
                     }
                     else
                     {
                         //Colinear line1 is at extension direction (isStart)
-                        if (line0_1 > 0) { return false; }
-                        param1 = Math.Min(line0_1, line1_0);
-                        param0 = Math.Max(line0_1, line1_0);
+                        if (fromParam0on1 > 0) { return false; }
+                        param1 = Math.Min(fromParam0on1, toParam0on1);
+                        param0 = Math.Max(fromParam0on1, toParam0on1);
                     }
                 }
                 else
@@ -323,7 +322,7 @@ namespace MiveMex
             //0--1--1*--0* = Intersection_0:1, Intersection_1:0*, i.e.connection occurs near 1*
             //--------
             //0--1--0*--1* = Intersection_0:1, Intersection_1:1*, i.e.connection occurs near 0*
-            //Intersection = (line0_1 + line1_0) / 2
+            //Intersection = (fromParam0on1 + toParam0on1) / 2
             if (paramsOnLine1[0] == 0)//0, 0.5 1 1.5
             {
                 // With 0 first and 1 last, line0 covers line1 fully, so there is no single end to
@@ -416,16 +415,16 @@ namespace MiveMex
             //Does intersect
             if (!Intersection.LineLine(line0.Line, line1.Line, out param0, out param1, tol, false))
             {
-                double param_0_1, param_1_0;
-                if (Utils_Line.AreParallelLinesColinear(line0.Line, line1.Line, out param_0_1, out param_1_0))
+                double fromParam0on1, toParam0on1;
+                if (Utils_Line.AreParallelLinesColinear(line0.Line, line1.Line, out fromParam0on1, out toParam0on1))
                 {
                     //For colinearity ensure that lines are reachable
                     //parameters for line1
-                    double[] par_1 = new double[] { param_0_1, param_1_0, 0, 1 };
+                    double[] par_1 = new double[] { fromParam0on1, toParam0on1, 0, 1 };
                     System.Array.Sort(par_1);
 
                     //One param of the line0 must be 0.0 and the other 1.0
-                    if (!ConnectColinearLines(par_1, param_0_1, param_1_0, isStart0, isStart1))
+                    if (!ConnectColinearLines(par_1, fromParam0on1, toParam0on1, isStart0, isStart1))
                     {
                         return false;
                     }
@@ -476,9 +475,9 @@ namespace MiveMex
             else
             {
                 bool isOverlapping;
-                double param_0_1, param_1_0;
+                double fromParam0on1, toParam0on1;
 
-                if (Utils_Line.AreParallelLinesColinear(line0.Line, line1.Line, out param_0_1, out param_1_0, out isOverlapping))
+                if (Utils_Line.AreParallelLinesColinear(line0.Line, line1.Line, out fromParam0on1, out toParam0on1, out isOverlapping))
                 {
                     if (!isOverlapping)
                     {
@@ -488,7 +487,7 @@ namespace MiveMex
                     {
                         //For colinearity ensure that lines are reachable
                         //parameters for line1
-                        double[] par_1 = new double[] { param_0_1, param_1_0, 0, 1 };
+                        double[] par_1 = new double[] { fromParam0on1, toParam0on1, 0, 1 };
                         System.Array.Sort(par_1);
 
 
@@ -546,19 +545,19 @@ namespace MiveMex
             }
             else
             {
-                double param_1_0;
-                double param_0_1;
+                double toParam0on1;
+                double fromParam0on1;
 
 
-                if (Utils_Line.AreParallelLinesColinear(line0.Line, line1.Line, out param_0_1, out param_1_0))
+                if (Utils_Line.AreParallelLinesColinear(line0.Line, line1.Line, out fromParam0on1, out toParam0on1))
                 {
                     //For colinearity ensure that lines are reachable
                     //parameters for line1
-                    double[] par_1 = new double[] { param_0_1, param_1_0, 0, 1 };
+                    double[] par_1 = new double[] { fromParam0on1, toParam0on1, 0, 1 };
                     System.Array.Sort(par_1);
 
                     //One param of the line0 must be 0.0 and the other 1.0
-                    if (!ConnectColinearLines(par_1, param_0_1, param_1_0, isStart0, isStart1))
+                    if (!ConnectColinearLines(par_1, fromParam0on1, toParam0on1, isStart0, isStart1))
                     {
                         return false;
                     }
@@ -724,7 +723,7 @@ namespace MiveMex
             //Add final end
             EndArgs.Add(endArg);
 
-            bool removeLastLinecurve = false;
+            bool segmentsRemoved = false;
 
             //On inner segments remove unconnected chain
             for (int i = 1; i < CurveSegments.Count - 1; i++)
@@ -737,7 +736,7 @@ namespace MiveMex
                     StartArgs.RemoveAt(i);
                     EndArgs.RemoveAt(i);
                     i--;
-                    removeLastLinecurve = true;
+                    segmentsRemoved = true;
                 }
             }
 
@@ -752,7 +751,7 @@ namespace MiveMex
                     CurveSegments.RemoveAt(1);
                     StartArgs.RemoveAt(1);
                     EndArgs.RemoveAt(1);
-                    removeLastLinecurve = true;
+                    segmentsRemoved = true;
                 }
             }
 
@@ -770,11 +769,11 @@ namespace MiveMex
                     CurveSegments.RemoveAt(lastIndex - 1);
                     StartArgs.RemoveAt(lastIndex - 1);
                     EndArgs.RemoveAt(lastIndex - 1);
-                    removeLastLinecurve = true;
+                    segmentsRemoved = true;
                 }
             }
 
-            return removeLastLinecurve;
+            return segmentsRemoved;
         }
 
     }

@@ -819,7 +819,7 @@ namespace MiveMex
             var seg0 = isConnectingStart ? connectingPolyCurve.Segments.First() : connectingPolyCurve.Segments.Last();
             double param = isConnectingStart ? 0 : 1;
 
-            double kValue = double.PositiveInfinity;
+            double bestDistance = double.PositiveInfinity;
 
             for (int i = 0; i < cuttingPolyCurve.Segments.Count; i++)
             {
@@ -829,11 +829,11 @@ namespace MiveMex
                 // miss.
                 if (Bounds.DoBoundsIntersect(seg0, seg1.Bounds) && LineSegment.ConnectSegments(seg0, seg1, true, out var connectionArgs0, out var connectionArgs1))
                 {
-                    // kValue is the distance in segment parameter from the chosen end (0 for
+                    // bestDistance is the distance in segment parameter from the chosen end (0 for
                     // start, 1 for end), so the hit closest to that end wins across all cutting
                     // segments.
-                    double newkValue = Math.Abs(param - connectionArgs0.Value);
-                    if(newkValue < kValue)
+                    double distanceFromEnd = Math.Abs(param - connectionArgs0.Value);
+                    if(distanceFromEnd < bestDistance)
                     {
                         // The segment-level result carries no chain position, so the indices are
                         // set here as in the other connect methods.
@@ -841,7 +841,7 @@ namespace MiveMex
                         connectionArgs1.index = i;
                         connectingArgs = connectionArgs0;
                         cuttingArgs = connectionArgs1;
-                        kValue = newkValue;
+                        bestDistance = distanceFromEnd;
                     }
                 }
             }
@@ -886,7 +886,7 @@ namespace MiveMex
             // Searching starts from the cutting chain's start (first segment, value 0) or its end
             // (last segment, value 1) and runs away from it.
             var prevArgs = isCuttingStart ? new ConnectionArgs(0, false, 0) : new ConnectionArgs(1, false, cuttingCurve.Segments.Count - 1);
-            var towardsEnd = isCuttingStart ? true : false;
+            var towardsEnd = isCuttingStart;
 
             return ConnectPolyCurve(connectingCurve, cuttingCurve, isConnectStart, isNormalTrimDirection, prevArgs, towardsEnd, tol, out connectedSegmentArg, out cuttingCurveArgs);
         }
@@ -928,20 +928,20 @@ namespace MiveMex
 
             // Settle the rules as to what should the nextIntersection command or compare to, when deciding to change the end connection args.
             Func<double, double, bool> nextIntersectionHitRule;
-            double intitalValue;
+            double bestValue;
             // The rule chooses whether the hit with the smallest or the largest parameter on the
             // connecting segment wins. It depends on which end connects and which side of the
             // cutter that end lies.
             if ((isStart && isPointAtTrimSide) || (!isStart && !isPointAtTrimSide))
             {
                 nextIntersectionHitRule = (prevParam, thisParam) => thisParam < prevParam;
-                intitalValue = double.PositiveInfinity;
+                bestValue = double.PositiveInfinity;
             }
 
             else
             {
                 nextIntersectionHitRule = (prevParam, thisParam) => thisParam > prevParam;
-                intitalValue = double.NegativeInfinity;
+                bestValue = double.NegativeInfinity;
             }
 
             // Data Collection
@@ -951,14 +951,14 @@ namespace MiveMex
             // intersected. Otherwise the end must be extended to reach the cutter.
             if (isPointAtTrimSide)
             {
-                foreach (int Ei in indexToCheck)
+                foreach (int cutterIndex in indexToCheck)
                 {
-                    LineSegment Ecutter = cuttingCurve[Ei];
+                    LineSegment cutter = cuttingCurve[cutterIndex];
 
-                    if (Bounds.DoBoundsIntersect(seg, Ecutter.Bounds) && LineSegment.ConnectSegments(seg, Ecutter, true, out ConnectionArgs args0, out ConnectionArgs args1) && nextIntersectionHitRule.Invoke(intitalValue, args0.Value))
+                    if (Bounds.DoBoundsIntersect(seg, cutter.Bounds) && LineSegment.ConnectSegments(seg, cutter, true, out ConnectionArgs args0, out ConnectionArgs args1) && nextIntersectionHitRule.Invoke(bestValue, args0.Value))
                     {
 
-                        args1.index = Ei;
+                        args1.index = cutterIndex;
                         args0.index = index;
 
                         connectedSegmentArg = args0;
@@ -966,7 +966,7 @@ namespace MiveMex
 
                         // Each accepted hit becomes the new comparison value, so the last one kept
                         // is the extreme the rule selects.
-                        intitalValue = args0.Value;
+                        bestValue = args0.Value;
                     }
 
                 }
@@ -975,22 +975,22 @@ namespace MiveMex
             else
             {
 
-                foreach (int Ei in indexToCheck)
+                foreach (int cutterIndex in indexToCheck)
                 {
-                    LineSegment Ecutter = cuttingCurve[Ei];
+                    LineSegment cutter = cuttingCurve[cutterIndex];
 
                     // The cheap extension-versus-bounds test runs before the extension
                     // intersection.
-                    if (Ecutter.CheckExtensionHitsBounds(seg, isStart) && LineSegment.ConnectByExtension(seg.Line, Ecutter, isStart, tol, out ConnectionArgs args0, out ConnectionArgs args1) && nextIntersectionHitRule.Invoke(intitalValue, args0.Value))
+                    if (cutter.CheckExtensionHitsBounds(seg, isStart) && LineSegment.ConnectByExtension(seg.Line, cutter, isStart, tol, out ConnectionArgs args0, out ConnectionArgs args1) && nextIntersectionHitRule.Invoke(bestValue, args0.Value))
                     {
 
-                        args1.index = Ei;
+                        args1.index = cutterIndex;
                         args0.index = index;
 
                         connectedSegmentArg = args0;
                         cuttingCurveArgs = args1;
 
-                        intitalValue = args0.Value;
+                        bestValue = args0.Value;
                     }
 
                 }
