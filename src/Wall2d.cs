@@ -157,10 +157,10 @@ namespace MiveMex
 
         // This is a horizontal line through pt. The intersections are unbounded, so a and c are
         // signed positions along it measured from pt.
-        var scantline = new Line(pt, Vector3d.XAxis);
+        var scanLine = new Line(pt, Vector3d.XAxis);
 
-        Intersection.LineLine(scantline, l1, out var a, out var b, tol, false);
-        Intersection.LineLine(scantline, l2, out var c, out b, tol, false);
+        Intersection.LineLine(scanLine, l1, out var a, out var b, tol, false);
+        Intersection.LineLine(scanLine, l2, out var c, out b, tol, false);
         // The point counts as inside when the two edge crossings fall on opposite sides of pt, or
         // when either crossing is exactly at pt.
         if ((a <= 0 && c >= 0) || (a >= 0 && c <= 0))
@@ -179,10 +179,10 @@ namespace MiveMex
       {
         var cornerRegions = new List<CornerRegion>();
         var midSegments = midCurve.DuplicateSegments();
-        var segmentEndCount = midSegments.Length;
+        var segmentCount = midSegments.Length;
         // There is one corner region per junction between neighbouring segments, which gives
         // segmentCount - 1 regions.
-        for (int i = 0; i < segmentEndCount - 1; i++)
+        for (int i = 0; i < segmentCount - 1; i++)
         {
           var prevSegment = midSegments[i];
           var nextSegment = midSegments[i + 1];
@@ -304,7 +304,7 @@ namespace MiveMex
       this.OffsetCurves = OffsetCurves;
       // N offset curves enclose N - 1 layers. Extra materials or colours are dropped, and if too
       // few are given the later layers stay unset.
-      this._materials = materialNames.Take(OffsetCurves.Count - 1).ToList(); ;
+      this._materials = materialNames.Take(OffsetCurves.Count - 1).ToList();
       this._colors = colors.Take(OffsetCurves.Count - 1).ToList();
       SetProperties();
     }
@@ -507,8 +507,7 @@ namespace MiveMex
       else
       {
         var outerCrv = ProduceClosedCurve(i);
-        var brep = Utils_Brep.ProducePlanarBrep(outerCrv, tol);
-        return brep;
+        return Utils_Brep.ProducePlanarBrep(outerCrv, tol);
       }
     }
 
@@ -669,7 +668,7 @@ namespace MiveMex
 
       List<Line> baseLines = new List<Line>();
       var closed = curve.IsClosed;
-      var midCrv = new PolyCurve();
+      var baseCrv = new PolyCurve();
       var offsetCurves = new List<PolySegment>();
 
       //Polish a curve by merging the duplicate linear segments
@@ -706,7 +705,7 @@ namespace MiveMex
 
 
         var first = segment.First().PointAtStart;
-        var maxZ = first.Z;
+        var startZ = first.Z;
         foreach (var crv in segment)
         {
           Line[] segLine;
@@ -717,7 +716,7 @@ namespace MiveMex
             first = crv.PointAtEnd;
             // Every vertex is compared with the Z of the first start point. A drift beyond
             // tolerance rejects the curve.
-            if (Math.Abs(first.Z - maxZ) > tol.dim)
+            if (Math.Abs(first.Z - startZ) > tol.dim)
             {
               logger.AddLog(LogType.Error, 2, "Failed: The wall base curves is not parallel to XY plane.");
               return false;
@@ -742,7 +741,7 @@ namespace MiveMex
               segLine[i] = new Line(pt1, pt2);
               pt1 = pt2;
 
-              if (Math.Abs(pt2.Z - maxZ) > tol.dim)
+              if (Math.Abs(pt2.Z - startZ) > tol.dim)
               {
                 logger.AddLog(LogType.Error, 2, "Failed: The wall base curve is not parallel to XY plane.");
                 return false;
@@ -755,7 +754,7 @@ namespace MiveMex
 
         foreach (var crv in segment)
         {
-          midCrv.Append(crv);
+          baseCrv.Append(crv);
         }
 
       }
@@ -780,15 +779,15 @@ namespace MiveMex
         width += thicknesses[i];
 
       // This picks the curve that matches the base position: the first offset, the last offset, or
-      // the merged centre curve. It is passed on as the mid curve that the corner regions are
+      // the merged base curve. It is passed on as the mid curve that the corner regions are
       // built from.
-      PolyCurve curve1;
+      PolyCurve midCurve;
       if (centerLocation < 0)
-        curve1 = offsetCurves.First().ProduceCurve();
+        midCurve = offsetCurves.First().ProduceCurve();
       else if (centerLocation > 0)
-        curve1 = offsetCurves.Last().ProduceCurve();
+        midCurve = offsetCurves.Last().ProduceCurve();
       else
-        curve1 = midCrv;
+        midCurve = baseCrv;
 
       // A positive centre mirrors the layers, so the last thickness is the first layer; the
       // materials and colours are mirrored with them, unset layers keeping the defaults.
@@ -799,7 +798,7 @@ namespace MiveMex
         materials = Mirrored(materials, MaterialDefaults.GenericMaterial);
         colors = Mirrored(colors, Utils_Material.CurrentDocDefaultPreviewColor);
       }
-      wall2d = new Wall2d(midCrv, curve1, offsetCurves, width, wallHeight, materials, colors, index, tol);
+      wall2d = new Wall2d(baseCrv, midCurve, offsetCurves, width, wallHeight, materials, colors, index, tol);
       logger.AddLog(LogType.Success, 2, "Wall " + index.ToString() + " is produced.");
       return true;
     }

@@ -41,8 +41,8 @@ namespace MiveMex
             for (int i = 0; i < Curves.Count; i++)
             {
                 Curve curve = Curves[i];
-                // CurveSelf reports both parameters of each crossing on the same curve, so line 49
-                // keeps both ParameterA and ParameterB as split points.
+                // CurveSelf reports both parameters of each crossing on the same curve, so both
+                // ParameterA and ParameterB are kept as split points.
                 CurveIntersections curveIntersect = Intersection.CurveSelf(curve, tol);
 
                 if (curveIntersect.Any())
@@ -302,10 +302,10 @@ namespace MiveMex
             // neighbours in the list are the walls to be joined side to side around the joint.
             // Each end's left side is joined to the next end's right side. The last end's left
             // side is joined to the first end's right side to close the ring.
-            List<IWallEnd> orderedCWwallEnds = wallEnds.
+            List<IWallEnd> orderedCCWwallEnds = wallEnds.
                 OrderBy(x => x.TangentAnglularDir.XY_X).ToList();
 
-            foreach (IWallEnd wallEnd in orderedCWwallEnds)
+            foreach (IWallEnd wallEnd in orderedCCWwallEnds)
             {
                 wallEnd.DoesIntersect = true;
                 // Every end is marked as solved. Reverse is set equal to IsStart, so start ends
@@ -313,46 +313,46 @@ namespace MiveMex
                 wallEnd.Reverse = wallEnd.IsStart;
             }
 
-            IWallEnd gWallEnd = orderedCWwallEnds.Last();
+            IWallEnd lastWallEnd = orderedCCWwallEnds.Last();
 
-            PolySegment finalPolyToAppend_C = null;
-            IWallEnd lWallEnd = orderedCWwallEnds.First();
+            PolySegment finalPolyToAppend = null;
+            IWallEnd firstWallEnd = orderedCCWwallEnds.First();
 
-            AngularDirection2d tangentAng = lWallEnd.TangentAnglularDir;
+            AngularDirection2d tangentAng = firstWallEnd.TangentAnglularDir;
             // Sides are not connected when the two tangents are reverse of each other within 0.1.
             // In that case the side points are only joined to the shared point by the lines below.
-            if (!tangentAng.AreReverse(gWallEnd.TangentAnglularDir, 0.1) && PolySegment.ConnectPolyCurvesAtEnds
-                (gWallEnd.Curve_L, lWallEnd.Curve_R,
-                gWallEnd.IsStart, lWallEnd.IsStart,
-                tol.dim, out ConnectionArgs argsG, out ConnectionArgs argsL))
+            if (!tangentAng.AreReverse(lastWallEnd.TangentAnglularDir, 0.1) && PolySegment.ConnectPolyCurvesAtEnds
+                (lastWallEnd.Curve_L, firstWallEnd.Curve_R,
+                lastWallEnd.IsStart, firstWallEnd.IsStart,
+                tol.dim, out ConnectionArgs argsLast, out ConnectionArgs argsFirst))
             {
-                lWallEnd.Curve_R.PerformConnection(argsL, lWallEnd.IsStart);
-                gWallEnd.Curve_L.PerformConnection(argsG, gWallEnd.IsStart);
+                firstWallEnd.Curve_R.PerformConnection(argsFirst, firstWallEnd.IsStart);
+                lastWallEnd.Curve_L.PerformConnection(argsLast, lastWallEnd.IsStart);
             }
 
             // When the joined side does not reach the shared end point, a straight segment closes
             // the gap to it.
-            if (lWallEnd.PointAtRIGHT != pointAtEnd)
+            if (firstWallEnd.PointAtRIGHT != pointAtEnd)
             {
-                LineSegment lineSeg = new LineSegment(lWallEnd.PointAtRIGHT, pointAtEnd);
+                LineSegment lineSeg = new LineSegment(firstWallEnd.PointAtRIGHT, pointAtEnd);
                 PolySegment polyLine_R = new PolySegment(lineSeg);
-                lWallEnd.TempPolySegmentsAtEnd.Add(polyLine_R);
+                firstWallEnd.TempPolySegmentsAtEnd.Add(polyLine_R);
             }
 
-            if (gWallEnd.PointAtLEFT != pointAtEnd)
+            if (lastWallEnd.PointAtLEFT != pointAtEnd)
             {
-                LineSegment lineSeg = new LineSegment(pointAtEnd, gWallEnd.PointAtLEFT);
+                LineSegment lineSeg = new LineSegment(pointAtEnd, lastWallEnd.PointAtLEFT);
                 // This segment is kept back and added after the loop, so it follows any segments
                 // the loop adds to the last end.
-                finalPolyToAppend_C = new PolySegment(lineSeg);
+                finalPolyToAppend = new PolySegment(lineSeg);
             }
 
-            for (int i = 0; i < orderedCWwallEnds.Count - 1; i++)
+            for (int i = 0; i < orderedCCWwallEnds.Count - 1; i++)
             {
                 // Neighbouring ends in angular order have their facing sides joined: the left side
                 // of one and the right side of the next.
-                IWallEnd wallEnd0 = orderedCWwallEnds[i];
-                IWallEnd wallEnd1 = orderedCWwallEnds[i + 1];
+                IWallEnd wallEnd0 = orderedCCWwallEnds[i];
+                IWallEnd wallEnd1 = orderedCCWwallEnds[i + 1];
 
                 tangentAng = wallEnd0.TangentAnglularDir;
                 if (!tangentAng.AreReverse(wallEnd1.TangentAnglularDir, 0.1) && PolySegment.ConnectPolyCurvesAtEnds
@@ -379,9 +379,9 @@ namespace MiveMex
                 }
             }
 
-            if (finalPolyToAppend_C != null)
+            if (finalPolyToAppend != null)
             {
-                gWallEnd.TempPolySegmentsAtEnd.Add(finalPolyToAppend_C);
+                lastWallEnd.TempPolySegmentsAtEnd.Add(finalPolyToAppend);
             }
         }
 
