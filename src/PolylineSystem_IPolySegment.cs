@@ -5,7 +5,7 @@ using Rhino.Geometry;
 
 namespace MiveMex
 {
-	#region I-BOUNDS for Polysegment System
+	#region I-POLYSEGMENT for Polysegment System
 	public interface IPolySegment : IBounds
 	{
 
