@@ -79,12 +79,12 @@ namespace MiveMex.Components
             }
             
             // CHECK IF INPUT IS DEFAULT
-            bool isNativeBreper = Params.Input[0].VolatileDataCount < 2;
-            bool isNativeDalravioPreview = Params.Input[1].VolatileDataCount < 2;
-            bool isNativeNegaBreper = Params.Input[2].VolatileDataCount < 2;
-            bool isNativeNegaDalravioPreview = Params.Input[3].VolatileDataCount < 2;
+            bool hasAtMostOneBrepColor = Params.Input[0].VolatileDataCount < 2;
+            bool hasAtMostOneWireColor = Params.Input[1].VolatileDataCount < 2;
+            bool hasAtMostOneNegativeColor = Params.Input[2].VolatileDataCount < 2;
+            bool hasAtMostOneNegativeWireColor = Params.Input[3].VolatileDataCount < 2;
 
-            if(isNativeBreper == false || isNativeDalravioPreview == false || isNativeNegaBreper == false || isNativeNegaDalravioPreview == false)
+            if(hasAtMostOneBrepColor == false || hasAtMostOneWireColor == false || hasAtMostOneNegativeColor == false || hasAtMostOneNegativeWireColor == false)
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "There shouldn't be more than one color in each of the input parameters!");
                 return;

@@ -65,15 +65,15 @@ namespace MiveMex.Components
             // Defaults are method 0, ends excluded, inner corners included, first and last
             // segments divided, and no offset from ends or corners.
             string divisionMethodStr = "0";
-            bool inclueEnds = false;
-            bool inclueInnerCorners = true;
+            bool includeEnds = false;
+            bool includeInnerCorners = true;
             bool divideFirstAndLastSeg = true;
             double offsetEnds = 0.0;
             double offsetInnerCorners = 0.0;
 
             DA.GetData(0, ref divisionMethodStr);
-            DA.GetData(1, ref inclueEnds);
-            DA.GetData(2, ref inclueInnerCorners);
+            DA.GetData(1, ref includeEnds);
+            DA.GetData(2, ref includeInnerCorners);
             DA.GetData(3, ref divideFirstAndLastSeg);
             DA.GetData(4, ref offsetEnds);
             DA.GetData(5, ref offsetInnerCorners);
@@ -87,8 +87,8 @@ namespace MiveMex.Components
                 divisionMethodStr);
             // The remaining fields are copied across unchanged, with no range checks on the
             // offsets.
-            opts._IncludeEnds = inclueEnds;
-            opts._IncludeInnerCorners = inclueInnerCorners;
+            opts._IncludeEnds = includeEnds;
+            opts._IncludeInnerCorners = includeInnerCorners;
             opts._PointsAtFirstAndLastSegments = divideFirstAndLastSeg;
             opts._OffsetCurveEnds = offsetEnds;
             opts._OffsetCurveInnerCorners = offsetInnerCorners;

@@ -125,9 +125,9 @@ namespace MiveMex.Components
             }
 
             // Grid Lines
-            preview.GetGridLabelList(rowLines.Count, columnLines.Count, out List<string> aList, out List<string> bList);
-            var leaderLines = new DataTree<GridLine>();
+            preview.GetGridLabelList(rowLines.Count, columnLines.Count, out List<string> rowLabels, out List<string> columnLabels);
             var gridLines = new DataTree<GridLine>();
+            var gridLineSegments = new DataTree<GridLine>();
             var labelCurves = new DataTree<Curve>();
             var labelTextBreps = new DataTree<Brep>();
 
@@ -145,13 +145,13 @@ namespace MiveMex.Components
                 // label trees for it.
                 if (rowLine.GridPreviewOpts.TextSize != 0.0)
                 {
-                    rowLine.ProduceLabels(aList[i], out Brep[] labBreps, out Curve labCurve);
+                    rowLine.ProduceLabels(rowLabels[i], out Brep[] labBreps, out Curve labCurve);
                     labelTextBreps.AddRange(labBreps, branchPth);
                     labelCurves.Add(labCurve, branchPth);
                 }
-                leaderLines.Add(rowLine, branchPth);
-                List<GridLine> gridLinesList = rowLine.GridLinesFromCurveSegments();
-                gridLines.AddRange(gridLinesList, branchPth);
+                gridLines.Add(rowLine, branchPth);
+                List<GridLine> lineSegments = rowLine.GridLinesFromCurveSegments();
+                gridLineSegments.AddRange(lineSegments, branchPth);
                 row++;
             }
             column = preview.StartingColumnNumber;
@@ -162,19 +162,19 @@ namespace MiveMex.Components
                 var branchPth = new GH_Path(0, column);
                 if (colLine.GridPreviewOpts.TextSize != 0.0)
                 {
-                    colLine.ProduceLabels(bList[i], out Brep[] labBreps, out Curve labCurve);
+                    colLine.ProduceLabels(columnLabels[i], out Brep[] labBreps, out Curve labCurve);
                     labelTextBreps.AddRange(labBreps, branchPth);
                     labelCurves.Add(labCurve, branchPth);
                 }
-                leaderLines.Add(colLine, branchPth);
-                List<GridLine> gridLinesList = colLine.GridLinesFromCurveSegments();
-                gridLines.AddRange(gridLinesList, branchPth);
+                gridLines.Add(colLine, branchPth);
+                List<GridLine> lineSegments = colLine.GridLinesFromCurveSegments();
+                gridLineSegments.AddRange(lineSegments, branchPth);
                 column++;
             }
 
-            // The gridLines tree is filled above but is never assigned to an output.
+            // The gridLineSegments tree is filled above but is never assigned to an output.
             DA.SetDataTree(0, pointTree);
-            DA.SetDataTree(1, leaderLines);
+            DA.SetDataTree(1, gridLines);
             DA.SetDataTree(2, labelCurves);
             DA.SetDataTree(3, labelTextBreps);
         }

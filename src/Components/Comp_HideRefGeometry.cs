@@ -74,16 +74,16 @@ namespace MiveMex.Components
         protected override void SolveInstance(IGH_DataAccess DA)
         {
             List<IGH_GeometricGoo> geometryList = new List<IGH_GeometricGoo>();
-            bool showHideGeo = true;
-            bool showHideParam = true;
+            bool hideGeometry = true;
+            bool hideParams = true;
             bool ignoreHiddenLayers = true;
 
             //Don't forget, data access indexes start from 0
             if (!DA.GetDataList(0, geometryList)) return;
-            DA.GetData(1, ref showHideGeo);
+            DA.GetData(1, ref hideGeometry);
             // Whether this input was actually supplied decides if parameter previews are changed
             // at all; the local default of true is never applied on its own.
-            bool paramInputSet = DA.GetData(2, ref showHideParam);
+            bool paramInputSet = DA.GetData(2, ref hideParams);
             DA.GetData(3, ref ignoreHiddenLayers);
 
             //Checks if the data that's plugged in, is referenced data (not baked!)
@@ -93,20 +93,20 @@ namespace MiveMex.Components
                 foreach (IGH_GeometricGoo geometry in geometryList)
                 {
                     // The lookup goes by reference ID in the active document.
-                    var obj = RhinoDoc.ActiveDoc.Objects.FindId(geometry.ReferenceID);
+                    var rhinoObject = RhinoDoc.ActiveDoc.Objects.FindId(geometry.ReferenceID);
                     // Internalised items and deleted Rhino objects have nothing to hide or show.
-                    if (obj == null)
+                    if (rhinoObject == null)
                     {
                         continue;
                     }
                     // The current hidden state is checked first, so Hide is only called on visible
                     // objects and Show only on hidden ones.
-                    if (showHideGeo && !obj.IsHidden)
+                    if (hideGeometry && !rhinoObject.IsHidden)
                     {
                         RhinoDoc.ActiveDoc.Objects.Hide(geometry.ReferenceID, ignoreHiddenLayers);
 
                     }
-                    else if (!showHideGeo && obj.IsHidden)
+                    else if (!hideGeometry && rhinoObject.IsHidden)
                     {
                         RhinoDoc.ActiveDoc.Objects.Show(geometry.ReferenceID, ignoreHiddenLayers);
 
@@ -117,9 +117,9 @@ namespace MiveMex.Components
             {
                 // This walks the sources wired into the geometry input, not the geometry itself,
                 // so their canvas preview is set to match the HP? value.
-                foreach (var varr in this.Params.Input[0].Sources)
+                foreach (var source in this.Params.Input[0].Sources)
                 {
-                    (varr as IGH_PreviewObject).Hidden = showHideParam;
+                    (source as IGH_PreviewObject).Hidden = hideParams;
                 }
             }
         }

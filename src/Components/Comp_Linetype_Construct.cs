@@ -98,31 +98,31 @@ namespace MiveMex.Components
                 return;
             }
 
-            GH_Linetype myl = GH_Linetype.NewLinetype(segmentLengths, segmentTypes, lineName);
+            GH_Linetype linetype = GH_Linetype.NewLinetype(segmentLengths, segmentTypes, lineName);
 
             // On the press (false to true) the state is only recorded, and the method returns
             // without setting any output for this solution.
-            if (!pre_AddLinetype & (bool)doAdd) // If changed by user
+            if (!pre_AddLinetype & doAdd) // If changed by user
             {
-                pre_AddLinetype = (bool)doAdd;
+                pre_AddLinetype = doAdd;
                 return;
             }
             // On the release (true to false) the linetype is added, overwriting any existing one
             // with the same name. pre_AddLinetype is reset here, so later solutions with the
             // button off leave Rhino's linetype alone.
-            if (pre_AddLinetype & !(bool)doAdd) // If changed by user
+            if (pre_AddLinetype & !doAdd) // If changed by user
             {
-                GH_Linetype.AddOverwrite_LinetypeToRhino(ref myl);
+                GH_Linetype.AddOverwrite_LinetypeToRhino(ref linetype);
                 pre_AddLinetype = false;
             }
             // A later solution takes the index of the linetype of the same name in Rhino, so its
             // output still bakes with it.
-            else if (myl.IsAddedToRhino)
+            else if (linetype.IsAddedToRhino)
             {
-                myl.SetLinetypeIndex(RhinoDoc.ActiveDoc.Linetypes.First(x => x.Name == myl.Name).LinetypeIndex);
+                linetype.SetLinetypeIndex(RhinoDoc.ActiveDoc.Linetypes.First(x => x.Name == linetype.Name).LinetypeIndex);
             }
 
-            DA.SetData(0, myl);
+            DA.SetData(0, linetype);
         }
     }
 }

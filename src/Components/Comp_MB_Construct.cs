@@ -53,7 +53,7 @@ namespace MiveMex.Components
             DA.GetData("Material", ref materialName);
             // The return value records whether a colour was supplied, because the White initial
             // value must not be mistaken for a user choice.
-            bool colorBool = DA.GetData(2, ref color);
+            bool hasColor = DA.GetData(2, ref color);
 
             double unitScale;
             double tolerance;
@@ -70,7 +70,7 @@ namespace MiveMex.Components
                 MaterialBrep rc;
                 // Without a colour, the constructor without one is used; this is where the default
                 // material preview colour applies.
-                if (colorBool)
+                if (hasColor)
                 {
                     rc = new MaterialBrep(brep, materialName, color, unitScale, tolerance);
 

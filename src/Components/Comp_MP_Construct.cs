@@ -54,23 +54,23 @@ namespace MiveMex.Components
             DA.GetData(0, ref curve);
             // Each flag records whether that input was actually supplied, which picks the
             // constructor overload below.
-            var planebool = DA.GetData(1, ref plane);
-            var matbool = DA.GetData(2, ref material);
-            var colbool = DA.GetData(3, ref color);
+            var hasPlane = DA.GetData(1, ref plane);
+            var hasMaterial = DA.GetData(2, ref material);
+            var hasColor = DA.GetData(3, ref color);
 
             MaterialProfile matProf = new MaterialProfile();
 
             // The single "&" is a non-short-circuit AND on bools, which gives the same result
             // here. The four branches cover every combination of material and plane.
-            if (!matbool & !planebool) //If no material and no plane is existing
+            if (!hasMaterial & !hasPlane) //If no material and no plane is existing
             {
                 matProf = new MaterialProfile(curve);
             }
-            else if (matbool & !planebool) //If there's a material but no plane
+            else if (hasMaterial & !hasPlane) //If there's a material but no plane
             {
                 matProf = new MaterialProfile(curve, material);
             }
-            else if (!matbool & planebool) //If there's a plane but no material         
+            else if (!hasMaterial & hasPlane) //If there's a plane but no material         
             {
                 matProf = new MaterialProfile(curve, plane);
             }
@@ -81,7 +81,7 @@ namespace MiveMex.Components
 
             // Colour is applied after construction, so it overrides whatever colour the chosen
             // constructor set, and only when one is given.
-            if (colbool) //Apply color of diffuse material if there's any input..
+            if (hasColor) //Apply color of diffuse material if there's any input..
             {
                 matProf.Color = color;
             }

@@ -56,13 +56,13 @@ namespace MiveMex.Components
             DA.GetDataList(0, mProfiles);
             // The flag shows whether a plane was supplied; this decides which constructor can be
             // used.
-            bool plbool = DA.GetData(1, ref plane);
+            bool hasPlane = DA.GetData(1, ref plane);
             DA.GetData(2, ref name);
 
             MaterialSection materialSection = new MaterialSection();
 
             // With a plane, any number of profiles is accepted, including an empty list.
-            if (plbool)
+            if (hasPlane)
             {
                 materialSection = new MaterialSection(mProfiles, plane);
             }

@@ -51,12 +51,12 @@ namespace MiveMex.Components
 
         protected override void SolveInstance(IGH_DataAccess DA)
         {
-            List<Curve> curve = new List<Curve>();
+            List<Curve> curves = new List<Curve>();
             double dist = double.NaN;
             // These are the fallback options used when input O is left empty.
             GH_OffsetOpts options = new GH_OffsetOpts();
 
-            DA.GetDataList(0, curve);
+            DA.GetDataList(0, curves);
             DA.GetData(1, ref dist);
             DA.GetData(2, ref options);
 
@@ -64,15 +64,15 @@ namespace MiveMex.Components
             // settings.
             double tol = Rhino.RhinoDoc.ActiveDoc.ModelAbsoluteTolerance;
 
-            List<Curve> offsetCurve = new List<Curve>();
-            foreach (var cur in curve)
+            List<Curve> offsetCurves = new List<Curve>();
+            foreach (var crv in curves)
             {
                 // There is one output per input curve, in the same order, so downstream lists stay
                 // aligned with the input.
-                offsetCurve.Add(Utils_Curve.OffsetCurve.Offset(cur, dist, options.Value, tol));
+                offsetCurves.Add(Utils_Curve.OffsetCurve.Offset(crv, dist, options.Value, tol));
             }
 
-            DA.SetDataList(0, offsetCurve);
+            DA.SetDataList(0, offsetCurves);
         }
     }
 }

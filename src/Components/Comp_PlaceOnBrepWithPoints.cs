@@ -84,11 +84,11 @@ namespace MiveMex.Components
             MaterialBrep clFromBrep = Utils_Brep.ClosestMBrep(FromBreps, FromPoint);
             Brep clToBrep = Utils_Brep.ClosestBrep(ToBreps, ToPoint);
 
-            Curve intCrv30;
+            Curve intersectionLine;
 
             Plane fromPlane;
             Plane toPlane;
-            List<MaterialBrep> placeddBreps = new List<MaterialBrep>();
+            List<MaterialBrep> placedBreps = new List<MaterialBrep>();
 
             // Closest-point mode works on any face, including faces not hit by the straight line
             // between the anchors.
@@ -106,7 +106,7 @@ namespace MiveMex.Components
                 // tied to the source orientation.
                 toPlane = Utils_Brep.PlaneWithAxisPlanarWithVector(cpTo, nvTo, fromPlane.XAxis, true);
 
-                intCrv30 = new Line(cpFrom, cpTo).ToNurbsCurve();
+                intersectionLine = new Line(cpFrom, cpTo).ToNurbsCurve();
             }
             else
             {
@@ -125,7 +125,7 @@ namespace MiveMex.Components
                 // in-plane direction and the move adds no twist.
                 Utils_Brep.BrepPlacementPlaneAtIntersection(clToBrep, lineCurve, fromPlane.XAxis, false, out toPlane, tolerance);
 
-                intCrv30 = new Line(fromPlane.Origin, toPlane.Origin).ToNurbsCurve();
+                intersectionLine = new Line(fromPlane.Origin, toPlane.Origin).ToNurbsCurve();
             }
 
             // One transform maps the source plane onto the target plane and is applied to every
@@ -144,17 +144,17 @@ namespace MiveMex.Components
                     brep.Transform(trP2P);
                 }
 
-                placeddBreps.AddRange(FromAllBrepsDup);
+                placedBreps.AddRange(FromAllBrepsDup);
             }
             else
             {
                 MaterialBrep onlyBrep = clFromBrep.Duplicate();
                 onlyBrep.Transform(trP2P);
-                placeddBreps.Add(onlyBrep);
+                placedBreps.Add(onlyBrep);
             }
 
-            DA.SetDataList(0, placeddBreps);
-            DA.SetData(1, intCrv30);
+            DA.SetDataList(0, placedBreps);
+            DA.SetData(1, intersectionLine);
             DA.SetData(2, fromPlane);
             DA.SetData(3, toPlane);
         }

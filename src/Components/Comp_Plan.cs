@@ -53,20 +53,20 @@ namespace MiveMex.Components
 
         protected override void SolveInstance(IGH_DataAccess DA)
         {
-            Point3d PPlanCutLoc = Point3d.Origin;
-            // PlanePlot starts as Plane.Unset, and input 3 is not optional, so the orientation
+            Point3d planCutLocation = Point3d.Origin;
+            // drawingPlane starts as Plane.Unset, and input 3 is not optional, so the orientation
             // transform relies on a plane actually being supplied.
-            Plane PlanePlot = Plane.Unset;
+            Plane drawingPlane = Plane.Unset;
 
-            GH_Structure<GH_Brep> BreepToJoin;
-            bool hasJoinInput = DA.GetDataTree(0, out BreepToJoin);
-            GH_Structure<GH_Brep> BreepToXJoin;
-            bool hasXJoinInput = DA.GetDataTree(1, out BreepToXJoin);
-            DA.GetData(2, ref PPlanCutLoc);
-            DA.GetData(3, ref PlanePlot);
+            GH_Structure<GH_Brep> brepTreeToJoin;
+            bool hasJoinInput = DA.GetDataTree(0, out brepTreeToJoin);
+            GH_Structure<GH_Brep> brepTreeToXJoin;
+            bool hasXJoinInput = DA.GetDataTree(1, out brepTreeToXJoin);
+            DA.GetData(2, ref planCutLocation);
+            DA.GetData(3, ref drawingPlane);
 
-            List<Brep> breepToJoin = Param_DataStructure.ValueListFromStructure<Brep>(BreepToJoin);
-            List<Brep> breepToXJoin = Param_DataStructure.ValueListFromStructure<Brep>(BreepToXJoin);
+            List<Brep> brepsToJoin = Param_DataStructure.ValueListFromStructure<Brep>(brepTreeToJoin);
+            List<Brep> brepsToXJoin = Param_DataStructure.ValueListFromStructure<Brep>(brepTreeToXJoin);
 
             if(!hasJoinInput & !hasXJoinInput)
             {
@@ -76,14 +76,14 @@ namespace MiveMex.Components
             
             // The cutting plane is always horizontal (world Z normal) through the given point,
             // whatever the orientation of the drawing plane.
-            Plane planCutPlane = new Plane(PPlanCutLoc, Vector3d.ZAxis);
-            Transform orientDwg = Transform.PlaneToPlane(planCutPlane, PlanePlot);
+            Plane planCutPlane = new Plane(planCutLocation, Vector3d.ZAxis);
+            Transform orientDwg = Transform.PlaneToPlane(planCutPlane, drawingPlane);
             double tol = RhinoDoc.ActiveDoc.ModelAbsoluteTolerance;
 
             List<Curve> joinedBrepCurvesCut = MiveMex.Architecture.Drawing.Plan.CutBrepsPlane_JoinedCurves(
-                breepToJoin, planCutPlane, tol);
+                brepsToJoin, planCutPlane, tol);
             List<Curve> seperateBrepCurvesCut = MiveMex.Architecture.Drawing.Plan.CutBrepsPlane_JoinedCurves(
-                breepToXJoin, planCutPlane, tol);
+                brepsToXJoin, planCutPlane, tol);
 
             // Wall and area breps are built from the untransformed cut curves, so they are
             // transformed afterwards together with the other outputs.

@@ -48,18 +48,18 @@ namespace MiveMex.Components
 
         protected override void SolveInstance(IGH_DataAccess DA)
         {
-            var railCurve = new List<Curve> ();
+            var railCurves = new List<Curve> ();
             var railUpVec = Vector3d.ZAxis;
-            var profileMaterial = new MaterialSection();
+            var profileSection = new MaterialSection();
             var balusterObject = new MaterialObject();
             // NaN stays in place if no distance arrives, and it is passed on to the division calls
             // unchanged.
             double distToDividePoints = double.NaN;
             var divOpts = new Geometry.Options_Divide();
 
-            DA.GetDataList("Rail Curve", railCurve);
+            DA.GetDataList("Rail Curve", railCurves);
             DA.GetData("Railing Upwards Vector", ref railUpVec);
-            DA.GetData("Profile Curves", ref profileMaterial);
+            DA.GetData("Profile Curves", ref profileSection);
             DA.GetData("Baluster Objects", ref balusterObject);
             DA.GetData("Distance", ref distToDividePoints);
             bool hasDivOpts = DA.GetData("Divide Curve Options", ref divOpts);
@@ -76,7 +76,7 @@ namespace MiveMex.Components
             double unitScale = DocSettings.UnitScaleFactorFromUnitSystem(RhinoDoc.ActiveDoc.ModelUnitSystem);
             // Model baluster breps
             List<MaterialBrep> balusterBreps = new List<MaterialBrep>();
-            foreach (Curve crv in railCurve)
+            foreach (Curve crv in railCurves)
             {
                 List<double> ts = new List<double>();
                 if (hasDivOpts)
@@ -111,12 +111,12 @@ namespace MiveMex.Components
 
             // Model sweeped rail breps
             List<MaterialBrep> railBreps = new List<MaterialBrep>(); // Add below
-            foreach (Curve crv in railCurve)
+            foreach (Curve crv in railCurves)
             {
                 // profileOr1 is computed but not used, and the sweep does its own orientation from
                 // railUpVec.
                 Transform profileOr1 = Utils_Curve.GetOrientTransform_AtParam(crv, railUpVec, crv.Domain[0], balusterObject.Plane);
-                railBreps.AddRange(Utils_Brep.Sweep_CustomSegmented(crv, railUpVec, profileMaterial, unitScale, tol));
+                railBreps.AddRange(Utils_Brep.Sweep_CustomSegmented(crv, railUpVec, profileSection, unitScale, tol));
             }
             
             DA.SetDataList(0, railBreps);

@@ -110,7 +110,7 @@ namespace MiveMex.Components
 
             // Solving section
             // Create the roof geometry by calling the function that creates a list of breps associated with a roof
-            List<Brep> pBreps = new List<Brep>();
+            List<Brep> roofBreps = new List<Brep>();
             // Make sure the curve is closed first
             if (!curve.IsClosed)
             {
@@ -134,13 +134,13 @@ namespace MiveMex.Components
             var roof_segments = roof.RoofSegments;
 
             // Getting the roof breps out
-            pBreps = roof_segments
+            roofBreps = roof_segments
                 .Where(x => x.Brep != null)
                 .SelectMany(x => x.Brep)
                 .ToList();
 
             // Output section
-            DA.SetDataList(0, pBreps);
+            DA.SetDataList(0, roofBreps);
         }
         /// <summary>
         /// Numbers the segments from 0 in the order DuplicateSegments returns them; these are the
@@ -166,7 +166,7 @@ namespace MiveMex.Components
             base.AppendAdditionalMenuItems(menu);
             Menu_AppendSeparator(menu);
 
-            showIndicesMenuItem = Menu_AppendItem(menu, "Show Indices", ShowIndicesMenuItem, true, showIndices);
+            showIndicesMenuItem = Menu_AppendItem(menu, "Show Indices", ShowIndicesMenuItem_Click, true, showIndices);
             // The panel is built once and reused; ProducePanel reads showIndicesMenuItem for its
             // sizing, so it has to run after the item is appended.
             if (panel == null) { ProducePanel(); }
@@ -216,7 +216,7 @@ namespace MiveMex.Components
             // Only the preview is redrawn; the geometry is not recomputed.
             ExpirePreview(true);
         }
-        private void ShowIndicesMenuItem(object sender, EventArgs e)
+        private void ShowIndicesMenuItem_Click(object sender, EventArgs e)
         {
             // Flips the flag and keeps the menu checkmark in step with it.
             showIndices = !showIndices;

@@ -80,8 +80,8 @@ namespace MiveMex.Components
             var XYPlane = new Plane(ptsList[0], Vector3d.ZAxis);
             // Maps the section plane onto a horizontal plane at the drawing point, so the faces
             // are laid flat at that point for drawing.
-            var ToXYPlane = Transform.PlaneToPlane(sectionPlane, XYPlane);
-            facebreps.ForEach(x => x.Transform(ToXYPlane));
+            var toXYTransform = Transform.PlaneToPlane(sectionPlane, XYPlane);
+            facebreps.ForEach(x => x.Transform(toXYTransform));
 
             var directionbreps = MiveMex.Architecture.Drawing.Section.GetDirectionBreps(cuttingBrep, sectionPlane, absoluteTol);
             // The cutting brep goes first, so output S puts it at index 0 with the direction breps

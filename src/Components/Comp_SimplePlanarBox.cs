@@ -33,7 +33,7 @@ namespace MiveMex.Components
 
         protected override void RegisterInputParams(GH_InputParamManager pManager)
         {
-            string getterAxisPointer =  "0 = Minimum"
+            string axisOptionsText =  "0 = Minimum"
                                         + "\n1 = Middle"
                                         + "\n2 = Maximum";
 
@@ -41,7 +41,7 @@ namespace MiveMex.Components
             pManager.AddNumberParameter("Y Dimension", "Yd", "Y dimension of the vertical structural element.", GH_ParamAccess.item);
             pManager.AddNumberParameter("Starting Height", "Zd", "Starting height of the vertical structural element.", GH_ParamAccess.item);
             pManager.AddNumberParameter("Box Height", "H", "Total extrusion height of the vertical structural element.", GH_ParamAccess.item);
-            pManager.AddPlaneParameter("Plane", "Pl", $"Reference Plane for object orthogonal axis.\n{getterAxisPointer}", GH_ParamAccess.item, Plane.WorldXY);
+            pManager.AddPlaneParameter("Plane", "Pl", $"Reference Plane for object orthogonal axis.\n{axisOptionsText}", GH_ParamAccess.item, Plane.WorldXY);
             pManager.AddTextParameter("Material Name", "M", "Material name for the vertical structural element.", GH_ParamAccess.item);
             pManager.AddColourParameter("Preview-Bake Color", "C", "Preview and bake color for this brep.", GH_ParamAccess.item);
 
@@ -74,7 +74,7 @@ namespace MiveMex.Components
             DA.GetData(5, ref materialToUse);
             // The colour input is optional, so its return value chooses which MaterialBrep
             // constructor is used below.
-            bool useCustomProps = DA.GetData(6, ref previewColor);
+            bool hasPreviewColor = DA.GetData(6, ref previewColor);
 
             double modelTol = RhinoDoc.ActiveDoc.ModelAbsoluteTolerance;
             // The unit scale factor lets MaterialBrep relate model units to metres.
@@ -93,7 +93,7 @@ namespace MiveMex.Components
 
             Brep boxBrep = new Box(planeToDrawBox, new Point3d[] { bBoxStart, bBoxTop }).ToBrep();
 
-            MaterialBrep mBox = useCustomProps ? 
+            MaterialBrep mBox = hasPreviewColor ? 
                                 new MaterialBrep(boxBrep, materialToUse, previewColor, scaleFactor, modelTol) :
                                 new MaterialBrep(boxBrep, materialToUse, scaleFactor, modelTol);
 

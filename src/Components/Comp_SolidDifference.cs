@@ -100,21 +100,21 @@ namespace MiveMex.Components
                 // PERFORM DIFFERENCE
                 foreach (MaterialBrep dBrep in masses)
                 {
-                    var placingBrep = dBrep.Brep;
+                    var massBrep = dBrep.Brep;
                     // The mass is prepared with the same tolerance used for the difference that
                     // follows.
-                    Utils_Brep.PrepareBrepForOperation(ref placingBrep, tolInput);
+                    Utils_Brep.PrepareBrepForOperation(ref massBrep, tolInput);
 
                     Brep[] difOutBreps;
                     if (tolGiven)
                     {
-                        difOutBreps = Utils_Brep.BooleanDifference(placingBrep, negatives, tolInput);
+                        difOutBreps = Utils_Brep.BooleanDifference(massBrep, negatives, tolInput);
                     }
                     else
                     {
                         // Retries at growing tolerances, as the Tolerance parameter text
                         // describes, when none was supplied.
-                        difOutBreps = Utils_Brep.BooleanDifference_MultiTolerance(placingBrep, negatives, tolInput);
+                        difOutBreps = Utils_Brep.BooleanDifference_MultiTolerance(massBrep, negatives, tolInput);
                     }
 
                     if (difOutBreps != null)
@@ -123,8 +123,7 @@ namespace MiveMex.Components
                         {
                             // Each result piece becomes its own material brep and keeps the source
                             // material name.
-                            MaterialBrep difMainBrep = new MaterialBrep(difBrep, dBrep.RhinoMaterialName, scaleFactor, tolInput);
-                            differenceBreps.Add(difMainBrep);
+                            differenceBreps.Add(new MaterialBrep(difBrep, dBrep.RhinoMaterialName, scaleFactor, tolInput));
                         }
                     }
                     else

@@ -36,12 +36,12 @@ namespace MiveMex.Components
 
         protected override void RegisterInputParams(GH_InputParamManager pManager)
         {
-            string pOrig = "An integer parameter for different division methods options:\n0 = BottomMiddle\n1 = BottomRight\n2 = BottomLeft\nDefault is 0.";
+            string originOptionsText = "An integer parameter for different division methods options:\n0 = BottomMiddle\n1 = BottomRight\n2 = BottomLeft\nDefault is 0.";
 
             pManager.AddCurveParameter("Base Wall Curves", "W", "Wall curves used for sweeping the section curves", GH_ParamAccess.list);
             pManager.AddNumberParameter("Height", "H", "", GH_ParamAccess.item);
             pManager.AddNumberParameter("Thickness", "T", "", GH_ParamAccess.item);
-            pManager.AddTextParameter("Plane Origin of Curve Section", "L", pOrig, GH_ParamAccess.item, "BottomMiddle");
+            pManager.AddTextParameter("Plane Origin of Curve Section", "L", originOptionsText, GH_ParamAccess.item, "BottomMiddle");
             pManager.AddTextParameter("Material", "M", "", GH_ParamAccess.item, MaterialDefaults.GenericMaterial);
             pManager.AddColourParameter("Preview-Bake Color", "C", "Preview and bake color for this Material Profile.", GH_ParamAccess.item);
 
@@ -62,7 +62,7 @@ namespace MiveMex.Components
             List<Curve> baseWallCurves = new List<Curve>();
             double height = double.NaN, thickness = double.NaN;
             string origStr = "BottomMiddle";
-            string key = MaterialDefaults.GenericMaterial;
+            string materialName = MaterialDefaults.GenericMaterial;
             System.Drawing.Color col = System.Drawing.Color.White;
 
 
@@ -70,7 +70,7 @@ namespace MiveMex.Components
             DA.GetData(1, ref height);
             DA.GetData(2, ref thickness);
             DA.GetData(3, ref origStr);
-            DA.GetData(4, ref key);
+            DA.GetData(4, ref materialName);
             bool colGiven = DA.GetData(5, ref col);
 
             // The rectangle spans 0..thickness in X and 0..height in Y on world XY, e.g. T=0.2,
@@ -82,7 +82,7 @@ namespace MiveMex.Components
             Point3d botRefPt = MaterialSection.PointLocation(thickness, height, origPos);
             
 
-            MaterialProfile baseSecProfile = new MaterialProfile(baseSecCurve, key);
+            MaterialProfile baseSecProfile = new MaterialProfile(baseSecCurve, materialName);
             // The profile's color is set only when a color was supplied; otherwise it keeps its
             // own default.
             if (colGiven)

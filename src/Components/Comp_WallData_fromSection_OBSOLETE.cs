@@ -53,24 +53,24 @@ namespace MiveMex.Components
         protected override void SolveInstance(IGH_DataAccess DA)
         {
             List<Curve> curves = new List<Curve>();
-            List<MaterialSection> inputMat = new List<MaterialSection>();
+            List<MaterialSection> inputSections = new List<MaterialSection>();
             Plane plane = Plane.Unset;
 
             if (!DA.GetDataList(0, curves)) { return; }
-            if (!DA.GetDataList(1, inputMat)) { return; }
+            if (!DA.GetDataList(1, inputSections)) { return; }
 
             MaterialSection ms;
             // A supplied plane combines all input sections on it; without one, a single section is
             // used only if it already has a plane.
             if (DA.GetData(2, ref plane))
             {
-                ms = new MaterialSection(inputMat, plane);
+                ms = new MaterialSection(inputSections, plane);
             }
             else
             {
-                if (inputMat.Count == 1 && inputMat[0].Plane != Plane.Unset)
+                if (inputSections.Count == 1 && inputSections[0].Plane != Plane.Unset)
                 {
-                    ms = inputMat[0];
+                    ms = inputSections[0];
                 }
                 else
                 {

@@ -108,7 +108,7 @@ namespace MiveMex.Components
             bool isDataReference = Parameters.Utils_Param.CheckParamDataRef<GH_Point>(targetParam);
 
             // The method "Parameters.Utils_Param.RemoveNulls()" accepts a "GH_PersistentGeometryParam<GH_Point>"
-            var best = targetParam as GH_PersistentGeometryParam<GH_Point>;
+            var persistentParam = targetParam as GH_PersistentGeometryParam<GH_Point>;
 
             /// bool to get determine if the following operations of the component affect the component's output
             bool affectsOutput = false;
@@ -117,7 +117,7 @@ namespace MiveMex.Components
             // removed. The later steps therefore work on data without nulls when the option is on.
             if (removeNulls)
             {
-                affectsOutput = Parameters.Utils_Param.RemoveNulls(ref best);
+                affectsOutput = Parameters.Utils_Param.RemoveNulls(ref persistentParam);
             }
 
             if (removeDups)
@@ -245,11 +245,11 @@ namespace MiveMex.Components
         /// </summary>
         public void AddSwitchRemoveOptionsMenu(System.Windows.Forms.ToolStripDropDown menu)
         {
-            var item = Menu_AppendItem(menu, "Remove Nulls", _SwitchRemoveNulls);
-            var item2 = Menu_AppendItem(menu, "Remove Duplicates", _SwitchRemoveDuplicates);
+            var removeNullsItem = Menu_AppendItem(menu, "Remove Nulls", _SwitchRemoveNulls);
+            var removeDupsItem = Menu_AppendItem(menu, "Remove Duplicates", _SwitchRemoveDuplicates);
 
-            item2.Checked = removeDups;
-            item.Checked = removeNulls;
+            removeDupsItem.Checked = removeDups;
+            removeNullsItem.Checked = removeNulls;
         }
 
         #endregion
@@ -640,14 +640,14 @@ namespace MiveMex.Components
             var targetParam = Params.Input[0].Sources[0] as Grasshopper.Kernel.Parameters.Param_Point;
 
             // The method "Parameters.Utils_Param.RemoveNulls()" accepts a "GH_PersistentGeometryParam<GH_Point>"
-            var best = targetParam as GH_PersistentGeometryParam<GH_Point>;
+            var persistentParam = targetParam as GH_PersistentGeometryParam<GH_Point>;
 
             /// bool to get determine if the following operations of the component affect the component's output
             bool affectsOutput = false;
 
             // In this component null removal is not behind an option. It is attempted on every
             // solve before internalising or baking.
-            affectsOutput = Parameters.Utils_Param.RemoveNulls(ref best);
+            affectsOutput = Parameters.Utils_Param.RemoveNulls(ref persistentParam);
 
             // Internalise and bake-reference are one-shot requests from the menu. Both flags are
             // cleared after all steps below, whether or not they ran.
@@ -699,18 +699,18 @@ namespace MiveMex.Components
 
             Menu_AppendSeparator(menu);
 
-            Menu_AppendItem(menu, "Internalise-Delete", _SwitchInternalise);
-            Menu_AppendItem(menu, "Bake-Reference", _SwitchBakeRef);
+            Menu_AppendItem(menu, "Internalise-Delete", _Internalise);
+            Menu_AppendItem(menu, "Bake-Reference", _BakeRef);
 
             Menu_AppendSeparator(menu);
 
-            var item2 = Menu_AppendItem(menu, "Remove Duplicates", _SwitchRemoveDuplicates);
-            var item3 = Menu_AppendItem(menu, "Remove References When Internalising", _SwitchRemoveReferenceWhenInternalising);
-            var item4 = Menu_AppendItem(menu, "Disable Preview When Internalising", _SwitchHideParam);
+            var removeDupsItem = Menu_AppendItem(menu, "Remove Duplicates", _SwitchRemoveDuplicates);
+            var removeReferencesItem = Menu_AppendItem(menu, "Remove References When Internalising", _SwitchRemoveReferenceWhenInternalising);
+            var disablePreviewItem = Menu_AppendItem(menu, "Disable Preview When Internalising", _SwitchHideParam);
 
-            item2.Checked = removeDups;
-            item3.Checked = removeReferenceWhenInternalising;
-            item4.Checked = disablePreviewWhenInternalising;
+            removeDupsItem.Checked = removeDups;
+            removeReferencesItem.Checked = removeReferenceWhenInternalising;
+            disablePreviewItem.Checked = disablePreviewWhenInternalising;
         }
 
         public void _SwitchRemoveDuplicates(object sender, EventArgs e)
@@ -734,14 +734,14 @@ namespace MiveMex.Components
             ExpireSolution(true);
         }
 
-        public void _SwitchInternalise(object sender, EventArgs e)
+        public void _Internalise(object sender, EventArgs e)
         {
             pre_Internalise = true;
 
             ExpireSolution(true);
         }
 
-        public void _SwitchBakeRef(object sender, EventArgs e)
+        public void _BakeRef(object sender, EventArgs e)
         {
             pre_BakeRef = true;
 
