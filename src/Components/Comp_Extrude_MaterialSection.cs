@@ -100,11 +100,9 @@ namespace MiveMex.Components
                 Brep extruded = Surface.CreateExtrusion(moved, extrudeVector).
                     ToBrep().CapPlanarHoles(tol);
 
-                MaterialBrep material = new MaterialBrep(extruded, profile.MaterialName,
-                    profile.Color, scaleFactor, tol);
-
                 // Add Output to list
-                materialBreps.Add(material);
+                materialBreps.Add(new MaterialBrep(extruded, profile.MaterialName,
+                    profile.Color, scaleFactor, tol));
             }
             DA.SetDataList(0, materialBreps);
         }

@@ -48,8 +48,7 @@ namespace MiveMex.Components
             // NAMING CORRECTIONS
             for(int i = 0; i < specificMaterialNames.Count; i++)
             {
-                var name = specificMaterialNames[i];
-                specificMaterialNames[i] = name.ToLower();
+                specificMaterialNames[i] = specificMaterialNames[i].ToLower();
             }
 
             // LOOK FOR BREPS

@@ -173,14 +173,12 @@ namespace MiveMex.Components
 
                     }
 
-                    GridLine temp = new GridLine(
+                    outLines.Add(new GridLine(
                         offsetCrv,
                         startInf,
                         endInf,
                         unitScaleFactor,
-                        absTol);
-
-                    outLines.Add(temp);
+                        absTol));
                     tempDist += dist;
                 }
             }

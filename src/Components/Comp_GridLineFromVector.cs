@@ -149,15 +149,13 @@ namespace MiveMex.Components
                 {
                     Point3d newPoint = point + tempMove;
 
-                    GridLine temp = new GridLine(
+                    outLines.Add(new GridLine(
                         direction,
                         newPoint,
                         startInf,
                         endInf,
                         unitScaleFactor,
-                        absTol);
-
-                    outLines.Add(temp);
+                        absTol));
 
                     tempMove += moveVec;
                 }

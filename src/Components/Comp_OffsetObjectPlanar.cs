@@ -77,8 +77,7 @@ namespace MiveMex.Components
             {
                 // Transform returns the moved goo, so the list can be rebuilt with the output in
                 // the same order as the input. A duplicate is moved, so the input stays unchanged.
-                var objOut = objRef.DuplicateGeometry().Transform(translation);
-                objRefsOutput.Add(objOut);
+                objRefsOutput.Add(objRef.DuplicateGeometry().Transform(translation));
             }
 
             DA.SetDataList(0, objRefsOutput);

@@ -107,8 +107,7 @@ namespace MiveMex.Components
                 // Maps the source plane onto the grid point frame, so the object's local X follows
                 // the row or column vector.
                 var geoTransform = Transform.PlaneToPlane(geoPlane, targetPlane);
-                var movedGeo = geo.DuplicateGeometry();
-                movedGeo = movedGeo.Transform(geoTransform);
+                var movedGeo = geo.DuplicateGeometry().Transform(geoTransform);
                 orientedGeo.Add(movedGeo);
                 // if there are other copies to make
                 foreach (double zTranslation in zs)
@@ -116,9 +115,8 @@ namespace MiveMex.Components
                     // Heights are applied along the Y axis of the target plane, not along world Z;
                     // each value is an offset from the placed object.
                     var zMove = Transform.Translation(yVect * zTranslation);
-                    var triplicateGeo = movedGeo.DuplicateGeometry();
-                    triplicateGeo = triplicateGeo.Transform(zMove);
-                    orientedGeo.Add(triplicateGeo);
+                    var heightCopy = movedGeo.DuplicateGeometry().Transform(zMove);
+                    orientedGeo.Add(heightCopy);
                 }
             }
             // 4. SET THE OUTPUT

@@ -128,7 +128,7 @@ namespace MiveMex.Components
                     // different source planes can get different Y axes along the same pair.
                     if (!isYVectForNewAxis) yVect = Vector3d.CrossProduct(geoPlane.ZAxis, lineDir);
 
-                    // 3.	DERIVE THE ORIENTATION PLANE
+                    // DERIVE THE ORIENTATION PLANE
                     var targetPlane = new Plane(anchorPt, lineDir, yVect);
 
                     var geoTransform = Transform.PlaneToPlane(geoPlane, targetPlane);
@@ -142,8 +142,8 @@ namespace MiveMex.Components
                         // The offset runs along the Y axis of the target plane; for example, a
                         // value of 3 with a Y of (0,0,1) lifts the copy 3 units.
                         var upwardsMove = Transform.Translation(yVect * zTranslation);
-                        var copiedDupGeo = movedGeo.DuplicateGeometry().Transform(upwardsMove);
-                        orientedGeo.Add(copiedDupGeo);
+                        var heightCopy = movedGeo.DuplicateGeometry().Transform(upwardsMove);
+                        orientedGeo.Add(heightCopy);
                     }
                 }
             }

@@ -96,17 +96,15 @@ namespace MiveMex.Components
                 // So without a Y input the object is only moved and turned about its own Z axis.
                 if (!isYVectForNewAxis) targetPlane = new Plane(pointOnXY, xVect, yVect);
                 var geoTransform = Transform.PlaneToPlane(geoPlane, targetPlane);
-                var moveGeo = geo.DuplicateGeometry();
-                moveGeo = moveGeo.Transform(geoTransform);
-                orientedGeo.Add(moveGeo);
+                var movedGeo = geo.DuplicateGeometry().Transform(geoTransform);
+                orientedGeo.Add(movedGeo);
                 foreach (double zTranslation in zs)
                 {
                     // yVect is unitized only when it comes from the input; a computed cross
                     // product keeps its own length, which scales the height offsets.
                     var zMove = Transform.Translation(yVect * zTranslation);
-                    var triplicateGeo = moveGeo.DuplicateGeometry();
-                    triplicateGeo = triplicateGeo.Transform(zMove);
-                    orientedGeo.Add(triplicateGeo);
+                    var heightCopy = movedGeo.DuplicateGeometry().Transform(zMove);
+                    orientedGeo.Add(heightCopy);
                 }
             }
             // 4. SET THE OUTPUT

@@ -65,7 +65,7 @@ namespace MiveMex.Components
 
             // GetBoundingBox(true) asks for an accurate box, so the extended line crosses every
             // brep it can reach.
-            foreach (var mfBreps in fromBreps) boundingAll.Union(mfBreps.GetBoundingBox(true));
+            foreach (var fromBrep in fromBreps) boundingAll.Union(fromBrep.GetBoundingBox(true));
             foreach (var toBrep in toBreps) boundingAll.Union(toBrep.GetBoundingBox(true));
 
             line.ExtendThroughBox(boundingAll);
@@ -78,8 +78,8 @@ namespace MiveMex.Components
 
             foreach (var fromB in fromBreps)
             {
-                // Only the intersection points decide the filter; the success flag is ignored.
-                bool success = Rhino.Geometry.Intersect.Intersection.CurveBrep(intersectionLine, fromB.Brep, tolerance, out Curve[] _, out Point3d[] intPts);
+                // Only the intersection points decide the filter; the returned flag is ignored.
+                Rhino.Geometry.Intersect.Intersection.CurveBrep(intersectionLine, fromB.Brep, tolerance, out Curve[] _, out Point3d[] intPts);
 
                 if (intPts.Any()) intersectingFromBreps.Add(fromB);
             }
@@ -89,7 +89,7 @@ namespace MiveMex.Components
 
             foreach (var toB in toBreps)
             {
-                bool success = Rhino.Geometry.Intersect.Intersection.CurveBrep(intersectionLine, toB, tolerance, out Curve[] _, out Point3d[] intPts);
+                Rhino.Geometry.Intersect.Intersection.CurveBrep(intersectionLine, toB, tolerance, out Curve[] _, out Point3d[] intPts);
 
                 if (intPts.Any()) intersectingToBreps.Add(toB);
             }
@@ -106,17 +106,17 @@ namespace MiveMex.Components
             {
                 // The target plane is oriented with world X as its reference direction. Target
                 // breps that give no plane are skipped.
-                bool success = Utils_Brep.BrepPlacementPlaneAtIntersection(toBrep, intersectionLine, Vector3d.XAxis, false, out var toPlane, tolerance);
+                bool hasToPlane = Utils_Brep.BrepPlacementPlaneAtIntersection(toBrep, intersectionLine, Vector3d.XAxis, false, out var toPlane, tolerance);
 
-                if (!success) continue;
+                if (!hasToPlane) continue;
 
                 foreach (var fromB in intersectingFromBreps)
                 {
                     // The source plane is aligned to the target plane's X axis, so the placed
                     // brep's orientation follows the target face.
-                    bool success2 = Utils_Brep.BrepPlacementPlaneAtIntersection(fromB.Brep, intersectionLine, toPlane.XAxis, true, out var fromPlane, tolerance);
+                    bool hasFromPlane = Utils_Brep.BrepPlacementPlaneAtIntersection(fromB.Brep, intersectionLine, toPlane.XAxis, true, out var fromPlane, tolerance);
 
-                    if (!success2) continue;
+                    if (!hasFromPlane) continue;
 
                     // One transform per pair of source and target breps; planes and moving lines
                     // are recorded for each successful pair.

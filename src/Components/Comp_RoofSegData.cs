@@ -52,8 +52,7 @@ namespace MiveMex.Components
 
             // Convert and output
             var roofSegData = new GH_RoofSegData(new RoofSegData(roofSegIndex, roofSegAngle));
-            var result = new List<GH_RoofSegData> { roofSegData };
-            DA.SetDataList(0, result);
+            DA.SetDataList(0, new List<GH_RoofSegData> { roofSegData });
         }
     }
 }

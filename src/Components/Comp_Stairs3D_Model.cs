@@ -60,9 +60,7 @@ namespace MiveMex.Components
             {
                 if(stairs.HasStairDesign)
                 {
-                    Stairs3D stairs3D = new Stairs3D(stairs, absoluteTol);
-                    
-                    stairs3DList.Add(stairs3D);
+                    stairs3DList.Add(new Stairs3D(stairs, absoluteTol));
                 }
             }
             

@@ -55,7 +55,7 @@ namespace MiveMex.Components
             Vector3d upVector = Vector3d.Unset;
             Plane profilePlane_input = Plane.Unset;
 
-            bool railcurves = DA.GetDataList(0, railCurves);
+            bool hasRailCurves = DA.GetDataList(0, railCurves);
             bool profileOk = DA.GetData(1, ref profileSection);
             bool hasUpVector = DA.GetData(2, ref upVector);
             bool hasPlane = DA.GetData(3, ref profilePlane_input);
@@ -63,12 +63,12 @@ namespace MiveMex.Components
             bool shouldCont = true;
             // Without rails or a profile nothing is output, and each missing input gets its own
             // warning.
-            if (!railcurves || !profileOk)
+            if (!hasRailCurves || !profileOk)
             {
                 shouldCont = false;
             }
 
-            if (!railcurves)
+            if (!hasRailCurves)
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Rail Curve parameter is empty or not valid.");
             }
@@ -104,8 +104,7 @@ namespace MiveMex.Components
                 // added.
                 Curve railCurve = Utils_Curve.CorrectRailCurve(railCurves[n]);
 
-                var brepsToAdd = Utils_Brep.Sweep_CustomSegmented(railCurve, upVector, profileSection, scaleFactor, modelTol);
-                mBrepsOut.AddRange(brepsToAdd);
+                mBrepsOut.AddRange(Utils_Brep.Sweep_CustomSegmented(railCurve, upVector, profileSection, scaleFactor, modelTol));
             }
             DA.SetDataList(0, mBrepsOut);
         }
