@@ -23,43 +23,42 @@ namespace MiveMex
         //Intersection in both lines
         public static bool DoesIntersectWithRay(Bounds2d bounds, Line line, double tol)
         {
-            double lineParam, lineParam0;
-            var hit0 = Intersection.LineLine(bounds.lines[0], line, out lineParam, out lineParam0, tol, false);
-            // lineParam is on the diagonal and must lie on its segment; lineParam0 is on the ray
-            // and must be at or past its start.
-            bool isOnLine1 = 0 <= lineParam && lineParam <= 1;
-            bool isOnLine0 = lineParam0 >= 0;
+            double diagonalParam, rayParam;
+            var hit0 = Intersection.LineLine(bounds.lines[0], line, out diagonalParam, out rayParam, tol, false);
+            // The hit must lie on the diagonal segment and at or past the start of the ray.
+            bool isOnDiagonal = 0 <= diagonalParam && diagonalParam <= 1;
+            bool isOnRay = rayParam >= 0;
 
-            if (hit0 && isOnLine0 && isOnLine1)
+            if (hit0 && isOnRay && isOnDiagonal)
             {
                 return true;
             }
 
-            var hit1 = Intersection.LineLine(bounds.lines[1], line, out lineParam, out lineParam0, tol, false);
-            isOnLine1 = 0 <= lineParam && lineParam <= 1;
-            isOnLine0 = lineParam0 >= 0;
-            return hit1 && isOnLine0 && isOnLine1;
+            var hit1 = Intersection.LineLine(bounds.lines[1], line, out diagonalParam, out rayParam, tol, false);
+            isOnDiagonal = 0 <= diagonalParam && diagonalParam <= 1;
+            isOnRay = rayParam >= 0;
+            return hit1 && isOnRay && isOnDiagonal;
         }
 
         //Intersection in negative both lines
         public static bool DoesIntersectWithRay_Negative(Bounds2d bounds, Line line, double tol)
         {
-            double lineParam, lineParam0;
-            var hit0 = Intersection.LineLine(bounds.lines[0], line, out lineParam, out lineParam0, tol, false);
-            bool isOnLine1 = 0 <= lineParam && lineParam <= 1;
+            double diagonalParam, rayParam;
+            var hit0 = Intersection.LineLine(bounds.lines[0], line, out diagonalParam, out rayParam, tol, false);
+            bool isOnDiagonal = 0 <= diagonalParam && diagonalParam <= 1;
             // Same test on the backward half of the ray: the hit must be at or before the line
             // start.
-            bool isOnLine0 = lineParam0 <= 0;
+            bool isOnRay = rayParam <= 0;
 
-            if (hit0 && isOnLine0 && isOnLine1)
+            if (hit0 && isOnRay && isOnDiagonal)
             {
                 return true;
             }
 
-            var hit1 = Intersection.LineLine(bounds.lines[1], line, out lineParam, out lineParam0, tol, false);
-            isOnLine1 = 0 <= lineParam && lineParam <= 1;
-            isOnLine0 = lineParam0 <= 0;
-            return hit1 && isOnLine0 && isOnLine1;
+            var hit1 = Intersection.LineLine(bounds.lines[1], line, out diagonalParam, out rayParam, tol, false);
+            isOnDiagonal = 0 <= diagonalParam && diagonalParam <= 1;
+            isOnRay = rayParam <= 0;
+            return hit1 && isOnRay && isOnDiagonal;
         }
     }
 }

@@ -18,7 +18,7 @@ public class Folder_Library
     /// <summary>
     /// Throws when this class is first used if Grasshopper has no user object folder.
     /// </summary>
-    public static readonly string MainLibraryPath = Path.Combine(Folders.UserObjectFolders[0], "Arch_Library");
+    public static readonly string MainLibraryPath = Path.Combine(Folders.UserObjectFolders[0], GH_Custom.Serialization.Keys._MainLibraryName);
 
 
     // Get path from the first component input. 

@@ -420,18 +420,18 @@ namespace MiveMex
                 {
                     //For colinearity ensure that lines are reachable
                     //parameters for line1
-                    double[] par_1 = new double[] { fromParam0on1, toParam0on1, 0, 1 };
-                    System.Array.Sort(par_1);
+                    double[] paramsOnLine1 = new double[] { fromParam0on1, toParam0on1, 0, 1 };
+                    System.Array.Sort(paramsOnLine1);
 
                     //One param of the line0 must be 0.0 and the other 1.0
-                    if (!ConnectColinearLines(par_1, fromParam0on1, toParam0on1, isStart0, isStart1))
+                    if (!ConnectColinearLines(paramsOnLine1, fromParam0on1, toParam0on1, isStart0, isStart1))
                     {
                         return false;
                     }
 
                     // Joins collinear lines at the middle of the inner two parameters, e.g. sorted
                     // {0, 1, 1.4, 2} gives 1.2.
-                    param1 = (par_1[1] + par_1[2]) / 2;
+                    param1 = (paramsOnLine1[1] + paramsOnLine1[2]) / 2;
                     var pt = line1.Line.PointAt(param1);
                     param0 = line0.Line.ClosestParameter(pt);
 
@@ -443,7 +443,7 @@ namespace MiveMex
                 }
             }
             // isTrim here means the parameter falls inside the segment; the overloads below set it
-            // the same way through !isTrim.
+            // the same way through !isExtension.
             bool isTrim0 = 0 <= param0 && param0 <= 1;
             bool isTrim1 = 0 <= param1 && param1 <= 1;
 
@@ -487,14 +487,14 @@ namespace MiveMex
                     {
                         //For colinearity ensure that lines are reachable
                         //parameters for line1
-                        double[] par_1 = new double[] { fromParam0on1, toParam0on1, 0, 1 };
-                        System.Array.Sort(par_1);
+                        double[] paramsOnLine1 = new double[] { fromParam0on1, toParam0on1, 0, 1 };
+                        System.Array.Sort(paramsOnLine1);
 
 
                         //One param of the line0 must be 0.0 and the other 1.0
-                        if ((par_1[0] == 0 && par_1[3] != 1) || (par_1[0] != 0 && par_1[3] == 1))
+                        if ((paramsOnLine1[0] == 0 && paramsOnLine1[3] != 1) || (paramsOnLine1[0] != 0 && paramsOnLine1[3] == 1))
                         {
-                            param1 = (par_1[1] + par_1[2]) / 2;
+                            param1 = (paramsOnLine1[1] + paramsOnLine1[2]) / 2;
                             var pt = line1.Line.PointAt(param1);
                             param0 = line0.Line.ClosestParameter(pt);
                         }
@@ -512,14 +512,14 @@ namespace MiveMex
                 }
             }
 
-            bool isTrim0 = param0 < 0 || param0 > 1;
-            bool isTrim1 = param1 < 0 || param1 > 1;
+            bool isExtension0 = param0 < 0 || param0 > 1;
+            bool isExtension1 = param1 < 0 || param1 > 1;
 
             // When trimBoth is set, a join that needs an extension is rejected.
-            if (trimBoth && (isTrim0 || isTrim1)) { return false; }
+            if (trimBoth && (isExtension0 || isExtension1)) { return false; }
 
-            args0 = new ConnectionArgs(param0, !isTrim0);
-            args1 = new ConnectionArgs(param1, !isTrim1);
+            args0 = new ConnectionArgs(param0, !isExtension0);
+            args1 = new ConnectionArgs(param1, !isExtension1);
 
             //After connection all params are in 0 to 1 range
             return true;
@@ -553,16 +553,16 @@ namespace MiveMex
                 {
                     //For colinearity ensure that lines are reachable
                     //parameters for line1
-                    double[] par_1 = new double[] { fromParam0on1, toParam0on1, 0, 1 };
-                    System.Array.Sort(par_1);
+                    double[] paramsOnLine1 = new double[] { fromParam0on1, toParam0on1, 0, 1 };
+                    System.Array.Sort(paramsOnLine1);
 
                     //One param of the line0 must be 0.0 and the other 1.0
-                    if (!ConnectColinearLines(par_1, fromParam0on1, toParam0on1, isStart0, isStart1))
+                    if (!ConnectColinearLines(paramsOnLine1, fromParam0on1, toParam0on1, isStart0, isStart1))
                     {
                         return false;
                     }
 
-                    param1 = (par_1[1] + par_1[2]) / 2;
+                    param1 = (paramsOnLine1[1] + paramsOnLine1[2]) / 2;
                     var pt = line1.Line.PointAt(param1);
                     param0 = line0.Line.ClosestParameter(pt);
 
@@ -574,20 +574,20 @@ namespace MiveMex
                 }
             }
 
-            bool isTrim0 = (param0 < 0 || param0 > 1);
-            bool isTrim1 = (param1 < 0 || param1 > 1);
+            bool isExtension0 = (param0 < 0 || param0 > 1);
+            bool isExtension1 = (param1 < 0 || param1 > 1);
 
             // isTrimOnly forbids extending that line, so a parameter outside 0..1 fails.
-            if (isTrimOnly0 & isTrim0) { return false; }
+            if (isTrimOnly0 & isExtension0) { return false; }
             if (isStart0 & param0 > 1) { return false; }
             if (!isStart0 & param0 < 0) { return false; }
-            if (isTrimOnly1 & isTrim1) { return false; }
+            if (isTrimOnly1 & isExtension1) { return false; }
             if (isStart1 & param1 > 1) { return false; }
             if (!isStart1 & param1 < 0) { return false; }
 
             //return result 
-            args0 = new ConnectionArgs(param0, !isTrim0);
-            args1 = new ConnectionArgs(param1, !isTrim1);
+            args0 = new ConnectionArgs(param0, !isExtension0);
+            args1 = new ConnectionArgs(param1, !isExtension1);
             
 
             //After connection all params are in 0 to 1 range
@@ -654,11 +654,11 @@ namespace MiveMex
 
             // The shift is toward direction × Z, the right side in plan; a negative distance
             // offsets to the left.
-            Vector3d tan = Vector3d.CrossProduct(line.Direction, Vector3d.ZAxis);
-            tan.Unitize();
-            tan *= distance;//X Side
+            Vector3d offsetVector = Vector3d.CrossProduct(line.Direction, Vector3d.ZAxis);
+            offsetVector.Unitize();
+            offsetVector *= distance;//X Side
 
-            Transform xform = Rhino.Geometry.Transform.Translation(tan);
+            Transform xform = Rhino.Geometry.Transform.Translation(offsetVector);
             line.Transform(xform);//Firsttransformation
             return line;
         }

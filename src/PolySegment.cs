@@ -67,16 +67,15 @@ namespace MiveMex
         {
             // Segments are taken in list order, so the chains are expected to run end to start one
             // after another.
-            var lst = customPolylines.SelectMany(x => x.Segments).ToArray();
-            _segments.AddRange(lst);
+            _segments.AddRange(customPolylines.SelectMany(x => x.Segments));
             _lineAtStart = customPolylines[0].LineAtStart;
             _lineAtEnd = customPolylines.Last().LineAtEnd;
 
-            var b = customPolylines[0].Bounds;
+            var bounds = customPolylines[0].Bounds;
 
-            for (int i = 1; i < customPolylines.Count; i++) b.Union(customPolylines[i].Bounds);
+            for (int i = 1; i < customPolylines.Count; i++) bounds.Union(customPolylines[i].Bounds);
 
-            _bounds = b;
+            _bounds = bounds;
             _isValid = true;
         }
         #endregion
@@ -510,8 +509,7 @@ namespace MiveMex
             for (int i = 0; i < Segments.Count; i++)
             {
                 var subChunk = writer.CreateChunk("Segments", i);
-                var writeStatus = this[i].Write(subChunk);
-                if (!writeStatus)
+                if (!this[i].Write(subChunk))
                     return false;
             }
 
@@ -526,7 +524,7 @@ namespace MiveMex
         {
             int count = reader.GetInt32("Count");
 
-            var lst = new List<LineSegment>();
+            var segments = new List<LineSegment>();
 
             for (int i = 0; i < count; i++)
             {
@@ -539,7 +537,7 @@ namespace MiveMex
                     if (!seg_i.Read(subChunk))
                         return false;
 
-                    lst.Add(seg_i);
+                    segments.Add(seg_i);
                 }
 
                 else
@@ -549,10 +547,10 @@ namespace MiveMex
 
             }
 
-            // A stored count of zero leaves lst empty, and lst[0] then throws.
-            _segments = lst;
-            _lineAtStart = new Line(lst[0].Line.From, -lst[0].Line.UnitTangent);
-            _lineAtEnd = new Line(lst.Last().Line.To, lst.Last().Line.UnitTangent);
+            // A stored count of zero leaves segments empty, and segments[0] then throws.
+            _segments = segments;
+            _lineAtStart = new Line(segments[0].Line.From, -segments[0].Line.UnitTangent);
+            _lineAtEnd = new Line(segments.Last().Line.To, segments.Last().Line.UnitTangent);
 
             AssignIntervals();
             return true;

@@ -70,7 +70,7 @@ namespace MiveMex
 		PolySegment Curve_L { get; }
 		Wall2d Wall { get; }
 
-		AngularDirection2d TangentAnglularDir { get; }
+		AngularDirection2d TangentAngularDir { get; }
 		Point3d EndPoint { get; }
 		Point3d PointAtRIGHT { get; }
 		Point3d PointAtLEFT { get; }

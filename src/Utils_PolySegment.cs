@@ -16,8 +16,7 @@ public static class Utils_PolySegment
         // Return a copy when distance = 0 is given. 
         if (distance == 0)
         {
-            var tempSeg = lines.Select(x => new LineSegment(x)).ToList();
-            return PolySegment.ProducePolySegmentCurve(tempSeg, out offsetPolySegmentCurve, logger, tol);
+            return PolySegment.ProducePolySegmentCurve(lines.Select(x => new LineSegment(x)).ToList(), out offsetPolySegmentCurve, logger, tol);
         }
 
         // Offset the segments
@@ -36,16 +35,16 @@ public static class Utils_PolySegment
         LineSegment last = segs.Last();
 
         // Connect subsequent segments
-        int maxIterations = 0;
+        int iterationCount = 0;
         int itemsCount = segs.Count;
         List<ConnectionArgs> from;
         List<ConnectionArgs> to;
 
         // Bounded by the original segment count so repeated removals cannot loop forever; the
         // final from and to lists are those of the last call.
-        while (LineSegment.ConnectChainedSegments(segs, isClosed, tol, out from, out to) && maxIterations < itemsCount)
+        while (LineSegment.ConnectChainedSegments(segs, isClosed, tol, out from, out to) && iterationCount < itemsCount)
         {
-            maxIterations++;
+            iterationCount++;
         }
 
         if (!isClosed)

@@ -155,15 +155,15 @@ namespace MiveMex
         var l1 = intersects[0];
         var l2 = intersects[1];
 
-        // This is a horizontal line through pt. The intersections are unbounded, so a and c are
-        // signed positions along it measured from pt.
+        // This is a horizontal line through pt. The intersections are unbounded, so crossing1 and
+        // crossing2 are signed positions along it measured from pt.
         var scanLine = new Line(pt, Vector3d.XAxis);
 
-        Intersection.LineLine(scanLine, l1, out var a, out var b, tol, false);
-        Intersection.LineLine(scanLine, l2, out var c, out b, tol, false);
+        Intersection.LineLine(scanLine, l1, out var crossing1, out var edgeParam, tol, false);
+        Intersection.LineLine(scanLine, l2, out var crossing2, out edgeParam, tol, false);
         // The point counts as inside when the two edge crossings fall on opposite sides of pt, or
         // when either crossing is exactly at pt.
-        if ((a <= 0 && c >= 0) || (a >= 0 && c <= 0))
+        if ((crossing1 <= 0 && crossing2 >= 0) || (crossing1 >= 0 && crossing2 <= 0))
           return true;
 
         return false;
@@ -416,9 +416,8 @@ namespace MiveMex
           var success = true;
           for (int i = 1; i < OffsetCurves.Count - 1; i++)
           {
-            var res = PolySegment.ConnectPolyCurve(OffsetCurves[i], tempEndcurve, wallEnd.IsStart, true, wallEnd.IsStart, _tol.dim,
-              out var connA0, out var connB0);
-            if (!res)
+            if (!PolySegment.ConnectPolyCurve(OffsetCurves[i], tempEndcurve, wallEnd.IsStart, true, wallEnd.IsStart, _tol.dim,
+              out var offsetCurveArgs, out var endCurveArgs))
             {
               // On failure the partial results are cleared and the end falls through to the
               // straight-end path below.
@@ -429,8 +428,8 @@ namespace MiveMex
               break;
             }
 
-            OffsetCurves[i].PerformConnection(connA0, wallEnd.IsStart);
-            tempEndcurve.Split(connB0, out var splitCurve, out tempEndcurve);
+            OffsetCurves[i].PerformConnection(offsetCurveArgs, wallEnd.IsStart);
+            tempEndcurve.Split(endCurveArgs, out var splitCurve, out tempEndcurve);
             WallEndPolylines.Add(splitCurve);
           }
 
@@ -556,17 +555,17 @@ namespace MiveMex
     /// <returns></returns>
     public static List<string> ParseMaterials(List<string> Materials)
     {
-      List<string> _names = new List<string>();
+      List<string> names = new List<string>();
       foreach (var text in Materials)
       {
         // For example, "a, b" gives "a" and "b". Spaces are removed inside names as well, and
         // empty entries are kept.
-        var _t = text.Split(new char[] { ',' });
-        _names.AddRange(_t);
+        var parts = text.Split(new char[] { ',' });
+        names.AddRange(parts);
       }
 
-      _names = _names.Select(x => x.Replace(" ", "")).ToList();
-      return _names;
+      names = names.Select(x => x.Replace(" ", "")).ToList();
+      return names;
     }
 
     /// <summary>
@@ -586,22 +585,21 @@ namespace MiveMex
       // As an example, the texts "100,200" give a total thickness of 300. With centerLocation 0
       // the offsets are -150, -50, 150. With a negative centerLocation they are 0, 100, 300. With
       // a positive one they are -300, -100, 0, the reversed and negated list.
-      List<string> _texts = new List<string>();
+      List<string> texts = new List<string>();
       foreach (var text in ThicknessTexts)
       {
-        var _t = text.Split(new char[] { ',' });
-        _texts.AddRange(_t);
+        var parts = text.Split(new char[] { ',' });
+        texts.AddRange(parts);
       }
 
-      var count = _texts.Count;
-      var _vals = new List<double>();
+      var count = texts.Count;
+      var nonZeroThicknesses = new List<double>();
       var thickness = 0.0;
 
       for (int i = 0; i < count; i++)
       {
-        var text = _texts[i];
-        var checkPass = double.TryParse(text, out var _val);
-        if (!checkPass)
+        var text = texts[i];
+        if (!double.TryParse(text, out var value))
         {
           logger.AddLog(LogType.Error, 0, "Thickness value: \"" + text + "\" is invalid.");
           return false;
@@ -610,19 +608,19 @@ namespace MiveMex
         {
           // A zero entry is skipped with a warning. If every entry is zero there is a single
           // offset and no layer.
-          if (_val == 0.0)
+          if (value == 0.0)
           {
             logger.AddLog(LogType.Warning, 0, "Thickness value 0 is neglected.");
           }
           else
           {
-            thickness += _val;
-            _vals.Add(_val);
+            thickness += value;
+            nonZeroThicknesses.Add(value);
           }
         }
       }
 
-      thicknesses = _vals.ToArray();
+      thicknesses = nonZeroThicknesses.ToArray();
       count = thicknesses.Length;
       offsetDistances = new double[count + 1];
       offsetDistances[0] = centerLocation == 0 ? -thickness / 2 : 0;
@@ -673,50 +671,50 @@ namespace MiveMex
 
       //Polish a curve by merging the duplicate linear segments
       {
-        var segment = curve.DuplicateSegments().ToList();
-        var linearSegment = segment.Select(x => x.IsLinear(tol.dim)).ToList();
-        for (int i = 0; i < segment.Count - 1; i++)
+        var segments = curve.DuplicateSegments().ToList();
+        var isSegmentLinear = segments.Select(x => x.IsLinear(tol.dim)).ToList();
+        for (int i = 0; i < segments.Count - 1; i++)
         {
-          if (!linearSegment[i] || !linearSegment[i + 1])
+          if (!isSegmentLinear[i] || !isSegmentLinear[i + 1])
             continue;
-          var t1 = segment[i].TangentAtStart;
+          var t1 = segments[i].TangentAtStart;
           // Only segments running in the same direction are merged. IsParallelTo returns 1 for
           // parallel and -1 for antiparallel, and antiparallel segments are left alone.
-          if (t1.IsParallelTo(segment[i + 1].TangentAtStart) != 1)
+          if (t1.IsParallelTo(segments[i + 1].TangentAtStart) != 1)
             continue;
 
-          segment[i].SetEndPoint(segment[i + 1].PointAtEnd);
-          segment.RemoveAt(i + 1);
-          linearSegment.RemoveAt(i + 1);
+          segments[i].SetEndPoint(segments[i + 1].PointAtEnd);
+          segments.RemoveAt(i + 1);
+          isSegmentLinear.RemoveAt(i + 1);
         }
 
         // On a closed curve the last and first segments meet as well, so they are merged when
         // collinear.
-        if (closed && linearSegment.First() && linearSegment.Last())
+        if (closed && isSegmentLinear.First() && isSegmentLinear.Last())
         {
-          var t1 = segment.First().TangentAtStart;
-          if(t1.IsParallelTo(segment.Last().TangentAtStart) == 1)
+          var t1 = segments.First().TangentAtStart;
+          if(t1.IsParallelTo(segments.Last().TangentAtStart) == 1)
           {
-            segment[0].SetStartPoint(segment.Last().PointAtStart);
-            segment.Remove(segment.Last());
-            linearSegment.Remove(linearSegment.Last());
+            segments[0].SetStartPoint(segments.Last().PointAtStart);
+            segments.Remove(segments.Last());
+            isSegmentLinear.Remove(isSegmentLinear.Last());
           }
         }
 
 
-        var first = segment.First().PointAtStart;
-        var startZ = first.Z;
-        foreach (var crv in segment)
+        var vertex = segments.First().PointAtStart;
+        var startZ = vertex.Z;
+        foreach (var crv in segments)
         {
           Line[] segLine;
           if (crv.IsLinear(tol.dim))
           {
             var wallline = new Line(crv.PointAtStart, crv.PointAtEnd);
             segLine = new Line[] { wallline };
-            first = crv.PointAtEnd;
+            vertex = crv.PointAtEnd;
             // Every vertex is compared with the Z of the first start point. A drift beyond
             // tolerance rejects the curve.
-            if (Math.Abs(first.Z - startZ) > tol.dim)
+            if (Math.Abs(vertex.Z - startZ) > tol.dim)
             {
               logger.AddLog(LogType.Error, 2, "Failed: The wall base curves is not parallel to XY plane.");
               return false;
@@ -752,7 +750,7 @@ namespace MiveMex
           baseLines.AddRange(segLine);
         }
 
-        foreach (var crv in segment)
+        foreach (var crv in segments)
         {
           baseCrv.Append(crv);
         }
@@ -970,9 +968,9 @@ namespace MiveMex
         // Brep chunks share one name and are told apart by index, matching the Count written
         // alongside them.
         var chunk = breps.FindChunk("BaseBreps", i);
-        var obj = new MaterialBrep();
-        obj.Read(chunk);
-        BaseBreps.Add(obj);
+        var materialBrep = new MaterialBrep();
+        materialBrep.Read(chunk);
+        BaseBreps.Add(materialBrep);
       }
 
       _index = reader.GetInt32("Index");

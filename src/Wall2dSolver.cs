@@ -36,8 +36,8 @@ namespace MiveMex
             Curves = Curves.Where(x => x is not null).ToList();
 
             //detects curve self intersections
-            List<Curve> selfIntersectingCurves = new();
-            List<double[]> selfParametersOfSelfIntersections = new();
+            List<Curve> curvesToSplit = new();
+            List<double[]> splitParamsPerCurve = new();
             for (int i = 0; i < Curves.Count; i++)
             {
                 Curve curve = Curves[i];
@@ -48,8 +48,8 @@ namespace MiveMex
                 if (curveIntersect.Any())
                 {
                     double[] parameters = curveIntersect.Select(x => x.ParameterA).Concat(curveIntersect.Select(x => x.ParameterB)).ToArray();
-                    selfIntersectingCurves.Add(curve);
-                    selfParametersOfSelfIntersections.Add(parameters);
+                    curvesToSplit.Add(curve);
+                    splitParamsPerCurve.Add(parameters);
                 }
             }
 
@@ -71,49 +71,49 @@ namespace MiveMex
                 {
                     // Split parameters are gathered per curve, so one curve crossed by several
                     // others, or by itself, is split once with every parameter it collected.
-                    int index0 = selfIntersectingCurves.IndexOf(curve0);
+                    int index0 = curvesToSplit.IndexOf(curve0);
                     if (index0 == -1)
                     {
                         double[] parameters0 = intersectionEvents.Select(x=> x.ParameterA).ToArray();
-                        selfIntersectingCurves.Add(curve0);
-                        selfParametersOfSelfIntersections.Add(parameters0);
+                        curvesToSplit.Add(curve0);
+                        splitParamsPerCurve.Add(parameters0);
                     }
                     else
                     {
-                        selfParametersOfSelfIntersections[index0] = selfParametersOfSelfIntersections[index0].Concat(intersectionEvents.Select(x => x.ParameterA)).ToArray();
+                        splitParamsPerCurve[index0] = splitParamsPerCurve[index0].Concat(intersectionEvents.Select(x => x.ParameterA)).ToArray();
                     }
 
-                    int index1 = selfIntersectingCurves.IndexOf(curve1);
+                    int index1 = curvesToSplit.IndexOf(curve1);
                     if (index1 == -1)
                     {
                         double[] parameters1 = intersectionEvents.Select(x => x.ParameterB).ToArray();
-                        selfIntersectingCurves.Add(curve1);
-                        selfParametersOfSelfIntersections.Add(parameters1);
+                        curvesToSplit.Add(curve1);
+                        splitParamsPerCurve.Add(parameters1);
                     }
                     else
                     {
-                        selfParametersOfSelfIntersections[index1] = selfParametersOfSelfIntersections[index1].Concat(intersectionEvents.Select(x => x.ParameterB)).ToArray();
+                        splitParamsPerCurve[index1] = splitParamsPerCurve[index1].Concat(intersectionEvents.Select(x => x.ParameterB)).ToArray();
                     }
                 }
             }
 
             //splits curves at the intersections
-            if (selfIntersectingCurves.Any())
+            if (curvesToSplit.Any())
             {
                 logger.AddLog(LogType.Success, 1, "Some curves will be split.");
             }
             
             // Each collected curve is replaced by its pieces. The pieces are appended at the end
             // of Curves and are not checked again for crossings.
-            for (int i = 0; i < selfIntersectingCurves.Count; i++)
+            for (int i = 0; i < curvesToSplit.Count; i++)
             {
                 try
                 {
-                    Curve curveToSplit = selfIntersectingCurves[i];
+                    Curve curveToSplit = curvesToSplit[i];
                     // Repeated parameters are merged, and domain ends are removed so no
                     // zero-length piece is made at an end. The result is sorted ascending. For
                     // example, {2.0, 0.0, 2.0, 5.0} on domain [0,10] becomes {2.0, 5.0}.
-                    double[] splitParams = selfParametersOfSelfIntersections[i].
+                    double[] splitParams = splitParamsPerCurve[i].
                         Distinct().Where(x => x != curveToSplit.Domain[0] & x != curveToSplit.Domain[1]).
                         OrderBy(x => x).ToArray();
 
@@ -259,7 +259,7 @@ namespace MiveMex
                     OrderBy(x => x.sortTotal).ThenBy(x => x.sortX).ToList();
             while (wallEndsNotSolved.Any())
             {
-                IWallEnd iterator = wallEndsNotSolved[0];
+                IWallEnd seedWallEnd = wallEndsNotSolved[0];
                 wallEndsNotSolved.RemoveAt(0);
 
                 List<IWallEnd> wallEndsToSolve = new();
@@ -269,27 +269,27 @@ namespace MiveMex
                 {
                     // Because the list is sorted by sortTotal, the scan stops at the first end
                     // that falls outside tol.dim on sortTotal or sortX. With tol.dim = 0.01, an
-                    // end whose sortTotal differs from the iterator's by 0.02 stops the scan.
-                    bool endLocationFoundToBeToFar = Math.Abs(iterator.sortTotal - wallEndsNotSolved[i].sortTotal) > tol.dim ||
-                        Math.Abs(iterator.sortX - wallEndsNotSolved[i].sortX) > tol.dim;
+                    // end whose sortTotal differs from the seed end's by 0.02 stops the scan.
+                    bool endLocationFoundToBeToFar = Math.Abs(seedWallEnd.sortTotal - wallEndsNotSolved[i].sortTotal) > tol.dim ||
+                        Math.Abs(seedWallEnd.sortX - wallEndsNotSolved[i].sortX) > tol.dim;
 
                     if (endLocationFoundToBeToFar) 
                         break;
 
                     // Even when the sort keys are close, the ends must also lie within tol.dim of
                     // each other in space, or the scan stops.
-                    if (iterator.EndPoint.DistanceTo(wallEndsNotSolved[i].EndPoint) > tol.dim) 
+                    if (seedWallEnd.EndPoint.DistanceTo(wallEndsNotSolved[i].EndPoint) > tol.dim) 
                         break;
 
                     wallEndsToSolve.Add(wallEndsNotSolved[i]);
                     wallEndsNotSolved.RemoveAt(i);
                 }
 
-                // A lone end with no partner within tolerance is left unjoined. The iterator is
+                // A lone end with no partner within tolerance is left unjoined. The seed end is
                 // put first, so its EndPoint becomes the joint's shared point.
                 if (wallEndsToSolve.Any())
                 {
-                    wallEndsToSolve.Insert(0, iterator);
+                    wallEndsToSolve.Insert(0, seedWallEnd);
                     SolveEndIntersection(wallEndsToSolve, tol);
                 }
             }
@@ -303,7 +303,7 @@ namespace MiveMex
             // Each end's left side is joined to the next end's right side. The last end's left
             // side is joined to the first end's right side to close the ring.
             List<IWallEnd> orderedCCWwallEnds = wallEnds.
-                OrderBy(x => x.TangentAnglularDir.XY_X).ToList();
+                OrderBy(x => x.TangentAngularDir.XY_X).ToList();
 
             foreach (IWallEnd wallEnd in orderedCCWwallEnds)
             {
@@ -318,10 +318,10 @@ namespace MiveMex
             PolySegment finalPolyToAppend = null;
             IWallEnd firstWallEnd = orderedCCWwallEnds.First();
 
-            AngularDirection2d tangentAng = firstWallEnd.TangentAnglularDir;
+            AngularDirection2d tangentAng = firstWallEnd.TangentAngularDir;
             // Sides are not connected when the two tangents are reverse of each other within 0.1.
             // In that case the side points are only joined to the shared point by the lines below.
-            if (!tangentAng.AreReverse(lastWallEnd.TangentAnglularDir, 0.1) && PolySegment.ConnectPolyCurvesAtEnds
+            if (!tangentAng.AreReverse(lastWallEnd.TangentAngularDir, 0.1) && PolySegment.ConnectPolyCurvesAtEnds
                 (lastWallEnd.Curve_L, firstWallEnd.Curve_R,
                 lastWallEnd.IsStart, firstWallEnd.IsStart,
                 tol.dim, out ConnectionArgs argsLast, out ConnectionArgs argsFirst))
@@ -354,8 +354,8 @@ namespace MiveMex
                 IWallEnd wallEnd0 = orderedCCWwallEnds[i];
                 IWallEnd wallEnd1 = orderedCCWwallEnds[i + 1];
 
-                tangentAng = wallEnd0.TangentAnglularDir;
-                if (!tangentAng.AreReverse(wallEnd1.TangentAnglularDir, 0.1) && PolySegment.ConnectPolyCurvesAtEnds
+                tangentAng = wallEnd0.TangentAngularDir;
+                if (!tangentAng.AreReverse(wallEnd1.TangentAngularDir, 0.1) && PolySegment.ConnectPolyCurvesAtEnds
                     (wallEnd0.Curve_L, wallEnd1.Curve_R,
                     wallEnd0.IsStart, wallEnd1.IsStart,
                     tol.dim, out ConnectionArgs args0, out ConnectionArgs args1))
@@ -509,11 +509,11 @@ namespace MiveMex
 
                 else
                 {
-                    string _startString = IsStart ? " start" : " end";
-                    string currentString = DoesIntersect_E ? " doesIntersect_S is false!" : " doesIntersect_E is false!";
+                    string endName = IsStart ? " start" : " end";
+                    string failedSideText = DoesIntersect_E ? " doesIntersect_S is false!" : " doesIntersect_E is false!";
                     errorLog = "Warning: A midIntersection between wall " + _wallIndex.ToString() + " and wall " +
-                        (_wallEnd.Wall).Index.ToString() + _startString + " was invalid." +
-                        currentString + " _isOnLEFT = " + IsOnLEFT + ".";
+                        (_wallEnd.Wall).Index.ToString() + endName + " was invalid." +
+                        failedSideText + " _isOnLEFT = " + IsOnLEFT + ".";
                     
                     return false;
                 }
@@ -544,9 +544,9 @@ namespace MiveMex
                 // one test works for both sides.
                 AngularDirection2d cuttingSegmentAngularDir = new(cuttingPoint_S, cuttingPoint_E);
 
-                double angleOnCutting_S = AngularDirection2d.Angle_360(midInter0._wallEnd.TangentAnglularDir,
+                double angleOnCutting_S = AngularDirection2d.Angle_360(midInter0._wallEnd.TangentAngularDir,
                     cuttingSegmentAngularDir);
-                double angleOnCutting_E = AngularDirection2d.Angle_360(midInter1._wallEnd.TangentAnglularDir,
+                double angleOnCutting_E = AngularDirection2d.Angle_360(midInter1._wallEnd.TangentAngularDir,
                     cuttingSegmentAngularDir);
 
                 if (midInter0._isLEFT)
@@ -586,8 +586,8 @@ namespace MiveMex
                     AngularDirection2d crvAngStart = new(crvTangentStart);
                     AngularDirection2d crvAngEnd = new(crvTangentEnd);
 
-                    double angWallCrvStart = AngularDirection2d.Angle_360(wallEnd.TangentAnglularDir, crvAngStart);
-                    double angWallCrvEnd = AngularDirection2d.Angle_360(wallEnd.TangentAnglularDir, crvAngEnd);
+                    double angWallCrvStart = AngularDirection2d.Angle_360(wallEnd.TangentAngularDir, crvAngStart);
+                    double angWallCrvEnd = AngularDirection2d.Angle_360(wallEnd.TangentAngularDir, crvAngEnd);
 
                     //calculate depending on outside or inside corner
                     bool pointStartOnLeft = angWallCrvStart < 180;
@@ -608,7 +608,7 @@ namespace MiveMex
                 {
                     Vector3d tangent = wall.BaseCurve.TangentAt(param);
                     AngularDirection2d crvAngDir = new(tangent);
-                    double angWallCrv = AngularDirection2d.Angle_360(wallEnd.TangentAnglularDir, crvAngDir);
+                    double angWallCrv = AngularDirection2d.Angle_360(wallEnd.TangentAngularDir, crvAngDir);
                     // An angle under 180 between the end's tangent and the base curve's tangent
                     // puts the end on the left.
                     result = angWallCrv < 180;

@@ -11,7 +11,7 @@ namespace MiveMex
     public class WallEnd : IWallEnd
     {        
         private Wall2d _wall;    
-        private AngularDirection2d _angle_dir;
+        private AngularDirection2d _tangentAngularDir;
         private List<PolySegment> _tempPolySegmentsAtEnd = new List<PolySegment>();
         private double _sortX;
         private double _sortTotal;
@@ -28,9 +28,9 @@ namespace MiveMex
         {
             get { return _wall; }
         }        
-        public AngularDirection2d TangentAnglularDir
+        public AngularDirection2d TangentAngularDir
         {
-            get { return _angle_dir; }
+            get { return _tangentAngularDir; }
         }   
         public Point3d PointAtRIGHT { get { return Curve_R.PointAtEnd; } }
         public Point3d PointAtLEFT { get { return Curve_L.PointAtEnd; } }
@@ -48,7 +48,7 @@ namespace MiveMex
             _tempPolySegmentsAtEnd = new List<PolySegment>();
             // Negating the end tangent makes this direction point from the end back into the wall,
             // matching WallStart, which uses the start tangent unchanged.
-            _angle_dir = new AngularDirection2d(-wall.BaseCurve.TangentAtEnd);
+            _tangentAngularDir = new AngularDirection2d(-wall.BaseCurve.TangentAtEnd);
             // Rounding to tol.digits lets ends that lie within tolerance get equal sort keys, so
             // they can be grouped as meeting. For example, with 2 digits, (1.234, 5.678) gives
             // sortX 1.23 and sortTotal 1.23 + 5.68 = 6.91.
@@ -80,7 +80,7 @@ namespace MiveMex
         {
             get { return _wall; }
         }      
-        public AngularDirection2d TangentAnglularDir
+        public AngularDirection2d TangentAngularDir
         {
             get { return _tangentAngularDir; }
         }

@@ -12,16 +12,15 @@ public static class Utils_List
     /// </summary>
     public static List<IndexCouple> GetDoubleLoopIndexCouples(int count0, int count1)
     {
-        List<IndexCouple> indexCouple = new List<IndexCouple>();
+        List<IndexCouple> indexCouples = new List<IndexCouple>();
         for (int i = 0; i < count0; i++)
         {
             for (int j = 0; j < count1; j++)
             {
-                var indexes = new IndexCouple(i, j);
-                indexCouple.Add(indexes);
+                indexCouples.Add(new IndexCouple(i, j));
             }
         }
-        return indexCouple;
+        return indexCouples;
     }
 
     /// <summary>
@@ -29,7 +28,7 @@ public static class Utils_List
     /// </summary>
     public static List<IndexCouple> GetSingleLoopIndexCouples(int count)
     {
-        List<IndexCouple> indexCouple = new List<IndexCouple>();
+        List<IndexCouple> indexCouples = new List<IndexCouple>();
         List<int> ints = Enumerable.Range(0, count).ToList();
         while (ints.Any())
         {
@@ -37,11 +36,10 @@ public static class Utils_List
             ints.RemoveAt(0);
             foreach (int index in ints)
             {
-                var indexes = new IndexCouple(startIndex, index);
-                indexCouple.Add(indexes);
+                indexCouples.Add(new IndexCouple(startIndex, index));
             }
         }
-        return indexCouple;
+        return indexCouples;
     }
 
     /// <summary>

@@ -86,7 +86,7 @@ namespace MiveMex.Components.Architecture
         protected override void SolveInstance(IGH_DataAccess DA)
         {
             var baseCurves = new List<Curve>();
-            var thicknesses = new List<string>();
+            var thicknessTexts = new List<string>();
             var materials = new List<string>();
             var colors = new List<Color>();
             // Stays -1 only if input 5 yields nothing; its registered default of 0 normally
@@ -96,7 +96,7 @@ namespace MiveMex.Components.Architecture
             double height = 0;
 
             DA.GetDataList(0, baseCurves);
-            DA.GetDataList(1, thicknesses);
+            DA.GetDataList(1, thicknessTexts);
             DA.GetData(2, ref height);
             DA.GetDataList(3, materials);
             DA.GetDataList(4, colors);
@@ -109,9 +109,9 @@ namespace MiveMex.Components.Architecture
 
             Logger logger = new Logger();
 
-            // Thickness strings are parsed against the center value into per-layer inner and outer
-            // offsets; false means at least one entry could not be used.
-            bool validThicknessValues = Wall2d.GetWallThicknesses(thicknesses, centerValue, out double[] inners, out double[] outers, logger);
+            // Thickness strings are parsed against the center value into layer thicknesses and
+            // offset distances; false means at least one entry could not be used.
+            bool validThicknessValues = Wall2d.GetWallThicknesses(thicknessTexts, centerValue, out double[] layerThicknesses, out double[] offsetDistances, logger);
             // Materials are parsed before the validity check, but the parsed list is only used
             // when the thicknesses are valid.
             materials = Wall2d.ParseMaterials(materials);
@@ -125,7 +125,7 @@ namespace MiveMex.Components.Architecture
 
             // Intersections are not solved here; the output walls are joined later by the Wall
             // Model component.
-            var walls = Wall2dSolver.ProduceWalls(baseCurves, inners, outers, height, centerValue, segmentLength, materials, colors, logger, tol);
+            var walls = Wall2dSolver.ProduceWalls(baseCurves, layerThicknesses, offsetDistances, height, centerValue, segmentLength, materials, colors, logger, tol);
 
             DA.SetDataList(0, walls);
         }
