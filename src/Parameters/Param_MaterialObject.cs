@@ -89,13 +89,13 @@ namespace MiveMex.Parameters
 
             // All branches are flattened into one list because drawing does not depend on the tree
             // path; null items are skipped.
-            List<GH_MaterialObject> materialObjectsVarieties = m_data.Branches.SelectMany(x => x).Where(x => x != null).ToList();
+            List<GH_MaterialObject> materialObjects = m_data.Branches.SelectMany(x => x).Where(x => x != null).ToList();
 
             if(_previewNegativeBrepOn)
-                materialObjectsVarieties.ForEach(x => x.Value.DrawNegativeMeshes(args, displayMaterial));
+                materialObjects.ForEach(x => x.Value.DrawNegativeMeshes(args, displayMaterial));
 
             if(_previewDirectionOn)
-                materialObjectsVarieties.ForEach(x => x.Value.DrawDirectionMeshes(args, displayMaterial));
+                materialObjects.ForEach(x => x.Value.DrawDirectionMeshes(args, displayMaterial));
 
 
         }
@@ -127,17 +127,17 @@ namespace MiveMex.Parameters
             }
 
 
-            List<GH_MaterialObject> materialObjectsVarieties = m_data.Where(x => x != null).ToList();
+            List<GH_MaterialObject> materialObjects = m_data.Where(x => x != null).ToList();
 
 
             if(_previewNegativeBrepOn)
-                materialObjectsVarieties.ForEach(x => x.Value.DrawNegativeWires(args, previewColor));
+                materialObjects.ForEach(x => x.Value.DrawNegativeWires(args, previewColor));
 
             if(_previewDirectionOn)
-                materialObjectsVarieties.ForEach(x => x.Value.DrawDirectionWires(args, previewColor));
+                materialObjects.ForEach(x => x.Value.DrawDirectionWires(args, previewColor));
 
             if(_previewRefPtOn)
-                materialObjectsVarieties.ForEach(x => args.Display.DrawPoint(x.Value.Plane.Origin, PointStyle.X, 5f, previewColor));
+                materialObjects.ForEach(x => args.Display.DrawPoint(x.Value.Plane.Origin, PointStyle.X, 5f, previewColor));
 
         }
 
@@ -240,29 +240,29 @@ namespace MiveMex.Parameters
         //Read Write
         public override bool Write(GH_IO.Serialization.GH_IWriter writer)
         {
-            bool flag = base.Write(writer);
+            bool result = base.Write(writer);
             // Data mapping is stored as an int, so GH_DataMapping values must keep their numbers.
-            writer.SetInt32("data_mapping", (int)m_dataMapping);
-            writer.SetBoolean("direction_brep", _previewDirectionOn);
-            writer.SetBoolean("negative_brep", _previewNegativeBrepOn);
+            writer.SetInt32(Param_DataStructure.DataMappingKey, (int)m_dataMapping);
+            writer.SetBoolean(Param_DataStructure.DirectionBrepPreviewKey, _previewDirectionOn);
+            writer.SetBoolean(Param_DataStructure.NegativeBrepPreviewKey, _previewNegativeBrepOn);
 
-            return flag;
+            return result;
         }
 
         public override bool Read(GH_IO.Serialization.GH_IReader reader)
         {
-            bool flag = base.Read(reader);
+            bool result = base.Read(reader);
 
             // Files saved without these keys keep the defaults, which are flatten mapping and both
             // previews off.
-            if (!reader.ItemExists("negative_brep"))
-                return flag;
+            if (!reader.ItemExists(Param_DataStructure.NegativeBrepPreviewKey))
+                return result;
 
-            m_dataMapping = (GH_DataMapping)reader.GetInt32("data_mapping");
-            _previewDirectionOn = reader.GetBoolean("direction_brep");
-            _previewNegativeBrepOn = reader.GetBoolean("negative_brep");
+            m_dataMapping = (GH_DataMapping)reader.GetInt32(Param_DataStructure.DataMappingKey);
+            _previewDirectionOn = reader.GetBoolean(Param_DataStructure.DirectionBrepPreviewKey);
+            _previewNegativeBrepOn = reader.GetBoolean(Param_DataStructure.NegativeBrepPreviewKey);
 
-            return flag;
+            return result;
         }
 
     }

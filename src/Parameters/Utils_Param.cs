@@ -126,13 +126,13 @@ namespace MiveMex.Parameters
                 }
                 else
                 {
-                    Grasshopper.Kernel.IGH_Param param1 = param.Recipients[0];
-                    bool isType = CheckParamType<T>(param1);
-                    bool isFloating = CheckParamIfFloating(param1);
+                    Grasshopper.Kernel.IGH_Param recipient = param.Recipients[0];
+                    bool isType = CheckParamType<T>(recipient);
+                    bool isFloating = CheckParamIfFloating(recipient);
 
                     // The recipient must be a floating parameter of type T with this output as its
                     // only source.
-                    if (!isType || !isFloating || param1.SourceCount != 1)
+                    if (!isType || !isFloating || recipient.SourceCount != 1)
                     {
                         log = $"The parameter connected to the output of this component should be floating, {parameterType} parameter and it should not have any other source.";
                         return false;
@@ -306,11 +306,11 @@ namespace MiveMex.Parameters
 
                         removedPoints.AddRange(matchingGeometries);
 
-                        foreach (var name in matchingGeometries)
+                        foreach (var duplicate in matchingGeometries)
                         {
-                            pointParam.PersistentData.RemoveData(name);
+                            pointParam.PersistentData.RemoveData(duplicate);
 
-                            goos.Remove(name);
+                            goos.Remove(duplicate);
                         }
                     }
 
@@ -331,11 +331,11 @@ namespace MiveMex.Parameters
 
                         removedPoints.AddRange(matchingGeometries);
 
-                        foreach (var name in matchingGeometries)
+                        foreach (var duplicate in matchingGeometries)
                         {
-                            pointParam.PersistentData.RemoveData(name);
+                            pointParam.PersistentData.RemoveData(duplicate);
 
-                            goos.Remove(name);
+                            goos.Remove(duplicate);
                         }
                     }
                 }
@@ -385,26 +385,26 @@ namespace MiveMex.Parameters
             gp.AcceptNumber(false, false);
             gp.ClearDefault();
             gp.Get();
-            Rhino.Input.GetResult resul = gp.Result();
+            Rhino.Input.GetResult result = gp.Result();
 
-            if (resul != Rhino.Input.GetResult.Point)
+            if (result != Rhino.Input.GetResult.Point)
             {
                 Grasshopper.Instances.DocumentEditor.WindowState = System.Windows.Forms.FormWindowState.Normal;
                 return GhPoints;
             }
 
-            Grasshopper.Kernel.GH_PreviewUtil gH_PreviewUtil = new Grasshopper.Kernel.GH_PreviewUtil();
-            gH_PreviewUtil.WireColour = System.Drawing.Color.DarkBlue;
-            gH_PreviewUtil.Enabled = true;
-            gH_PreviewUtil.Clear();
-            gH_PreviewUtil.Redraw();
+            Grasshopper.Kernel.GH_PreviewUtil previewUtil = new Grasshopper.Kernel.GH_PreviewUtil();
+            previewUtil.WireColour = System.Drawing.Color.DarkBlue;
+            previewUtil.Enabled = true;
+            previewUtil.Clear();
+            previewUtil.Redraw();
             System.Collections.Generic.List<Rhino.DocObjects.RhinoObject> rhObjls = new System.Collections.Generic.List<Rhino.DocObjects.RhinoObject>();
-            while (resul == Rhino.Input.GetResult.Point)
+            while (result == Rhino.Input.GetResult.Point)
             {
                 var pnt = gp.Point();
                 pnts.Add(pnt);
-                gH_PreviewUtil.AddPoint(pnt);
-                gH_PreviewUtil.Redraw();
+                previewUtil.AddPoint(pnt);
+                previewUtil.Redraw();
                 Rhino.RhinoDoc.ActiveDoc.Views.Redraw();
 
                 // Each picked point is added to the document hidden, so the user sees it only
@@ -415,12 +415,12 @@ namespace MiveMex.Parameters
                 Rhino.RhinoDoc.ActiveDoc.Objects.Hide(id, true);
 
                 gp.Get();
-                resul = gp.Result();
+                result = gp.Result();
 
             }
-            gH_PreviewUtil.Clear();
-            gH_PreviewUtil.Redraw();
-            gH_PreviewUtil.Enabled = false;
+            previewUtil.Clear();
+            previewUtil.Redraw();
+            previewUtil.Enabled = false;
 
             Grasshopper.Instances.DocumentEditor.WindowState = System.Windows.Forms.FormWindowState.Normal;
             // Shows the hidden points again before they are referenced or deleted.
@@ -489,12 +489,12 @@ namespace MiveMex.Parameters
                 bool bakeRemove)
         {
             // The picks come back as plain values (below), whether or not the current data is referenced.
-            var previousLocalRef = CheckDataIfRef(PointsToGetFrom);
+            var wasReferenced = CheckDataIfRef(PointsToGetFrom);
 
             var guidls = new System.Collections.Generic.List<Guid>();
             // Internal points cannot be selected in Rhino, so they are baked temporarily and
             // deleted once picking ends.
-            if (!previousLocalRef && bakeRemove)
+            if (!wasReferenced && bakeRemove)
             {
                 foreach (var previousPoint in PointsToGetFrom)
                 {
@@ -507,11 +507,11 @@ namespace MiveMex.Parameters
             }
 
 
-            var gH_PreviewUtil = new Grasshopper.Kernel.GH_PreviewUtil();
-            gH_PreviewUtil.WireColour = System.Drawing.Color.Cyan;
-            gH_PreviewUtil.Enabled = true;
-            gH_PreviewUtil.Clear();
-            gH_PreviewUtil.Redraw();
+            var previewUtil = new Grasshopper.Kernel.GH_PreviewUtil();
+            previewUtil.WireColour = System.Drawing.Color.Cyan;
+            previewUtil.Enabled = true;
+            previewUtil.Clear();
+            previewUtil.Redraw();
 
             foreach (var goo in PointsToGetFrom)
             {
@@ -521,18 +521,18 @@ namespace MiveMex.Parameters
                 {
                     goo.LoadGeometry();
                 }
-                gH_PreviewUtil.AddPoint(goo.Value);
+                previewUtil.AddPoint(goo.Value);
             }
-            gH_PreviewUtil.Redraw();
+            previewUtil.Redraw();
 
             var Points = GetGhPoints(false)
                 .Select(x => x.Value)
                 .ToList();
-            gH_PreviewUtil.Clear();
-            gH_PreviewUtil.Redraw();
-            gH_PreviewUtil.Enabled = false;
+            previewUtil.Clear();
+            previewUtil.Redraw();
+            previewUtil.Enabled = false;
 
-            if (!previousLocalRef && bakeRemove)
+            if (!wasReferenced && bakeRemove)
             {
                 guidls.ForEach(x => Rhino.RhinoDoc.ActiveDoc.Objects.Delete(x, true));
             }
@@ -572,14 +572,14 @@ namespace MiveMex.Parameters
             (Grasshopper.Kernel.Data.GH_Structure<Grasshopper.Kernel.Types.GH_Curve> CurveStructure, bool addRemove)
         {
 
-            var previousLocalRef = CheckDataIfRef(CurveStructure);
+            var wasReferenced = CheckDataIfRef(CurveStructure);
 
             var guidls = new System.Collections.Generic.List<Guid>();
-            if (!previousLocalRef && addRemove)
+            if (!wasReferenced && addRemove)
             {
-                foreach (var previousPoint in CurveStructure)
+                foreach (var previousCurve in CurveStructure)
                 {
-                    var bkGuid = Rhino.RhinoDoc.ActiveDoc.Objects.AddCurve(previousPoint.Value);
+                    var bkGuid = Rhino.RhinoDoc.ActiveDoc.Objects.AddCurve(previousCurve.Value);
                     guidls.Add(bkGuid);
                 }
 
@@ -587,11 +587,11 @@ namespace MiveMex.Parameters
 
             }
 
-            var gH_PreviewUtil = new Grasshopper.Kernel.GH_PreviewUtil(true);
-            gH_PreviewUtil.WireColour = System.Drawing.Color.Cyan;
-            gH_PreviewUtil.Enabled = true;
-            gH_PreviewUtil.Clear();
-            gH_PreviewUtil.Redraw();
+            var previewUtil = new Grasshopper.Kernel.GH_PreviewUtil(true);
+            previewUtil.WireColour = System.Drawing.Color.Cyan;
+            previewUtil.Enabled = true;
+            previewUtil.Clear();
+            previewUtil.Redraw();
 
             foreach (var goo in CurveStructure)
             {
@@ -599,19 +599,19 @@ namespace MiveMex.Parameters
                 {
                     goo.LoadGeometry();
                 }
-                gH_PreviewUtil.AddCurve(goo.Value);
+                previewUtil.AddCurve(goo.Value);
             }
-            gH_PreviewUtil.Redraw();
+            previewUtil.Redraw();
 
 
             // Converts the picked goo into plain curve values with a helper of
             // Param_DataStructure.
             var Curves = Param_DataStructure.ValueListFromGeometricGooList<Rhino.Geometry.Curve, Grasshopper.Kernel.Types.GH_Curve>(GetGhCurves(false));
-            gH_PreviewUtil.Clear();
-            gH_PreviewUtil.Redraw();
-            gH_PreviewUtil.Enabled = false;
+            previewUtil.Clear();
+            previewUtil.Redraw();
+            previewUtil.Enabled = false;
 
-            if (!previousLocalRef && addRemove)
+            if (!wasReferenced && addRemove)
             {
                 guidls.ForEach(x => Rhino.RhinoDoc.ActiveDoc.Objects.Delete(x, true));
             }
@@ -658,11 +658,11 @@ namespace MiveMex.Parameters
                 true, Rhino.DocObjects.ObjectType.Point, out Rhino.DocObjects.ObjRef[] objRef);
 
             // A cancelled selection can give a null array, which is treated as selecting nothing.
-            Rhino.DocObjects.ObjRef[] objRe = objRef ?? new Rhino.DocObjects.ObjRef[0];
+            Rhino.DocObjects.ObjRef[] pickedRefs = objRef ?? new Rhino.DocObjects.ObjRef[0];
 
-            foreach (var OBJ in objRe)
+            foreach (var pickedRef in pickedRefs)
             {
-                PointGuids2Remove.Add(OBJ.ObjectId);
+                PointGuids2Remove.Add(pickedRef.ObjectId);
             }
 
             // Referenced points match by reference ID, internal points by the ID of their baked copy.
@@ -696,13 +696,13 @@ namespace MiveMex.Parameters
             {
                 var path = paths[i];
 
-                var pntsRef = new System.Collections.Generic.List<Grasshopper.Kernel.Types.GH_Point>();
+                var internalPoints = new System.Collections.Generic.List<Grasshopper.Kernel.Types.GH_Point>();
 
                 var pntBranch = pointParam.PersistentData.get_Branch(path);
 
                 for (int j = 0; j < pntBranch.Count; j++)
                 {
-                    var gPoint = pntBranch[j] as Grasshopper.Kernel.Types.GH_Point;
+                    var gPoint = pntBranch[j];
 
                     if (gPoint != null && !GeometricGooIsNull(gPoint))
                     {
@@ -717,7 +717,7 @@ namespace MiveMex.Parameters
                             // matching object.
                             var rhpntObj = Rhino.RhinoDoc.ActiveDoc.Objects.FindId(gPoint.ReferenceID);
                             removedData.Add(rhpntObj);
-                            pntsRef.Add(new Grasshopper.Kernel.Types.GH_Point(gPoint.Value));
+                            internalPoints.Add(new Grasshopper.Kernel.Types.GH_Point(gPoint.Value));
                         }
                     }
                 }
@@ -725,7 +725,7 @@ namespace MiveMex.Parameters
                 // The branch is rebuilt under the same path, so the tree's layout is kept while
                 // the items are replaced.
                 pointParam.PersistentData.RemovePath(path);
-                pointParam.PersistentData.AppendRange(pntsRef, path);
+                pointParam.PersistentData.AppendRange(internalPoints, path);
             }
 
             if (deleteRhinoData)
@@ -756,7 +756,7 @@ namespace MiveMex.Parameters
 
                 for (int j = 0; j < pntBranch.Count; j++)
                 {
-                    var gPoint = pntBranch[j] as Grasshopper.Kernel.Types.GH_Point;
+                    var gPoint = pntBranch[j];
 
                     if (gPoint != null && !GeometricGooIsNull(gPoint))
                     {
@@ -794,9 +794,9 @@ namespace MiveMex.Parameters
         /// </summary>
         public static bool GeometricGooIsNull(Grasshopper.Kernel.Types.IGH_GeometricGoo geometricGoo)
         {
-            bool cond1 = geometricGoo.IsValid;
-            bool cond2 = ReferenceGeometryExists(geometricGoo);
-            if (cond1 || cond2)
+            bool isValid = geometricGoo.IsValid;
+            bool referenceExists = ReferenceGeometryExists(geometricGoo);
+            if (isValid || referenceExists)
             {
                 return false;
             }
