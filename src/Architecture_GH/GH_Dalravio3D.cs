@@ -73,8 +73,7 @@ namespace MiveMex.Architecture_GH
         {
             if (typeof(TQ) == typeof(Wall2d))
             {
-                Wall2d clonedWall = this.Value.Duplicate();
-                target = (TQ)(object)clonedWall;
+                target = (TQ)(object)this.Value.Duplicate();
                 return true;
             }
 

@@ -68,8 +68,7 @@ namespace MiveMex.GH_Custom
         {
             if (typeof(TQ) == typeof(GridLine))
             {
-                GridLine dupArq = this.Value.Duplicate();
-                target = (TQ)(object)dupArq;
+                target = (TQ)(object)this.Value.Duplicate();
                 return true;
             }
             else if (typeof(TQ) == typeof(GH_Curve))

@@ -21,11 +21,7 @@ namespace MiveMex.GH_Custom
         {
             static public bool Boolean(GH_IO.Serialization.GH_IReader reader, string key)
             {
-                
-                bool b;
-                b = reader.GetBoolean(key);
-                
-                return b;
+                return reader.GetBoolean(key);
             }
             /// <summary>
             /// Keys are the prefix plus "x", "Y" and "Z". The lower-case x is intended and must
@@ -34,9 +30,9 @@ namespace MiveMex.GH_Custom
             static public Point3d Point(GH_IO.Serialization.GH_IReader reader, string key)
             {
 
-                double x = reader.GetDouble(key+"x");
-                double y = reader.GetDouble(key + "Y");
-                double z = reader.GetDouble(key + "Z");
+                double x = reader.GetDouble(key + Keys.X);
+                double y = reader.GetDouble(key + Keys.Y);
+                double z = reader.GetDouble(key + Keys.Z);
                 return new Point3d(x, y, z);
             }
             /// <summary>
@@ -46,9 +42,9 @@ namespace MiveMex.GH_Custom
             static public Vector3d Vector(GH_IO.Serialization.GH_IReader reader, string key)
             {
 
-                double x = reader.GetDouble(key + "Vectx");
-                double y = reader.GetDouble(key + "VectY");
-                double z = reader.GetDouble(key + "VectZ");
+                double x = reader.GetDouble(key + Keys.Vector + Keys.X);
+                double y = reader.GetDouble(key + Keys.Vector + Keys.Y);
+                double z = reader.GetDouble(key + Keys.Vector + Keys.Z);
                 return new Vector3d(x, y, z);
             }
             /// <summary>
@@ -57,9 +53,9 @@ namespace MiveMex.GH_Custom
             /// </summary>
             static public Plane Plane(GH_IO.Serialization.GH_IReader reader)
             {
-                Point3d origin = Serialization.Read.Point(reader, "Plane0");
-                Vector3d x = Serialization.Read.Vector(reader, "Planex");
-                Vector3d y = Serialization.Read.Vector(reader, "PlaneY");
+                Point3d origin = Serialization.Read.Point(reader, Keys.Plane + Keys.Pt0);
+                Vector3d x = Serialization.Read.Vector(reader, Keys.Plane + Keys.X);
+                Vector3d y = Serialization.Read.Vector(reader, Keys.Plane + Keys.Y);
                 return new Plane(origin,x, y);
 
             }
@@ -71,9 +67,7 @@ namespace MiveMex.GH_Custom
             static public Curve Curve(GH_IO.Serialization.GH_IReader reader)
             {
 
-                byte[] curveAsBytes;
-                curveAsBytes = reader.GetByteArray(Serialization.Keys.Curve);
-                return Grasshopper.Kernel.GH_Convert.ByteArrayToCommonObject<Curve>(curveAsBytes);
+                return Grasshopper.Kernel.GH_Convert.ByteArrayToCommonObject<Curve>(reader.GetByteArray(Serialization.Keys.Curve));
             }
             /// <summary>
             /// Reads from the fixed key Keys.Brep, so a second brep written to the same chunk would
@@ -82,9 +76,7 @@ namespace MiveMex.GH_Custom
             static public Brep Brep(GH_IO.Serialization.GH_IReader reader)
             {
 
-                byte[] curveAsBytes;
-                curveAsBytes = reader.GetByteArray(Serialization.Keys.Brep);
-                return Grasshopper.Kernel.GH_Convert.ByteArrayToCommonObject<Brep>(curveAsBytes);
+                return Grasshopper.Kernel.GH_Convert.ByteArrayToCommonObject<Brep>(reader.GetByteArray(Serialization.Keys.Brep));
             }
         }
         public static class Write
@@ -96,30 +88,29 @@ namespace MiveMex.GH_Custom
 
             static public void Point(GH_IO.Serialization.GH_IWriter writer, Point3d pt, string key)
             {
-                writer.SetDouble(key + "x", pt.X);
-                writer.SetDouble(key + "Y", pt.Y);
-                writer.SetDouble(key + "Z", pt.Z);
+                writer.SetDouble(key + Keys.X, pt.X);
+                writer.SetDouble(key + Keys.Y, pt.Y);
+                writer.SetDouble(key + Keys.Z, pt.Z);
             }
             static public void Vector(GH_IO.Serialization.GH_IWriter writer, Vector3d vect, string key)
             {
-                writer.SetDouble(key + "Vectx", vect.X);
-                writer.SetDouble(key + "VectY", vect.Y);
-                writer.SetDouble(key + "VectZ", vect.Z);
+                writer.SetDouble(key + Keys.Vector + Keys.X, vect.X);
+                writer.SetDouble(key + Keys.Vector + Keys.Y, vect.Y);
+                writer.SetDouble(key + Keys.Vector + Keys.Z, vect.Z);
             }
             static public void Plane(GH_IO.Serialization.GH_IWriter writer, Plane plane)
             {
                 // The prefixes "Plane0", "Planex" and "PlaneY" must match Read.Plane exactly.
-                Serialization.Write.Point(writer, plane.Origin, "Plane0");
-                Serialization.Write.Vector(writer, plane.XAxis, "Planex");
-                Serialization.Write.Vector(writer, plane.YAxis, "PlaneY");
+                Serialization.Write.Point(writer, plane.Origin, Keys.Plane + Keys.Pt0);
+                Serialization.Write.Vector(writer, plane.XAxis, Keys.Plane + Keys.X);
+                Serialization.Write.Vector(writer, plane.YAxis, Keys.Plane + Keys.Y);
 
             }
 
             static public bool Brep(GH_IO.Serialization.GH_IWriter writer, Brep brep)
             {
 
-                byte[] curveAsBytes = Grasshopper.Kernel.GH_Convert.CommonObjectToByteArray(brep);
-                writer.SetByteArray(Serialization.Keys.Brep, curveAsBytes);
+                writer.SetByteArray(Serialization.Keys.Brep, Grasshopper.Kernel.GH_Convert.CommonObjectToByteArray(brep));
                 return true;
             }
 
@@ -127,8 +118,7 @@ namespace MiveMex.GH_Custom
             static public bool Curve(GH_IO.Serialization.GH_IWriter writer, Curve curve)
             {
 
-                byte[] curveAsBytes = Grasshopper.Kernel.GH_Convert.CommonObjectToByteArray(curve);
-                writer.SetByteArray(Serialization.Keys.Curve, curveAsBytes);
+                writer.SetByteArray(Serialization.Keys.Curve, Grasshopper.Kernel.GH_Convert.CommonObjectToByteArray(curve));
                 return true;
             }
 
@@ -167,8 +157,7 @@ namespace MiveMex.GH_Custom
         }
         static public void Doubles_Write(List<double> doubles , GH_IO.Serialization.GH_IWriter writer , string propertyName)
         {
-            double[] array = doubles.ToArray();
-            writer.SetDoubleArray(propertyName, array);
+            writer.SetDoubleArray(propertyName, doubles.ToArray());
         }
         /// <summary>
         /// The list is built from the stored array, so an empty array gives an empty list.
@@ -178,9 +167,7 @@ namespace MiveMex.GH_Custom
 
 
 
-            double[] arr;
-            arr = reader.GetDoubleArray(propertyName);
-            doubles = arr.ToList();
+            doubles = reader.GetDoubleArray(propertyName).ToList();
         }
 
         /// <summary>
@@ -218,13 +205,11 @@ namespace MiveMex.GH_Custom
         }
         static public void Geometry_Write<T>(T geometry , GH_IO.Serialization.GH_IWriter writer, string propertyName) where T : Rhino.Runtime.CommonObject
         {
-            byte[] array = Grasshopper.Kernel.GH_Convert.CommonObjectToByteArray(geometry);
-            writer.SetByteArray(propertyName,array);
+            writer.SetByteArray(propertyName, Grasshopper.Kernel.GH_Convert.CommonObjectToByteArray(geometry));
         }
         static public void Geometry_Read<T>(out T geometry , GH_IO.Serialization.GH_IReader reader, string propertyName) where T : Rhino.Runtime.CommonObject
         {
-            byte[] array = reader.GetByteArray(propertyName);
-            geometry = Grasshopper.Kernel.GH_Convert.ByteArrayToCommonObject<T>(array);
+            geometry = Grasshopper.Kernel.GH_Convert.ByteArrayToCommonObject<T>(reader.GetByteArray(propertyName));
         }
         /// <summary>
         /// Each item is stored as its own byte array, indexed in a chunk with a "Count" entry,
@@ -236,8 +221,8 @@ namespace MiveMex.GH_Custom
             writer_rhino.SetInt32("Count", geometries.Count);
             for(int i = 0; i < geometries.Count; i++)
             {
-                byte[] curveAsBytes = Grasshopper.Kernel.GH_Convert.CommonObjectToByteArray(geometries[i]);
-                writer_rhino.SetByteArray(propertyName, i , curveAsBytes);
+                byte[] itemAsBytes = Grasshopper.Kernel.GH_Convert.CommonObjectToByteArray(geometries[i]);
+                writer_rhino.SetByteArray(propertyName, i , itemAsBytes);
 
             }
             
@@ -252,8 +237,8 @@ namespace MiveMex.GH_Custom
             {
                 
                 byte[] item = reader_Rhino.GetByteArray(propertyName, i);
-                T _geom = Grasshopper.Kernel.GH_Convert.ByteArrayToCommonObject<T>(item);
-                geometries.Add(_geom);
+                T geometry = Grasshopper.Kernel.GH_Convert.ByteArrayToCommonObject<T>(item);
+                geometries.Add(geometry);
             }
 
 
@@ -264,12 +249,12 @@ namespace MiveMex.GH_Custom
         /// </summary>
         static public void GHList_Write<T>(List<T> geometries, GH_IO.Serialization.GH_IWriter writer, string propertyName) where T : GH_IO.GH_ISerializable
         {
-            GH_IO.Serialization.GH_IWriter writer_rhino = writer.CreateChunk(propertyName);
-            writer_rhino.SetInt32("Count", geometries.Count);
+            GH_IO.Serialization.GH_IWriter writer_list = writer.CreateChunk(propertyName);
+            writer_list.SetInt32("Count", geometries.Count);
             for (int i = 0; i < geometries.Count; i++)
             {
                 
-                GH_IO.Serialization.GH_IWriter writer_DalravioGeom = writer_rhino.CreateChunk(propertyName, i);
+                GH_IO.Serialization.GH_IWriter writer_DalravioGeom = writer_list.CreateChunk(propertyName, i);
                 geometries[i].Write(writer_DalravioGeom);
             }
         }
@@ -280,15 +265,15 @@ namespace MiveMex.GH_Custom
         /// </summary>
         static public void PolySegmentList_Read(out List<MiveMex.PolySegment> geometries,GH_IO.Serialization.GH_IReader reader ,string propertyName)
         {
-            GH_IO.Serialization.GH_IReader reader_Rhino = reader.FindChunk(propertyName);
+            GH_IO.Serialization.GH_IReader reader_list = reader.FindChunk(propertyName);
 
-            int counter = reader_Rhino.GetInt32("Count");
+            int counter = reader_list.GetInt32("Count");
             geometries = new List<MiveMex.PolySegment>();
             for (int i = 0; i < counter; i++)
             {
 
                 PolySegment geom;
-                PolySegment.Read(reader_Rhino.FindChunk(propertyName,i), out geom);
+                PolySegment.Read(reader_list.FindChunk(propertyName,i), out geom);
                 geometries.Add(geom);
             }
 

@@ -73,7 +73,7 @@ namespace MiveMex.Parameters
             {
                 foreach(var item in IntegerTree.Branch(path))
                 {
-                    var ghInt = new GH_Integer((int)item);
+                    var ghInt = new GH_Integer(item);
                     ghStructure.Append(ghInt, path);
                 }
             }
@@ -92,7 +92,7 @@ namespace MiveMex.Parameters
             {
                 foreach (var point in PointStructure.get_Branch(path))
                 {
-                    pointTree.Add(((GH_Point)point).Value,path);
+                    pointTree.Add(point.Value,path);
                 }
             }
 
@@ -213,10 +213,8 @@ namespace MiveMex.Parameters
             List<Tuple<GH_Path, GH_Path, int>> locationTupleList = new List<Tuple<GH_Path, GH_Path, int>>();
             foreach (var path in PathTree.Paths)
             {
-                Tuple<GH_Path, GH_Path
-                    , int> tupleAdd = new Tuple<GH_Path, GH_Path, int>(path,
-                    PathTree[path, 0], IndicesTree[path, 0]);
-                locationTupleList.Add(tupleAdd);
+                locationTupleList.Add(new Tuple<GH_Path, GH_Path, int>(path,
+                    PathTree[path, 0], IndicesTree[path, 0]));
             }
             for (var i = 0; i < locationTupleList.Count; i++)
             {

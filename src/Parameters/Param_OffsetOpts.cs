@@ -18,8 +18,7 @@ namespace MiveMex.Parameters
         {
             get
             {
-                var id = new Guid("d4f6a514-0057-4adf-8f6a-6ddd705ada3b");
-                return id;
+                return new Guid("d4f6a514-0057-4adf-8f6a-6ddd705ada3b");
             }
         }
 
