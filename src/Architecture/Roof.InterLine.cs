@@ -42,7 +42,7 @@ namespace MiveMex.Architecture
                 CalculateDictValues(roofSeg0, otherSeg);
                 CalculateDictValues(roofSeg1, otherSeg);
 
-                Intersection.PlanePlane(roofSeg0.plane, roofSeg1.plane, out Line ints);
+                Intersection.PlanePlane(roofSeg0.plane, roofSeg1.plane, out Line planeIntersection);
 
                 // Coincident planes give no intersection, so the line follows the shared slope
                 // from the corner.
@@ -50,7 +50,7 @@ namespace MiveMex.Architecture
                 {
                     line = new Line(fromInterCorner.pt, roofSeg0.Slope);
                 }
-                else line = ints.CorrectLine(fromInterCorner.pt);
+                else line = planeIntersection.CorrectLine(fromInterCorner.pt);
 
                 CorrectLineIfParallel();
             }
@@ -82,9 +82,9 @@ namespace MiveMex.Architecture
             private void CorrectLineIfParallel()
             {
                 var roofSeg = RoofSegs.OrderBy(x => x.Angle).LastOrDefault();
-                int z = line.Direction.IsParallelTo(roofSeg.line.Direction);
+                int parallelism = line.Direction.IsParallelTo(roofSeg.line.Direction);
 
-                if (IsIncreasing[roofSeg] && z == 1 || !IsIncreasing[roofSeg] && z == -1)
+                if (IsIncreasing[roofSeg] && parallelism == 1 || !IsIncreasing[roofSeg] && parallelism == -1)
                 {
                     var dir = line.Direction;
                     dir.Reverse();
@@ -100,11 +100,11 @@ namespace MiveMex.Architecture
             /// </summary>
             private void CalculateDictValues(Roof.RoofSegment roofSeg, Roof.RoofSegment cornerSeg)
             {
-                int abs0 = roofSeg.GetRelativeIndex(cornerSeg);
-                int abs1 = GetRelativeIndex(roofSeg);
+                int cornerSegRelIndex = roofSeg.GetRelativeIndex(cornerSeg);
+                int otherSegRelIndex = GetRelativeIndex(roofSeg);
 
-                SortValues.Add(roofSeg, abs1 + (double)abs0 / roofSeg.roof.segmentCount);
-                IsIncreasing.Add(roofSeg, abs0 < abs1);
+                SortValues.Add(roofSeg, otherSegRelIndex + (double)cornerSegRelIndex / roofSeg.roof.segmentCount);
+                IsIncreasing.Add(roofSeg, cornerSegRelIndex < otherSegRelIndex);
             }
             internal int GetRelativeIndex(Roof.RoofSegment roofSeg)
             {
@@ -159,8 +159,8 @@ namespace MiveMex.Architecture
 
                 endLine = new Line(increasingLine.line.From, decreasingLine.line.From);
 
-                bool ret = Intersection.LineLine(increasingLine.line, decreasingLine.line, out double a, out double b);
-                if (ret && a >= 0 && b >= 0)
+                bool intersects = Intersection.LineLine(increasingLine.line, decreasingLine.line, out double a, out double b);
+                if (intersects && a >= 0 && b >= 0)
                 {
                     upperLim0 = a;
                     upperLim1 = b;
@@ -192,24 +192,24 @@ namespace MiveMex.Architecture
                 interval = Interval.Unset;
                 var inters = new List<double>();
 
-                var stat0 = IsInterLineParamBetweenBounds(midLine, InterLines[0].line, 0, upperLim0, tol, out double mainParam0);
-                var stat1 = IsInterLineParamBetweenBounds(midLine, InterLines[1].line, 0, upperLim1, tol, out double mainParam1);
+                var hitsLine0 = IsInterLineParamBetweenBounds(midLine, InterLines[0].line, 0, upperLim0, tol, out double mainParam0);
+                var hitsLine1 = IsInterLineParamBetweenBounds(midLine, InterLines[1].line, 0, upperLim1, tol, out double mainParam1);
 
-                if (stat0)
+                if (hitsLine0)
                 {
                     var x = new InterLineParam(InterLines[0], otherSeg, mainParam0);
                     InterLineParams.Add(x);
                     inters.Add(mainParam0);
                 }
 
-                if (stat1)
+                if (hitsLine1)
                 {
                     var x = new InterLineParam(InterLines[1], otherSeg, mainParam1);
                     InterLineParams.Add(x);
                     inters.Add(mainParam1);
                 }
 
-                if (stat0 && stat1 && hasNormalInterCorner && !inters.Any()) return false;
+                if (hitsLine0 && hitsLine1 && hasNormalInterCorner && !inters.Any()) return false;
 
                 if (IsInterLineParamBetweenBounds(midLine, roofSeg.line, 0, 1, tol, out double otherSegParam))
                 {
@@ -222,18 +222,18 @@ namespace MiveMex.Architecture
                 {
                     foreach (InterLine interLine in roofSeg.FinalizedInterLines)
                     {
-                        bool stat = IsInterLineParamBetweenOrEqualToBounds(midLine, interLine.line, 0, 1, tol, out otherSegParam);
-                        if (stat)
+                        bool hits = IsInterLineParamBetweenOrEqualToBounds(midLine, interLine.line, 0, 1, tol, out otherSegParam);
+                        if (hits)
                         {
                             inters.Add(otherSegParam);
                         }
                     }
 
-                    var interLines1 = roofSeg.InfiniteInterLines.Where(x => !InterLines.Contains(x));
-                    foreach (InterLine interLine in interLines1)
+                    var otherOpenLines = roofSeg.InfiniteInterLines.Where(x => !InterLines.Contains(x));
+                    foreach (InterLine interLine in otherOpenLines)
                     {
-                        var stat = IsInterLineParamBetweenOrEqualToBounds(midLine, interLine.line, 0, double.PositiveInfinity, tol, out otherSegParam);
-                        if (stat)
+                        var hits = IsInterLineParamBetweenOrEqualToBounds(midLine, interLine.line, 0, double.PositiveInfinity, tol, out otherSegParam);
+                        if (hits)
                         {
                             inters.Add(otherSegParam);
                         }
@@ -266,8 +266,8 @@ namespace MiveMex.Architecture
             /// </summary>
             private bool IsInterLineParamBetweenOrEqualToBounds(Line midLine, Line line, double lowerBound, double upperBound, double tol, out double factor)
             {
-                var ret = Intersection.LineLine(midLine, line, out factor, out double otherFactor, tol, false);
-                if (ret)
+                var intersects = Intersection.LineLine(midLine, line, out factor, out double otherFactor, tol, false);
+                if (intersects)
                 {
                     factor = Utils_Math.FixDecimalNumber(factor);
                     var roundedOtherFactor = Utils_Math.FixDecimalNumber(otherFactor);
@@ -280,8 +280,8 @@ namespace MiveMex.Architecture
             }
             private bool IsInterLineParamBetweenBounds(Line midLine, Line line, double lowerBound, double upperBound, double tol, out double factor)
             {
-                var ret = Intersection.LineLine(midLine, line, out factor, out double otherFactor, tol, false);
-                if (ret)
+                var intersects = Intersection.LineLine(midLine, line, out factor, out double otherFactor, tol, false);
+                if (intersects)
                 {
                     factor = Utils_Math.FixDecimalNumber(factor);
                     var roundedOtherFactor = Utils_Math.FixDecimalNumber(otherFactor);

@@ -111,9 +111,9 @@ namespace MiveMex.Architecture
             /// Wraps an offset from this index around the outline; for example, with 6 segments,
             /// index 4 and offset 3 give 1. Only one wrap is handled.
             /// </summary>
-            public int GetRealIndex(int index)
+            public int GetRealIndex(int offset)
             {
-                int realIndex = this.index + index;
+                int realIndex = this.index + offset;
                 if (realIndex < roof.RoofSegments.Count) return realIndex;
                 return realIndex - roof.RoofSegments.Count;
             }

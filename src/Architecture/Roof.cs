@@ -57,16 +57,16 @@ namespace MiveMex.Architecture
                 interLine.RoofSegs.ForEach(x => x.InfiniteInterLines.Remove(interLine));
             }
 
-            var lines = InterLines.Select(y => new LineCurve(y.line)).ToList();
+            var openLines = InterLines.Select(y => new LineCurve(y.line)).ToList();
 
             // Segments whose faces failed to build publish their finalized lines for inspection.
-            var lines2 = RoofSegments
+            var failedSegmentLines = RoofSegments
                 .Where(x => x.Brep == null || x.Brep.Any(y => !y.IsValid))
                 .SelectMany(x => x.FinalizedInterLines.Select(y => new LineCurve(y.line))).ToList();
 
 
-            Comp_Debug.GeoBase0 = lines.Select(x => (GeometryBase)x).ToList();
-            Comp_Debug.GeoBase1 = lines2.Select(x => (GeometryBase)x).ToList();
+            Comp_Debug.GeoBase0 = openLines.Select(x => (GeometryBase)x).ToList();
+            Comp_Debug.GeoBase1 = failedSegmentLines.Select(x => (GeometryBase)x).ToList();
             Comp_Debug.DebugComps.ForEach(x => x.ExpireSolution(true));
         }
 
@@ -86,11 +86,11 @@ namespace MiveMex.Architecture
                 var intCrnr = InterCorners.FirstOrDefault();
                 // Exact equality is acceptable because Height is rounded to two decimals; corners
                 // at, for example, 3.141 and 3.144 both become 3.14 and resolve in the same pass.
-                var newInterCorners = InterCorners.Where(x => x.Height == intCrnr.Height).ToList();
+                var lowestInterCorners = InterCorners.Where(x => x.Height == intCrnr.Height).ToList();
 
-                InterCorners = InterCorners.Except(newInterCorners).ToList();
+                InterCorners = InterCorners.Except(lowestInterCorners).ToList();
 
-                var mergedInterCorners = MergeInterCornersToBeFinalized(newInterCorners);
+                var mergedInterCorners = MergeInterCornersToBeFinalized(lowestInterCorners);
                 var finalizedInterLines = FinalizeInterCorners(mergedInterCorners);
 
                 var allNewInterCorners = ProcessNewInterLines(finalizedInterLines);
@@ -166,13 +166,13 @@ namespace MiveMex.Architecture
                 decreasingLine = newInterLine;
             }
 
-            var func1 = CheckProduceInterCorner(newInterLine, otherInterLine, InterCorners, tol, angle_tol, out InterCorner newInterCorner);
-            if (func1)
+            var cornerProduced = CheckProduceInterCorner(newInterLine, otherInterLine, InterCorners, tol, angle_tol, out InterCorner newInterCorner);
+            if (cornerProduced)
             {
                 AllNewInterCorners.Add(newInterCorner);
             }
-            var func2 = MidInterval.CheckProduceMidInterval(roofSeg, increasingLine, decreasingLine, out MidInterval newMidInterval);
-            if (func2)
+            var midIntervalProduced = MidInterval.CheckProduceMidInterval(roofSeg, increasingLine, decreasingLine, out MidInterval newMidInterval);
+            if (midIntervalProduced)
             {
                 roofSeg.MidIntervals.Add(newMidInterval);
                 CheckProduceMidInterCorners_MainLoop(newMidInterval, this, out List<InterCorner> MidInterCorners);
@@ -401,8 +401,8 @@ namespace MiveMex.Architecture
                 interCorner = new InterCorner(newlyProdInterLines, roofSegs);
                 return true;
             }
-            var ret = DoesInterCornerExist(AllInterCorners, roofSegs, out interCorner);
-            if (ret)
+            var cornerExists = DoesInterCornerExist(AllInterCorners, roofSegs, out interCorner);
+            if (cornerExists)
             {
                 var newInterLine = newlyProdInterLines.Except(interCorner.InterLines).FirstOrDefault();
                 if (newInterLine != null)
@@ -414,8 +414,8 @@ namespace MiveMex.Architecture
             // More than three segments cannot come from a plain crossing of two lines.
             if (roofSegs.Count > 3) return false;
             
-            bool np = Intersection.LineLine(newlyProdInterLines[0].line, newlyProdInterLines[1].line, out double a, out double b, tol, false);
-            if (!np) return false;
+            bool intersects = Intersection.LineLine(newlyProdInterLines[0].line, newlyProdInterLines[1].line, out double a, out double b, tol, false);
+            if (!intersects) return false;
             // Both parameters must be non-negative, because a crossing behind either start point
             // lies below the sweep; the tiny margin absorbs rounding at 0.
             if (a < -0.0000000001 || b < -0.0000000001) return false;
@@ -441,12 +441,12 @@ namespace MiveMex.Architecture
                 var otherRoofSeg = roof.RoofSegments[roofSegIndex];
                 if (otherRoofSeg.IsFinalized) continue;
 
-                bool ret = otherRoofSeg.MidIntervalExists(midInterval.roofSeg, out MidInterval otherMidInterval);
-                if (!ret) continue;
+                bool hasMidInterval = otherRoofSeg.MidIntervalExists(midInterval.roofSeg, out MidInterval otherMidInterval);
+                if (!hasMidInterval) continue;
 
                 // Skips a pair of intervals that already has a corner.
-                bool ret2 = roof.InterCorners.Any(x => x.MidIntervals.Contains(midInterval) &&  x.MidIntervals.Contains(otherMidInterval));
-                if (ret2) continue;
+                bool cornerAlreadyExists = roof.InterCorners.Any(x => x.MidIntervals.Contains(midInterval) &&  x.MidIntervals.Contains(otherMidInterval));
+                if (cornerAlreadyExists) continue;
 
                 CheckProduceMidInterCorners_Individual(
                     midInterval, otherMidInterval, roof.InterCorners, roof.tol, roof.angle_tol, out List<InterCorner> interCorners);
@@ -469,16 +469,16 @@ namespace MiveMex.Architecture
 
             var InterLineParams = new List<MidInterval.InterLineParam>();
 
-            bool ret0 = midInterval0.ProduceMidLineInterval(line0, roofSeg1, InterLineParams, tol, out Interval interval0);
-            if (!ret0) return;
+            bool hasInterval0 = midInterval0.ProduceMidLineInterval(line0, roofSeg1, InterLineParams, tol, out Interval interval0);
+            if (!hasInterval0) return;
 
-            bool ret1 = midInterval1.ProduceMidLineInterval(line0, roofSeg0, InterLineParams, tol, out Interval interval1);
-            if (!ret1) return;
+            bool hasInterval1 = midInterval1.ProduceMidLineInterval(line0, roofSeg0, InterLineParams, tol, out Interval interval1);
+            if (!hasInterval1) return;
 
             // Only the overlap of the two parameter ranges is valid on both segments; its ends are
             // the candidate corner positions.
-            bool interval = Utils_Domain.IntervalIntersects(interval0, interval1, out Interval factorInterval);
-            if (!interval) return;
+            bool overlaps = Utils_Domain.IntervalIntersects(interval0, interval1, out Interval factorInterval);
+            if (!overlaps) return;
 
 
             var Params = new List<double>();
@@ -487,26 +487,26 @@ namespace MiveMex.Architecture
 
             foreach (double param in Params.Distinct().ToList())
             {
-                var InterLineParam = InterLineParams.Where(x => x.param == param).ToList();
+                var paramsAtValue = InterLineParams.Where(x => x.param == param).ToList();
 
                 // Two lines at one parameter cross there, giving a corner over their combined
                 // segments.
-                if (InterLineParam.Count == 2)
+                if (paramsAtValue.Count == 2)
                 {
-                    var interLines = InterLineParam.Select(x => x.interLine).ToList();
+                    var interLines = paramsAtValue.Select(x => x.interLine).ToList();
                     var roofSegs2 = interLines.SelectMany(x => x.RoofSegs).Distinct().ToList();
 
-                    bool stat = DoesInterCornerExist(AllInterCorners, roofSegs2, out InterCorner interCorner);
+                    bool cornerExists = DoesInterCornerExist(AllInterCorners, roofSegs2, out InterCorner interCorner);
 
-                    if (stat)
+                    if (cornerExists)
                     {
                         var newInterLine = interLines.Except(interCorner.InterLines).FirstOrDefault();
                         interCorner.AddInterLine(newInterLine);
                         continue;
                     }
 
-                    bool ret4 = Intersection.LineLine(interLines[0].line, interLines[1].line, out double a, out double b);
-                    if (ret4)
+                    bool intersects = Intersection.LineLine(interLines[0].line, interLines[1].line, out double a, out double b);
+                    if (intersects)
                     {
                         interCorner = new InterCorner(interLines[0].line.PointAt(a), interLines, roofSegs2);
                         MidInterCorners.Add(interCorner);
@@ -516,15 +516,15 @@ namespace MiveMex.Architecture
 
                 // One line at a parameter meets the other segment's plane there, giving a mid
                 // corner.
-                if (InterLineParam.Count == 1)
+                if (paramsAtValue.Count == 1)
                 {
-                    var roofSeg = InterLineParam[0].roofSeg;
-                    var interLine = InterLineParam[0].interLine;
+                    var roofSeg = paramsAtValue[0].roofSeg;
+                    var interLine = paramsAtValue[0].interLine;
                     var point = line0.PointAt(param);
-                    List<RoofSegment> rfsgs = new List<RoofSegment>(interLine.RoofSegs) { roofSeg };
-                    bool stat = DoesInterCornerExist(AllInterCorners, rfsgs, out InterCorner interCorner);
+                    List<RoofSegment> cornerRoofSegs = new List<RoofSegment>(interLine.RoofSegs) { roofSeg };
+                    bool cornerExists = DoesInterCornerExist(AllInterCorners, cornerRoofSegs, out InterCorner interCorner);
 
-                    if (stat)
+                    if (cornerExists)
                     {
                         interCorner.AddInterLine(interLine);
                         continue;
