@@ -594,11 +594,11 @@ namespace MiveMex.Architecture
             yValues.Sort();
 
             // Determine which one to sort by
-            double xVal = xValues.Last() - xValues.First();
-            double yVal = yValues.Last() - yValues.First();
+            double xSpread = xValues.Last() - xValues.First();
+            double ySpread = yValues.Last() - yValues.First();
             // Sorts along whichever axis has the larger anchor spread, with ties going to Y. For
             // example, X from 0 to 10 and Y from 0 to 2 sort by X.
-            bool sortX = xVal > yVal;
+            bool sortX = xSpread > ySpread;
 
             List<GridLine> newGridLines = new List<GridLine>();
 
@@ -678,9 +678,9 @@ namespace MiveMex.Architecture
             if (bColumnGridLine.Curve != null)
             {
                 // When no curve-curve hit is found, B's curve is tried against A's rays.
-                foreach (Line l in aRowGridLine.InfiniteLines)
+                foreach (Line aRay in aRowGridLine.InfiniteLines)
                 {
-                    var intersections = Intersection.CurveLine(bColumnGridLine.Curve, l, tol, tol);
+                    var intersections = Intersection.CurveLine(bColumnGridLine.Curve, aRay, tol, tol);
 
                     if (intersections.Any())
                     {
@@ -695,7 +695,7 @@ namespace MiveMex.Architecture
                             var interEvent = filteredIntersectionsB[0];
 
                             // The curve here belongs to B, the column, so isCurveRow is false.
-                            return GridPointAtCurveLine(bColumnGridLine.Curve, l, interEvent, false);
+                            return GridPointAtCurveLine(bColumnGridLine.Curve, aRay, interEvent, false);
                         }
                     }
                 }
@@ -704,9 +704,9 @@ namespace MiveMex.Architecture
             // Curve on A, infinite lines on B
             if (aRowGridLine.Curve != null)
             {
-                foreach (Line l in bColumnGridLine.InfiniteLines)
+                foreach (Line bRay in bColumnGridLine.InfiniteLines)
                 {
-                    var intersections = Intersection.CurveLine(aRowGridLine.Curve, l, tol, tol);
+                    var intersections = Intersection.CurveLine(aRowGridLine.Curve, bRay, tol, tol);
 
                     if (intersections.Any())
                     {
@@ -719,7 +719,7 @@ namespace MiveMex.Architecture
                             var interEvent = filteredIntersectionB[0];
 
                             // The curve here belongs to A, the row.
-                            return GridPointAtCurveLine(aRowGridLine.Curve, l, interEvent, true);
+                            return GridPointAtCurveLine(aRowGridLine.Curve, bRay, interEvent, true);
                         }
                     }
 
@@ -728,19 +728,19 @@ namespace MiveMex.Architecture
             }
 
             // No limits on either side
-            foreach (Line l in aRowGridLine.InfiniteLines)
+            foreach (Line aRay in aRowGridLine.InfiniteLines)
             {
-                foreach (Line ll in bColumnGridLine.InfiniteLines)
+                foreach (Line bRay in bColumnGridLine.InfiniteLines)
                 {
                     // The lines are treated as unbounded. The parameters are measured from each
                     // ray's From point, in steps of its length.
-                    Rhino.Geometry.Intersect.Intersection.LineLine(l, ll, out double aParam, out double bParam);
+                    Rhino.Geometry.Intersect.Intersection.LineLine(aRay, bRay, out double aParam, out double bParam);
 
                     // Both parameters are positive only when the two rays meet ahead of both
                     // origins.
                     if (aParam > 0.0 && bParam > 0.0)
                     {
-                        return GridPointAtLineLine(l, ll, aParam, true);
+                        return GridPointAtLineLine(aRay, bRay, aParam, true);
                     }
                 }
             }
@@ -761,14 +761,12 @@ namespace MiveMex.Architecture
             Vector3d vecRow = isRowFirst ? aTangent : bTangent;
             Vector3d vecCol = isRowFirst ? bTangent : aTangent;
 
-            GridPoint intersection = new GridPoint()
+            return new GridPoint()
             {
                 Point = p,
                 Vector_Col = vecCol,
                 Vector_Row = vecRow,
             };
-
-            return intersection;
         }
 
         /// <summary>
@@ -784,14 +782,12 @@ namespace MiveMex.Architecture
             Vector3d vecRow = isCurveRow ? aTangent : bTangent;
             Vector3d vecCol = isCurveRow ? bTangent : aTangent;
 
-            GridPoint intersection = new GridPoint()
+            return new GridPoint()
             {
                 Point = p,
                 Vector_Col = vecCol,
                 Vector_Row = vecRow,
             };
-
-            return intersection;
         }
         
         /// <summary>
@@ -806,14 +802,12 @@ namespace MiveMex.Architecture
             Vector3d vecRow = isRowFirst ? aVec : bVec;
             Vector3d vecCol = isRowFirst ? bVec : aVec;
 
-            GridPoint intersection = new GridPoint()
+            return new GridPoint()
             {
                 Point = p,
                 Vector_Col = vecCol,
                 Vector_Row = vecRow,
             };
-
-            return intersection;
         }
 
         #endregion
@@ -841,10 +835,10 @@ namespace MiveMex.Architecture
         /// </summary>
         public BoundingBox GetBoundingBox(Transform xform)
         {
-            BoundingBox gridPointBBox = GetBoundingBox(true);
-            gridPointBBox.Transform(xform);
+            BoundingBox bbox = GetBoundingBox(true);
+            bbox.Transform(xform);
 
-            return gridPointBBox;
+            return bbox;
         }
 
         /// <summary>
@@ -860,7 +854,7 @@ namespace MiveMex.Architecture
 
             // GridPoints, GridlineSegments and the sorting indices are not copied. The preview
             // options object is shared by reference.
-            GridLine dupGridLine = new GridLine()
+            return new GridLine()
             {
                 Curve = dupCurve,
                 AnchorPt = this.AnchorPt,
@@ -881,8 +875,6 @@ namespace MiveMex.Architecture
                 scaleFactor = this.scaleFactor,
 
             };
-
-            return dupGridLine;
         }
 
         /// <summary>
@@ -1001,7 +993,7 @@ namespace MiveMex.Architecture
 
         public bool Write(GH_IWriter writer)
         {
-            GH_Custom.Serialization.Write.Point(writer, AnchorPt, "Pt");
+            GH_Custom.Serialization.Write.Point(writer, AnchorPt, GH_Custom.Serialization.Keys.Point);
             GH_Custom.Serialization.Write.Vector(writer, Direction, "Dir");
             // A grid line from a direction has no curve to write.
             if (Curve != null) GH_Custom.Serialization.Write.Curve(writer, Curve);
@@ -1021,7 +1013,7 @@ namespace MiveMex.Architecture
             // The anchor, direction, curve and three flags round-trip, and the rays are rebuilt
             // from them. Preview data comes back at its defaults, and files saved without a
             // direction keep it Unset.
-            AnchorPt = GH_Custom.Serialization.Read.Point(reader, "Pt");
+            AnchorPt = GH_Custom.Serialization.Read.Point(reader, GH_Custom.Serialization.Keys.Point);
             if (reader.ItemExists("DirVectx")) Direction = GH_Custom.Serialization.Read.Vector(reader, "Dir");
             Curve = reader.ItemExists(GH_Custom.Serialization.Keys.Curve) ? GH_Custom.Serialization.Read.Curve(reader) : null;
             IsStartInfinite = GH_Custom.Serialization.Read.Boolean(reader, Key_IsInfiniteNegative);

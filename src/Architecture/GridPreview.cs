@@ -73,9 +73,7 @@ namespace MiveMex.Architecture
         {
             for (int i = 0; i < Labels.Count; i++)
             {
-                string label = Labels[i];
-                label = prefix + label + suffix;
-                Labels[i] = label;
+                Labels[i] = prefix + Labels[i] + suffix;
             }
         }
 
@@ -149,11 +147,11 @@ namespace MiveMex.Architecture
                 // The inner loop stops at the end of the alphabet or at the remaining count,
                 // whichever comes first. When a run starts mid-alphabet it stops before Z only if
                 // the count runs out.
-                int outerIterEnd = Math.Min(indexInCharInterval + remainingCharsCount, charCount);
+                int runEnd = Math.Min(indexInCharInterval + remainingCharsCount, charCount);
 
-                for (int innerIterAs0 = indexInCharInterval; innerIterAs0 < outerIterEnd; innerIterAs0++)
+                for (int letterIndex = indexInCharInterval; letterIndex < runEnd; letterIndex++)
                 {
-                    char lastChar = (char)(innerIterAs0 + int_CharA);
+                    char lastChar = (char)(letterIndex + int_CharA);
                     string label = new string(new List<char>(FirstChars) { lastChar }.ToArray());
                     labelList.Add(label);
 
@@ -202,9 +200,9 @@ namespace MiveMex.Architecture
         public static void MapIndexToDomain(int digitCount, ref int indexToMap)
         {
             int offset = 0;
-            for (int intervalStart = 0; intervalStart < digitCount; intervalStart++)
+            for (int power = 0; power < digitCount; power++)
             {
-                int AtoZRangeSize = Convert.ToInt32(Math.Pow(charCount, intervalStart));
+                int AtoZRangeSize = Convert.ToInt32(Math.Pow(charCount, power));
 
                 if (AtoZRangeSize != 1) //first digit display from 0 - 25, no need to add offset to first digit.
                 {
@@ -219,9 +217,9 @@ namespace MiveMex.Architecture
         {
             List<char> lettersList = new List<char>();
 
-            for (int iterationCount = digitCount - 1; iterationCount >= 0; iterationCount--)
+            for (int power = digitCount - 1; power >= 0; power--)
             {
-                int AtoZRangeSize = Convert.ToInt32(Math.Pow(charCount, iterationCount));
+                int AtoZRangeSize = Convert.ToInt32(Math.Pow(charCount, power));
 
                 int charAsInt = (mappedIndex / AtoZRangeSize) + int_CharA;
                 lettersList.Add((char)charAsInt);
