@@ -72,7 +72,7 @@ namespace MiveMex.Architecture
 
         // FIELDS
         /// <summary>
-        /// Second Attempt Class
+        /// Riser height, tread width and step count chosen for the stair, with the totals derived from them.
         /// </summary>
         public class StairProperties
         {
@@ -109,7 +109,7 @@ namespace MiveMex.Architecture
             /// </summary>
             public StairProperties Duplicate()
             {
-                StairProperties res = new StairProperties()
+                return new StairProperties()
                 {
                     StairHeight = StairHeight,
                     CurveLength = CurveLength,
@@ -119,7 +119,6 @@ namespace MiveMex.Architecture
                     StepCount = StepCount,
                     CorrectionCount = CorrectionCount,
                 };
-                return res;
             }
 
             /// <summary>
@@ -158,7 +157,7 @@ namespace MiveMex.Architecture
             {
                 GH_IReader reader_subchunk = reader.FindChunk(propertyName);
 
-                StairProperties res = new StairProperties()
+                return new StairProperties()
                 {
                     StairHeight = reader_subchunk.GetDouble("StairHeight"),
                     CurveLength = reader_subchunk.GetDouble("CurveLength"),
@@ -168,8 +167,6 @@ namespace MiveMex.Architecture
                     StepCount = reader_subchunk.GetInt32("StepCount"),
                     CorrectionCount = reader_subchunk.GetInt32("CorrectionCount"),
                 };
-
-                return res;
             }
         }
 
@@ -281,9 +278,9 @@ namespace MiveMex.Architecture
 
             public double GetTotalLength()
             {
-                double values = 0;
-                foreach (CurveLParams value in CurveLengthList) values += value.Length;
-                return values;
+                double total = 0;
+                foreach (CurveLParams curveParam in CurveLengthList) total += curveParam.Length;
+                return total;
             }
 
             /// <summary>
@@ -339,10 +336,10 @@ namespace MiveMex.Architecture
                 // current length of 30 need 2×25−30 = 20 more.
                 double remainError = ((EndCurveIndex - StartCurveIndex) + 1) * ShortestLength - this.Length;
                 double availLengthOnCurve_FromBackLParam_To_ShortSegStart = 0;
-                double lengthUnavilOnCurve_FromBackLParam_To_ShortSegStart = 0;
+                double reachOnCurve_FromBackLParam_To_ShortSegStart = 0;
                 double lengthOnCurve_FromBackLParam_To_ShortSegStart = 0;
                 double availLengthOnCurve_FromFrontLParam_To_ShortSegEnd = 0;
-                double lengthUnavilOnCurve_FromFrontLParam_To_ShortSegEnd = 0;
+                double reachOnCurve_FromFrontLParam_To_ShortSegEnd = 0;
                 double lengthOnCurve_FromFrontLParam_To_ShortSegEnd = 0;
 
                 // Each pass widens the search by one more edge on each side, up to the larger of
@@ -393,14 +390,14 @@ namespace MiveMex.Architecture
                     {
                         availLengthOnCurve_FromBackLParam_To_ShortSegStart = clp_Left.AvailableLength;
                         lengthOnCurve_FromBackLParam_To_ShortSegStart = this.StartLParam - clp_Left.EndLParam;
-                        lengthUnavilOnCurve_FromBackLParam_To_ShortSegStart = lengthOnCurve_FromBackLParam_To_ShortSegStart + availLengthOnCurve_FromBackLParam_To_ShortSegStart;
+                        reachOnCurve_FromBackLParam_To_ShortSegStart = lengthOnCurve_FromBackLParam_To_ShortSegStart + availLengthOnCurve_FromBackLParam_To_ShortSegStart;
                     }
                     else if ((BackJammedAt_LParam >= testLPar_Left_Start) & (BackJammedAt_LParam < testLPar_Left_End))
                     {
                         availLengthOnCurve_FromBackLParam_To_ShortSegStart = clp_Left.AvailableLength - (this.BackJammedAt_LParam - clp_Left.StartLParam);
                         if (availLengthOnCurve_FromBackLParam_To_ShortSegStart < 0) availLengthOnCurve_FromBackLParam_To_ShortSegStart = 0;
                         lengthOnCurve_FromBackLParam_To_ShortSegStart = this.StartLParam - clp_Left.EndLParam;
-                        lengthUnavilOnCurve_FromBackLParam_To_ShortSegStart = lengthOnCurve_FromBackLParam_To_ShortSegStart + availLengthOnCurve_FromBackLParam_To_ShortSegStart;
+                        reachOnCurve_FromBackLParam_To_ShortSegStart = lengthOnCurve_FromBackLParam_To_ShortSegStart + availLengthOnCurve_FromBackLParam_To_ShortSegStart;
                         fromBack_Aval = true;
                     }
 
@@ -409,44 +406,44 @@ namespace MiveMex.Architecture
                     {
                         availLengthOnCurve_FromFrontLParam_To_ShortSegEnd = clp_Right.AvailableLength;
                         lengthOnCurve_FromFrontLParam_To_ShortSegEnd = clp_Right.StartLParam - this.EndLParam;
-                        lengthUnavilOnCurve_FromFrontLParam_To_ShortSegEnd = lengthOnCurve_FromFrontLParam_To_ShortSegEnd + availLengthOnCurve_FromFrontLParam_To_ShortSegEnd;
+                        reachOnCurve_FromFrontLParam_To_ShortSegEnd = lengthOnCurve_FromFrontLParam_To_ShortSegEnd + availLengthOnCurve_FromFrontLParam_To_ShortSegEnd;
                     }
                     else if ((this.FrontJammedAt_LParam > testLPar_Right_Start) & (this.FrontJammedAt_LParam <= testLPar_Right_End))
                     {
                         availLengthOnCurve_FromFrontLParam_To_ShortSegEnd = clp_Right.AvailableLength - (clp_Right.EndLParam - FrontJammedAt_LParam);
                         if (availLengthOnCurve_FromFrontLParam_To_ShortSegEnd < 0) availLengthOnCurve_FromFrontLParam_To_ShortSegEnd = 0;
                         lengthOnCurve_FromFrontLParam_To_ShortSegEnd = clp_Right.StartLParam - this.EndLParam;
-                        lengthUnavilOnCurve_FromFrontLParam_To_ShortSegEnd = lengthOnCurve_FromFrontLParam_To_ShortSegEnd + availLengthOnCurve_FromFrontLParam_To_ShortSegEnd;
+                        reachOnCurve_FromFrontLParam_To_ShortSegEnd = lengthOnCurve_FromFrontLParam_To_ShortSegEnd + availLengthOnCurve_FromFrontLParam_To_ShortSegEnd;
                         fromFront_Aval = true;
                     }
 
                     // Total reach is the edges already passed over plus the spare length found at
                     // each side.
-                    double totalAvail = lengthUnavilOnCurve_FromBackLParam_To_ShortSegStart + lengthUnavilOnCurve_FromFrontLParam_To_ShortSegEnd;
+                    double totalAvail = reachOnCurve_FromBackLParam_To_ShortSegStart + reachOnCurve_FromFrontLParam_To_ShortSegEnd;
                     if (remainError <= totalAvail)
                     {
                         // this part normalizing back - front mismatch on each curve if one of them is 0
                         double remainToShare = remainError - (lengthOnCurve_FromBackLParam_To_ShortSegStart + lengthOnCurve_FromFrontLParam_To_ShortSegEnd);
                         double ratioStart = availLengthOnCurve_FromBackLParam_To_ShortSegStart / (availLengthOnCurve_FromBackLParam_To_ShortSegStart + availLengthOnCurve_FromFrontLParam_To_ShortSegEnd);
 
-                        double result = remainToShare * ratioStart;
-                        double result2 = remainToShare - result;
+                        double backShare = remainToShare * ratioStart;
+                        double frontShare = remainToShare - backShare;
 
                         // Keeps each side within its own spare length and moves the excess to the
                         // other side.
-                        if (result2 > availLengthOnCurve_FromFrontLParam_To_ShortSegEnd)
+                        if (frontShare > availLengthOnCurve_FromFrontLParam_To_ShortSegEnd)
                         {
-                            result2 = availLengthOnCurve_FromFrontLParam_To_ShortSegEnd;
-                            result = remainToShare - result2;
+                            frontShare = availLengthOnCurve_FromFrontLParam_To_ShortSegEnd;
+                            backShare = remainToShare - frontShare;
                         }
-                        else if (result > availLengthOnCurve_FromBackLParam_To_ShortSegStart)
+                        else if (backShare > availLengthOnCurve_FromBackLParam_To_ShortSegStart)
                         {
-                            result = availLengthOnCurve_FromBackLParam_To_ShortSegStart;
-                            result2 = remainToShare - result;
+                            backShare = availLengthOnCurve_FromBackLParam_To_ShortSegStart;
+                            frontShare = remainToShare - backShare;
                         }
 
-                        double totalLessenLength_Back = lengthOnCurve_FromBackLParam_To_ShortSegStart + result;
-                        double totalLessenLength_Front = lengthOnCurve_FromFrontLParam_To_ShortSegEnd + result2;
+                        double totalLessenLength_Back = lengthOnCurve_FromBackLParam_To_ShortSegStart + backShare;
+                        double totalLessenLength_Front = lengthOnCurve_FromFrontLParam_To_ShortSegEnd + frontShare;
                         // Targets are distances along the curve: back moves toward the start,
                         // front toward the end.
                         Wants2GrowBack_LParam = this.StartLParam - totalLessenLength_Back;
@@ -467,8 +464,8 @@ namespace MiveMex.Architecture
                                 // Blocked at the back limit. Reach on that side is frozen to
                                 // exactly the distance to the limit.
                                 Wants2GrowBack_LParam = BackJammedAt_LParam;
-                                lengthUnavilOnCurve_FromBackLParam_To_ShortSegStart = this.StartLParam - this.BackJammedAt_LParam;
-                                lengthOnCurve_FromBackLParam_To_ShortSegStart = lengthUnavilOnCurve_FromBackLParam_To_ShortSegStart;
+                                reachOnCurve_FromBackLParam_To_ShortSegStart = this.StartLParam - this.BackJammedAt_LParam;
+                                lengthOnCurve_FromBackLParam_To_ShortSegStart = reachOnCurve_FromBackLParam_To_ShortSegStart;
                                 availLengthOnCurve_FromBackLParam_To_ShortSegStart = 0;
                                 remainError += this.ShortestLength;
                                 checkBack = true;
@@ -488,8 +485,8 @@ namespace MiveMex.Architecture
                             else
                             {
                                 Wants2GrowFront_LParam = FrontJammedAt_LParam;
-                                lengthUnavilOnCurve_FromFrontLParam_To_ShortSegEnd = FrontJammedAt_LParam - this.EndLParam;
-                                lengthOnCurve_FromFrontLParam_To_ShortSegEnd = lengthUnavilOnCurve_FromFrontLParam_To_ShortSegEnd;
+                                reachOnCurve_FromFrontLParam_To_ShortSegEnd = FrontJammedAt_LParam - this.EndLParam;
+                                lengthOnCurve_FromFrontLParam_To_ShortSegEnd = reachOnCurve_FromFrontLParam_To_ShortSegEnd;
                                 availLengthOnCurve_FromFrontLParam_To_ShortSegEnd = 0;
                                 remainError += this.ShortestLength;
                                 checkFront = true;
@@ -591,13 +588,13 @@ namespace MiveMex.Architecture
 
                         // Only hits after the previous point on the other curve are kept, so
                         // points along it keep moving forward. The nearest such hit is used.
-                        List<IntersectionEvent> list = Intersection.CurveLine(Ocurve, normalLine, stairs.Tolerance, stairs.Tolerance).Where(x => x.ParameterA > OtherParams[ptIndex - 1]).ToList();
+                        List<IntersectionEvent> hits = Intersection.CurveLine(Ocurve, normalLine, stairs.Tolerance, stairs.Tolerance).Where(x => x.ParameterA > OtherParams[ptIndex - 1]).ToList();
 
-                        list.Sort((x, y) => x.ParameterA.CompareTo(y.ParameterA));
-                        IntersectionEvent Other_ClosetPoint = list[0];
+                        hits.Sort((x, y) => x.ParameterA.CompareTo(y.ParameterA));
+                        IntersectionEvent closestHit = hits[0];
 
-                        OtherParams[ptIndex] = Other_ClosetPoint.ParameterA;
-                        Opoints[ptIndex] = Other_ClosetPoint.PointA;
+                        OtherParams[ptIndex] = closestHit.ParameterA;
+                        Opoints[ptIndex] = closestHit.PointA;
                     }
                     ptIndex++;
                 }
@@ -678,13 +675,13 @@ namespace MiveMex.Architecture
 
                         Line normalLine = new Line(MoveCurveIntersectPt, movingPt_Mid);
 
-                        List<IntersectionEvent> yedek = Intersection.CurveLine(Ocurve, normalLine, tol, tol).Where(x => x.ParameterA > OtherParams[ptIndex - 1]).ToList();
+                        List<IntersectionEvent> hits = Intersection.CurveLine(Ocurve, normalLine, tol, tol).Where(x => x.ParameterA > OtherParams[ptIndex - 1]).ToList();
 
-                        yedek.Sort((x, y) => x.ParameterA.CompareTo(y.ParameterA));
-                        IntersectionEvent Other_ClosetPoint = yedek[0];
+                        hits.Sort((x, y) => x.ParameterA.CompareTo(y.ParameterA));
+                        IntersectionEvent closestHit = hits[0];
 
-                        OtherParams[ptIndex] = Other_ClosetPoint.ParameterA;
-                        Opoints[ptIndex] = Other_ClosetPoint.PointA;
+                        OtherParams[ptIndex] = closestHit.ParameterA;
+                        Opoints[ptIndex] = closestHit.PointA;
                     }
                     ptIndex++;
                 }
@@ -837,7 +834,7 @@ namespace MiveMex.Architecture
         /// <summary>
         /// Null until GetStairData succeeds with a design.
         /// </summary>
-        public StairProperties StairData; //Second Attempt
+        public StairProperties StairData;
         public double Tolerance = 0.01;
         public double ScaleFactor = 1;
 
@@ -880,10 +877,10 @@ namespace MiveMex.Architecture
 
             for (int i = 0; i < BaseParams.Count - 1; i++)
             {
-                Curve b = Utils_Curve.Split(BaseCurve, BaseParams[i], BaseParams[i + 1], Tolerance)[1];
-                Curve o = Utils_Curve.Split(OffsetCurve, OffsetParams[i], OffsetParams[i + 1], Tolerance)[1];
+                Curve baseEdge = Utils_Curve.Split(BaseCurve, BaseParams[i], BaseParams[i + 1], Tolerance)[1];
+                Curve offsetEdge = Utils_Curve.Split(OffsetCurve, OffsetParams[i], OffsetParams[i + 1], Tolerance)[1];
                 // The first joined result is taken as the closed tread outline.
-                Curve step = Curve.JoinCurves(new Curve[] { b, o, RiserCurves[i], RiserCurves[i + 1] }, Tolerance)[0];
+                Curve step = Curve.JoinCurves(new Curve[] { baseEdge, offsetEdge, RiserCurves[i], RiserCurves[i + 1] }, Tolerance)[0];
                 StepCurves.Add(step);
             }
         }
@@ -926,7 +923,7 @@ namespace MiveMex.Architecture
 
             // Fewest treads that keep risers at or below the maximum. For example, a height of 300
             // with a max riser of 18 gives 300/18−1 = 15.67, so 16 treads and 17 risers of 17.65.
-            double maxStepCounterForRiserHeight = designStairHeight / maxRiserHeight - 1;
+            double minStepCountForRiserHeight = designStairHeight / maxRiserHeight - 1;
             // Most treads that keep each one at least the minimum width. For example, a length of
             // 480 with a minimum tread of 28 gives 17.
             double maxStepCounterForTreadWidth = movementCurveLength / minTreadWidth;
@@ -934,7 +931,7 @@ namespace MiveMex.Architecture
             // A height within one riser asks for no tread, but a stair needs one. Without the rule
             // at least one is used; with it the search below may start at none, which gives no
             // candidate.
-            int minStepCounter = Math.Max(ignoreFormula ? 1 : 0, Convert.ToInt32(Math.Ceiling(maxStepCounterForRiserHeight)));
+            int minStepCounter = Math.Max(ignoreFormula ? 1 : 0, Convert.ToInt32(Math.Ceiling(minStepCountForRiserHeight)));
             int maxStepCounter = Convert.ToInt32(Math.Floor(maxStepCounterForTreadWidth));
 
             double defaultRiserHeight = designStairHeight / (minStepCounter + 1);
@@ -976,7 +973,7 @@ namespace MiveMex.Architecture
             }
             else
             {
-                List<StairProperties> list = new List<StairProperties>();
+                List<StairProperties> candidates = new List<StairProperties>();
 
                 // Tries tread counts from fewest to most. The first count whose 2a + b is within
                 // limits is used with no change to the length.
@@ -1013,22 +1010,22 @@ namespace MiveMex.Architecture
                             // The tread is widened until the sum reaches the lower limit. The
                             // stair then needs a longer path, recorded in the candidate's
                             // CurveLength.
-                            double new_TreadWidth4Temporary = (formulaLowerLimit - 2 * defaultRiserHeight);
-                            Stairs2D.StairProperties stairProperties = new StairProperties(defaultRiserHeight, new_TreadWidth4Temporary, i);
+                            double adjustedTreadWidth = (formulaLowerLimit - 2 * defaultRiserHeight);
+                            Stairs2D.StairProperties stairProperties = new StairProperties(defaultRiserHeight, adjustedTreadWidth, i);
                             stairProperties.CorrectionCount = DesignData.CorrectionCount; stairProperties.ShortestEdge = shortestEdge;
-                            list.Add(stairProperties);
+                            candidates.Add(stairProperties);
                         }
                         else
                         {
                             // The tread is shrunk until the sum reaches the upper limit, which is
                             // kept only if it still meets the minimum tread width and there is a
                             // tread at all.
-                            double new_TreadWidth4Temporary = formulaUpperLimit - 2 * defaultRiserHeight;
-                            if (new_TreadWidth4Temporary >= minTreadWidth & i > 0)
+                            double adjustedTreadWidth = formulaUpperLimit - 2 * defaultRiserHeight;
+                            if (adjustedTreadWidth >= minTreadWidth & i > 0)
                             {
-                                Stairs2D.StairProperties stairProperties = new StairProperties(defaultRiserHeight, new_TreadWidth4Temporary, i);
+                                Stairs2D.StairProperties stairProperties = new StairProperties(defaultRiserHeight, adjustedTreadWidth, i);
                                 stairProperties.CorrectionCount = DesignData.CorrectionCount; stairProperties.ShortestEdge = shortestEdge;
-                                list.Add(stairProperties);
+                                candidates.Add(stairProperties);
                             }
                             else if (i == maxStepCounter)
                             {
@@ -1040,13 +1037,13 @@ namespace MiveMex.Architecture
                 }
                 double curveLength = movementCurveLength;
 
-                if (list.Any())
+                if (candidates.Any())
                 {
                     // Among candidates that change the length, the one closest to the real path
                     // length wins.
-                    list.Sort((a, b) => Math.Abs(curveLength - a.CurveLength).CompareTo(Math.Abs(curveLength - b.CurveLength)));
+                    candidates.Sort((a, b) => Math.Abs(curveLength - a.CurveLength).CompareTo(Math.Abs(curveLength - b.CurveLength)));
 
-                    StairData = list[0];
+                    StairData = candidates[0];
                     if (StairData.CurveLength != movementCurveLength)
                     {
                         log += "The Curve Length is changed. The new Curve Length is " + StairData.CurveLength + ".\n";
@@ -1074,18 +1071,18 @@ namespace MiveMex.Architecture
         {
             if ((StairData.CurveLength < DesignData.CurveLength) & (DesignData.CurveLength - StairData.CurveLength > this.Tolerance) & DesignData.AllowCurveChange)
             {
-                MiddleCurve.LengthParameter(StairData.CurveLength, out double result);
-                MiddleCurve = MiddleCurve.Split(result)[0];
+                MiddleCurve.LengthParameter(StairData.CurveLength, out double splitParam);
+                MiddleCurve = MiddleCurve.Split(splitParam)[0];
 
 
                 // Plan-view perpendicular to the end tangent, taken in the XY plane.
                 Vector3d perp_test = new Vector3d(MiddleCurve.TangentAtEnd.Y, -MiddleCurve.TangentAtEnd.X, 0);
                 Line at_movingCurve = new Line(MiddleCurve.PointAtEnd, MiddleCurve.PointAtEnd + perp_test);
                 // The last intersection along each side curve is used for the cut.
-                List<IntersectionEvent> list = Intersection.CurveLine(BaseCurve, at_movingCurve, Tolerance, Tolerance).ToList();
-                BaseCurve = BaseCurve.Split(list[list.Count - 1].ParameterA)[0];
-                List<IntersectionEvent> list2 = Intersection.CurveLine(OffsetCurve, at_movingCurve, Tolerance, Tolerance).ToList();
-                OffsetCurve = OffsetCurve.Split(list2[list2.Count - 1].ParameterA)[0];
+                List<IntersectionEvent> baseHits = Intersection.CurveLine(BaseCurve, at_movingCurve, Tolerance, Tolerance).ToList();
+                BaseCurve = BaseCurve.Split(baseHits[baseHits.Count - 1].ParameterA)[0];
+                List<IntersectionEvent> offsetHits = Intersection.CurveLine(OffsetCurve, at_movingCurve, Tolerance, Tolerance).ToList();
+                OffsetCurve = OffsetCurve.Split(offsetHits[offsetHits.Count - 1].ParameterA)[0];
             }
             else if ((StairData.CurveLength > DesignData.CurveLength) & (StairData.CurveLength - DesignData.CurveLength > this.Tolerance) & DesignData.AllowCurveChange)
             {
@@ -1110,10 +1107,10 @@ namespace MiveMex.Architecture
 
             for (int i = 1; i < MiddlePts.Count - 1; i++)
             {
-                Point3d item = MiddlePts[i];
-                double middleLtemp = MiddleParams[i];
+                Point3d middlePt = MiddlePts[i];
+                double middleParam = MiddleParams[i];
 
-                Line normalLineOnMiddle = Utils_Curve.NormalLineOnParam(MiddleCurve, item, middleLtemp, Vector3d.ZAxis);
+                Line normalLineOnMiddle = Utils_Curve.NormalLineOnParam(MiddleCurve, middlePt, middleParam, Vector3d.ZAxis);
                 bool ifUnchanged = true;
                 double preStairParam = BaseParams[i - 1];
                 double preOffsetParam = OffsetParams[i - 1];
@@ -1122,8 +1119,8 @@ namespace MiveMex.Architecture
 
                 // The return value says whether the base side had a real normal hit. Without one,
                 // ifUnchanged becomes false.
-                bool CurveInstersection_bool_Stair = GetStairPts_CurveInterWithMidCurveNormalAtParam(BaseCurve, prestairPt, preStairParam, normalLineOnMiddle, item, out Point3d ptBeforeAdjust_Stair, out double paramBeforeAdjust_Stair, ref ifUnchanged);
-                GetStairPts_CurveInterWithMidCurveNormalAtParam(OffsetCurve, preOffsetPt, preOffsetParam, normalLineOnMiddle, item, out Point3d ptBeforeAdjust_Offset, out double paramBeforeAdjust_Offset, ref ifUnchanged);
+                bool hasBaseIntersection = GetStairPts_CurveInterWithMidCurveNormalAtParam(BaseCurve, prestairPt, preStairParam, normalLineOnMiddle, middlePt, out Point3d ptBeforeAdjust_Stair, out double paramBeforeAdjust_Stair, ref ifUnchanged);
+                GetStairPts_CurveInterWithMidCurveNormalAtParam(OffsetCurve, preOffsetPt, preOffsetParam, normalLineOnMiddle, middlePt, out Point3d ptBeforeAdjust_Offset, out double paramBeforeAdjust_Offset, ref ifUnchanged);
 
                 // Fixes the case where a projection missed or went backward along a side. The
                 // riser is rebuilt so both side params stay at or after the previous ones.
@@ -1133,7 +1130,7 @@ namespace MiveMex.Architecture
                     // offset side is found along the line from there through the middle point.
                     if (paramBeforeAdjust_Stair < preStairParam)
                     {
-                        var line = new Line(prestairPt, item);
+                        var line = new Line(prestairPt, middlePt);
                         List<PointParam> pointAndParam = Utils_Intersection.CurveLineIntersection_ToPointParam(OffsetCurve, line, Tolerance).Where(x => x.Parameter > preOffsetParam).ToList();
                         pointAndParam.Sort((x, y) => x.Parameter.CompareTo(y.Parameter));
                         paramBeforeAdjust_Stair = preStairParam;
@@ -1143,7 +1140,7 @@ namespace MiveMex.Architecture
                     }
                     else if (paramBeforeAdjust_Offset < preOffsetParam)
                     {
-                        var line = new Line(preOffsetPt, item);
+                        var line = new Line(preOffsetPt, middlePt);
                         List<PointParam> pointAndParam = Utils_Intersection.CurveLineIntersection_ToPointParam(BaseCurve, line, Tolerance).Where(x => x.Parameter > preStairParam).ToList();
                         pointAndParam.Sort((x, y) => x.Parameter.CompareTo(y.Parameter));
                         paramBeforeAdjust_Stair = pointAndParam[0].Parameter;
@@ -1151,9 +1148,9 @@ namespace MiveMex.Architecture
                         paramBeforeAdjust_Offset = preOffsetParam;
                         ptBeforeAdjust_Offset = preOffsetPt;
                     }
-                    else if (CurveInstersection_bool_Stair)
+                    else if (hasBaseIntersection)
                     {
-                        var line = new Line(ptBeforeAdjust_Offset, item);
+                        var line = new Line(ptBeforeAdjust_Offset, middlePt);
                         List<PointParam> pointAndParam = Utils_Intersection.CurveLineIntersection_ToPointParam(BaseCurve, line, Tolerance).Where(x => x.Parameter > preStairParam).ToList();
                         pointAndParam.Sort((x, y) => x.Parameter.CompareTo(y.Parameter));
                         paramBeforeAdjust_Stair = pointAndParam[0].Parameter;
@@ -1161,7 +1158,7 @@ namespace MiveMex.Architecture
                     }
                     else
                     {
-                        var line = new Line(ptBeforeAdjust_Stair, item);
+                        var line = new Line(ptBeforeAdjust_Stair, middlePt);
                         List<PointParam> pointAndParam = Utils_Intersection.CurveLineIntersection_ToPointParam(OffsetCurve, line, Tolerance).Where(x => x.Parameter > preOffsetParam).ToList();
                         pointAndParam.Sort((x, y) => x.Parameter.CompareTo(y.Parameter));
                         paramBeforeAdjust_Offset = pointAndParam[0].Parameter;
@@ -1187,23 +1184,23 @@ namespace MiveMex.Architecture
         private bool GetStairPts_CurveInterWithMidCurveNormalAtParam(Curve curve, Point3d prePt, double preParam, Line line, Point3d ptOnMid, out Point3d ptOnCurve, out double paramOnCurve, ref bool ifUnchanged)
         {
             List<PointParam> pointParam = Utils_Intersection.CurveLineIntersection_ToPointParam(curve, line, Tolerance);
-            bool CurveInstersection_bool = pointParam.Any();
+            bool hasIntersection = pointParam.Any();
 
-            if (CurveInstersection_bool)
+            if (hasIntersection)
             {
                 pointParam.Sort((x, y) => Math.Abs(x.Parameter - preParam).CompareTo(Math.Abs(y.Parameter - preParam)));
 
                 paramOnCurve = pointParam[0].Parameter;
                 ptOnCurve = pointParam[0].Point;
 
-                return CurveInstersection_bool;
+                return hasIntersection;
             }
 
             curve.ClosestPoint(ptOnMid, out paramOnCurve);
             ptOnCurve = curve.PointAt(paramOnCurve);
             ifUnchanged = false;
 
-            return CurveInstersection_bool;
+            return hasIntersection;
         }
 
         /// <summary>
@@ -1237,13 +1234,13 @@ namespace MiveMex.Architecture
             {
                 if (BaseCurveStairCurveLengthList[i].Length < shortestEdge)
                 {
-                    var m = new ShortCurveSegment(i, BaseCurveStairCurveLengthList[i], CurveName.BaseCurve, shortestEdge);
-                    ruleBreakingGapsList.Add(m);
+                    var shortSegment = new ShortCurveSegment(i, BaseCurveStairCurveLengthList[i], CurveName.BaseCurve, shortestEdge);
+                    ruleBreakingGapsList.Add(shortSegment);
                 }
                 if (OffsetCurveStairCurveLengthList[i].Length < shortestEdge)
                 {
-                    var m = new ShortCurveSegment(i, OffsetCurveStairCurveLengthList[i], CurveName.OffsetCurve, shortestEdge);
-                    ruleBreakingGapsList.Add(m);
+                    var shortSegment = new ShortCurveSegment(i, OffsetCurveStairCurveLengthList[i], CurveName.OffsetCurve, shortestEdge);
+                    ruleBreakingGapsList.Add(shortSegment);
                 }
             }
 
@@ -1296,14 +1293,14 @@ namespace MiveMex.Architecture
             {
                 for (int i2 = 0; i2 < ruleBreakingGapsList.Count - 1; i2++)
                 {
-                    double growBackLParam = ruleBreakingGapsList[i2].Wants2GrowFront_LParam;
-                    double growFrontLParam = ruleBreakingGapsList[i2 + 1].Wants2GrowBack_LParam;
+                    double frontTarget = ruleBreakingGapsList[i2].Wants2GrowFront_LParam;
+                    double nextBackTarget = ruleBreakingGapsList[i2 + 1].Wants2GrowBack_LParam;
 
-                    if (growBackLParam > growFrontLParam)
+                    if (frontTarget > nextBackTarget)
                     {
-                        double newGrowBackLParam = (growBackLParam + growFrontLParam) / 2;
-                        ruleBreakingGapsList[i2].FrontJammedAt_LParam = newGrowBackLParam;
-                        ruleBreakingGapsList[i2 + 1].BackJammedAt_LParam = newGrowBackLParam;
+                        double meetingLParam = (frontTarget + nextBackTarget) / 2;
+                        ruleBreakingGapsList[i2].FrontJammedAt_LParam = meetingLParam;
+                        ruleBreakingGapsList[i2 + 1].BackJammedAt_LParam = meetingLParam;
                     }
                 }
                 ShortCurveSegment.SolveExtensions_List(ref ruleBreakingGapsList, CurveLengthsDict);
@@ -1373,7 +1370,7 @@ namespace MiveMex.Architecture
         /// </summary>
         public Stairs2D Duplicate()
         {
-            Stairs2D curve2RiserAndSteps = new Stairs2D
+            return new Stairs2D
             {
                 BaseCurve = BaseCurve.DuplicateCurve(),
                 MiddleCurve = MiddleCurve.DuplicateCurve(),
@@ -1400,7 +1397,6 @@ namespace MiveMex.Architecture
                 IsCurved = this.IsCurved,
                 ScaleFactor = this.ScaleFactor
             };
-            return curve2RiserAndSteps;
         }
 
         /// <summary>
@@ -1410,7 +1406,7 @@ namespace MiveMex.Architecture
         /// </summary>
         public void Transform(Transform xform)
         {
-            double curveLenght = BaseCurve.GetLength();
+            double oldBaseCurveLength = BaseCurve.GetLength();
 
             BaseCurve.Transform(xform);
             MiddleCurve.Transform(xform);
@@ -1424,7 +1420,7 @@ namespace MiveMex.Architecture
             StepCurves.ForEach(x => x.Transform(xform));
             TestCurves.ForEach(x => x.Transform(xform));
 
-            double ratio = BaseCurve.GetLength() / curveLenght;
+            double ratio = BaseCurve.GetLength() / oldBaseCurveLength;
 
             this.DesignData.MultiplyEachValue(ratio);
             this.StairData?.MultiplyEachValue(ratio);

@@ -74,7 +74,7 @@ namespace MiveMex.Architecture
             GetRiserBreps(stair2D);
             // The sloped underside sits 5 units (scaled) below the step line. With ScaleFactor 2
             // the depth is 10.
-            GetBottomCurves3D_New(stair2D, 5.0 * ScaleFactor);
+            GetBottomCurves3D(stair2D, 5.0 * ScaleFactor);
 
             GetTopCurves3D(stair2D);
 
@@ -126,12 +126,12 @@ namespace MiveMex.Architecture
                 FlatTreadBreps.Add(flatTreadBrep);
 
                 // make a 3d brep
-                Brep radTreadBrep = Surface.CreateExtrusion(elevatedCrv, Vector3d.ZAxis * 2.0 * ScaleFactor).ToBrep();
+                Brep treadBrep = Surface.CreateExtrusion(elevatedCrv, Vector3d.ZAxis * 2.0 * ScaleFactor).ToBrep();
                 // Splitting kinks keeps each straight piece of the outline as its own face before
                 // capping.
-                radTreadBrep.Faces.SplitKinkyFaces(Tolerance);
-                radTreadBrep = radTreadBrep.CapPlanarHoles(Tolerance);
-                TreadBreps.Add(radTreadBrep);
+                treadBrep.Faces.SplitKinkyFaces(Tolerance);
+                treadBrep = treadBrep.CapPlanarHoles(Tolerance);
+                TreadBreps.Add(treadBrep);
 
                 // So, the treads are constrained by the riser height
                 // Now we bump up the planar crv so that it becomes the next elevation
@@ -149,8 +149,7 @@ namespace MiveMex.Architecture
             // They are aligned with their tread's edge
             // The ZEdge brep is also constained by the riser height
             double riserIncrement = 0;
-            double riserElevation = 0;
-            double riserThickness = 0;
+            double flatRiserElevation = 0;
             double riserElevationOrigin = 0;
 
             // One riser fewer than riser curves is built. The loop also reads MiddleParams[i], so
@@ -164,7 +163,7 @@ namespace MiveMex.Architecture
                                           stair2D.StairData.RiserHeight;
 
                 // the first riser is elevated differently as well
-                riserThickness = i == 0 ? riserElevationOrigin :
+                flatRiserElevation = i == 0 ? riserElevationOrigin :
                                           riserElevationOrigin - 2.0 * ScaleFactor;
 
                 // for the flat breps, I want to elevate them from the view of their
@@ -174,7 +173,7 @@ namespace MiveMex.Architecture
                 Curve flatRiserCurve = stair2D.RiserCurves[i].DuplicateCurve();
                 // riserElevationOrigin equals i*RiserHeight at this point, because it is bumped
                 // only after use.
-                flatRiserCurve.Translate(Vector3d.ZAxis * riserThickness);
+                flatRiserCurve.Translate(Vector3d.ZAxis * flatRiserElevation);
 
                 Brep flatRiserBrep = Surface.CreateExtrusion(flatRiserCurve, Vector3d.ZAxis * riserIncrement).ToBrep();
                 flatRiserBrep.Faces.SplitKinkyFaces(Tolerance);
@@ -193,10 +192,10 @@ namespace MiveMex.Architecture
                 // the axis of the extrusion is according to the midcurve's tangent
                 Vector3d midCurveTangent = stair2D.MiddleCurve.TangentAt(stair2D.MiddleParams[i]) * ScaleFactor;
 
-                Brep radRiserBrep = Surface.CreateExtrusion(zEdge, midCurveTangent * 2.0).ToBrep();
-                radRiserBrep.Faces.SplitKinkyFaces(Tolerance);
-                radRiserBrep = radRiserBrep.CapPlanarHoles(Tolerance);
-                RiserBreps.Add(radRiserBrep);
+                Brep riserBrep = Surface.CreateExtrusion(zEdge, midCurveTangent * 2.0).ToBrep();
+                riserBrep.Faces.SplitKinkyFaces(Tolerance);
+                riserBrep = riserBrep.CapPlanarHoles(Tolerance);
+                RiserBreps.Add(riserBrep);
             }
         }
 
@@ -205,7 +204,7 @@ namespace MiveMex.Architecture
         /// </summary>
         /// <param name="stair2D"></param>
         /// <param name="stairDepth"></param>
-        private void GetBottomCurves3D_New(Stairs2D stair2D, double stairDepth)
+        private void GetBottomCurves3D(Stairs2D stair2D, double stairDepth)
         {
             // The points are lowered so the underside runs parallel to the steps. With RiserHeight
             // 18 and depth 5, point 0 sits at z=-23, point 1 at -5 and point 2 at 13.
@@ -221,13 +220,13 @@ namespace MiveMex.Architecture
                 bottomElevation += stair2D.StairData.RiserHeight;
             }
 
-            BaseBottomCurve3D = BottomCurve3DMethods_StairCurveFromElevatedPts_NewNew(
+            BaseBottomCurve3D = BottomCurve3DMethods_StairCurveFromElevatedPts(
                 stair2D,
                 stair2D.BaseCurve,
                 stair2D.BasePts,
                 stair2D.BaseParams);
 
-            OffsetBottomCurve3D = BottomCurve3DMethods_StairCurveFromElevatedPts_NewNew(
+            OffsetBottomCurve3D = BottomCurve3DMethods_StairCurveFromElevatedPts(
                 stair2D,
                 stair2D.OffsetCurve,
                 stair2D.OffsetPts,
@@ -242,7 +241,7 @@ namespace MiveMex.Architecture
         /// <param name="curvePts"></param>
         /// <param name="curveParams"></param>
         /// <returns></returns>
-        private Curve BottomCurve3DMethods_StairCurveFromElevatedPts_NewNew(
+        private Curve BottomCurve3DMethods_StairCurveFromElevatedPts(
             Stairs2D stair2d,
             Curve curve,
             List<Point3d> CurvePts,
@@ -525,10 +524,10 @@ namespace MiveMex.Architecture
 
             // the brep needs the cracks to be closed
             // we raise the tolerance in case there is a small gap
-            Brep smallTolBrep = stairBrep.CapPlanarHoles(Tolerance * 10);
-            if (smallTolBrep != null)
+            Brep cappedBrep = stairBrep.CapPlanarHoles(Tolerance * 10);
+            if (cappedBrep != null)
             {
-                stairBrep = smallTolBrep;
+                stairBrep = cappedBrep;
             }
 
             // The solid is flipped so its normals point outward.
