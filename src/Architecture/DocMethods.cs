@@ -32,8 +32,7 @@ namespace MiveMex.Architecture
     {
       // Grip points are in canvas coordinates; the offsets are added unscaled.
       var grip = getInputGrip ? param.Attributes.InputGrip : param.Attributes.OutputGrip;
-      var gripNudge = new System.Drawing.PointF(grip.X + offsetX, grip.Y + offsetY);
-      return gripNudge;
+      return new System.Drawing.PointF(grip.X + offsetX, grip.Y + offsetY);
     }
 
     /// <summary>
@@ -138,13 +137,13 @@ namespace MiveMex.Architecture
       // Add Parameter if nothing from certain type is found ↑
       if (!Params.Any())
       {
-        var _param = new Param_StructurePath();
-        _param.SetPersistentData(Data2Add);
+        var newParam = new Param_StructurePath();
+        newParam.SetPersistentData(Data2Add);
 
-        var param2conectGripPos = DocMethods.GetParamGripPointF(param2connect, toInput, offsetOnX, 0);
+        var gripPos = DocMethods.GetParamGripPointF(param2connect, toInput, offsetOnX, 0);
 
-        DocMethods.AddParamToCanvas(_param, param2conectGripPos, new IGH_Param[] { param2connect }, toInput);
-        Params.Add(_param);
+        DocMethods.AddParamToCanvas(newParam, gripPos, new IGH_Param[] { param2connect }, toInput);
+        Params.Add(newParam);
         return;
       }
 
@@ -205,13 +204,13 @@ namespace MiveMex.Architecture
       // Add Parameter if nothing from certain type is found ↑
       if (!Params.Any())
       {
-        var _param = new Param_Integer();
-        _param.SetPersistentData(Data2Add);
+        var newParam = new Param_Integer();
+        newParam.SetPersistentData(Data2Add);
 
-        var param2conectGripPos = DocMethods.GetParamGripPointF(param2connect, toInput, offsetOnX, 0);
+        var gripPos = DocMethods.GetParamGripPointF(param2connect, toInput, offsetOnX, 0);
 
-        DocMethods.AddParamToCanvas(_param, param2conectGripPos, new IGH_Param[] { param2connect }, toInput);
-        Params.Add(_param);
+        DocMethods.AddParamToCanvas(newParam, gripPos, new IGH_Param[] { param2connect }, toInput);
+        Params.Add(newParam);
         return;
       }
 

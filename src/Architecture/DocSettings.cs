@@ -93,13 +93,12 @@ namespace MiveMex.Architecture
     /// <returns>Returns the domain step that spans a tenth of a milimeter of the curve's length</returns>
     public static double TenthOfMilimeterInCurveDomain(Curve curve, double scaleFactor)
     {
-      double DocMilimeters = curve.GetLength();
-      double DomainMilimeters = curve.Domain.Length;
+      double curveLength = curve.GetLength();
+      double domainLength = curve.Domain.Length;
 
       // Parameter per unit of length, scaled and divided by 100; e.g. domain 100 over length 200
       // with factor 10 gives 0.5*10/100 = 0.05.
-      var CurveApproxScale = (DomainMilimeters / DocMilimeters) * scaleFactor / 100;
-      return CurveApproxScale;
+      return (domainLength / curveLength) * scaleFactor / 100;
     }
 
     public static bool UnitSystemFromString(string unitStr, out UnitSystem unit)

@@ -17,7 +17,7 @@ namespace MiveMex.Architecture
             #region GrasshopperPlanFunctions
             public static List<Curve> CutBrepsPlane_JoinedCurves(List<Brep> Breps, Plane CuttingPlane, double tol)
             {
-                List<Curve> WallData_PlanCurves = new List<Curve>();
+                List<Curve> planCurves = new List<Curve>();
 
                 foreach (var brep in Breps)
                 {
@@ -29,30 +29,29 @@ namespace MiveMex.Architecture
                     Intersection.BrepPlane(brep, CuttingPlane, tol, out intersectionCurves, out intersectionPoints);
                     if (intersectionCurves != null)
                     {
-                        List<Curve> joinedPlanCrv = new List<Curve>(Curve.JoinCurves(intersectionCurves, tol));
-                        WallData_PlanCurves.AddRange(joinedPlanCrv);
+                        planCurves.AddRange(Curve.JoinCurves(intersectionCurves, tol));
                     }
                 }
 
-                return WallData_PlanCurves;
+                return planCurves;
             }
 
             public static List<Brep> JoinedPlanarBreps(List<Curve> ClosedCrvs, double tol)
             {
                 // Overlapping closed outlines are merged first, so the planar faces do not stack
                 // on top of each other.
-                List<Brep> NestErectedWall = new List<Brep>(Brep.CreatePlanarBreps(Curve.CreateBooleanUnion(ClosedCrvs, tol), tol) ?? new Brep[0]);
+                List<Brep> planarBreps = new List<Brep>(Brep.CreatePlanarBreps(Curve.CreateBooleanUnion(ClosedCrvs, tol), tol) ?? new Brep[0]);
 
-                for (int i = 0; i < NestErectedWall.Count; i++)
+                for (int i = 0; i < planarBreps.Count; i++)
                 {
-                    Brep brep = NestErectedWall[i];
+                    Brep brep = planarBreps[i];
                     // Uses a tighter tolerance than the union step when merging coplanar faces.
                     brep.MergeCoplanarFaces(tol / 10);
 
-                    NestErectedWall[i] = brep;
+                    planarBreps[i] = brep;
                 }
 
-                return NestErectedWall;
+                return planarBreps;
             }
 
 
@@ -102,13 +101,13 @@ namespace MiveMex.Architecture
                         Box bBox;
                         brep.GetBoundingBox(sectionPlane, out bBox);
 
-                        double pointWRTPlane = sectionPlane.DistanceTo(bBox.Center);
+                        double distanceToPlane = sectionPlane.DistanceTo(bBox.Center);
 
-                        if (pointWRTPlane > 0 & brep.IsSolid)
+                        if (distanceToPlane > 0 & brep.IsSolid)
                         {
                             brepsAtSectionSide.Add(brep);
                         }
-                        else if (pointWRTPlane > 0)
+                        else if (distanceToPlane > 0)
                         {
                             Curve[] planCurves;
                             Point3d[] points;
@@ -186,9 +185,7 @@ namespace MiveMex.Architecture
                 // the caller's box is unchanged.
                 Transform scale = Transform.Scale(alignedBox.Center, 2);
                 alignedBox.Transform(scale);
-                Brep AlignedBrepCentered = alignedBox.ToBrep();
-
-                return AlignedBrepCentered;
+                return alignedBox.ToBrep();
             }
 
             public static List<Brep> GetFaceBreps(List<Brep> SectionSideBreps, Plane sectionPlane, double tol)
@@ -262,9 +259,7 @@ namespace MiveMex.Architecture
 
                 double dirNLen = GetDirectionBrepDistances(cuttingBrep);
 
-                List<Brep> dirBreps = GetCornerDirectionBreps(corners, dirNLen, sectionPlane);
-
-                return dirBreps;
+                return GetCornerDirectionBreps(corners, dirNLen, sectionPlane);
             }
 
             public static double GetDirectionBrepDistances(Brep cuttingBrep)

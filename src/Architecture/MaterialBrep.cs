@@ -103,7 +103,7 @@ namespace MiveMex.Architecture
     public MaterialBrep Duplicate()
     {
       // The tolerance argument receives scaleFactor, and the constructor stores neither value.
-      MaterialBrep dup = new MaterialBrep(this.Brep.DuplicateBrep(), this.scaleFactor, this.scaleFactor)
+      return new MaterialBrep(this.Brep.DuplicateBrep(), this.scaleFactor, this.scaleFactor)
       {
         Color = this.Color,
         WireColor = this.WireColor,
@@ -112,7 +112,6 @@ namespace MiveMex.Architecture
         RhinoMaterialName = this.RhinoMaterialName,
         isDefaultColor = this.isDefaultColor
       };
-      return dup;
     }
 
     /// <summary>
@@ -125,8 +124,7 @@ namespace MiveMex.Architecture
 
     public BoundingBox GetBoundingBox(bool isAccurate)
     {
-      BoundingBox box = Brep.GetBoundingBox(isAccurate);
-      return box;
+      return Brep.GetBoundingBox(isAccurate);
     }
 
     public BoundingBox GetBoundingBox(Transform xform)
@@ -207,9 +205,9 @@ namespace MiveMex.Architecture
       else { wireColor = this.WireColor; }
 
       // Every edge is drawn, naked or not.
-      Curve[] brepNakedEdges = Brep.Edges.ToArray();
+      Curve[] brepEdges = Brep.Edges.ToArray();
 
-      foreach (var edge in brepNakedEdges)
+      foreach (var edge in brepEdges)
       {
         args.Pipeline.DrawCurve(edge, wireColor, 0);
       }
@@ -222,10 +220,10 @@ namespace MiveMex.Architecture
     public bool Write(GH_IO.Serialization.GH_IWriter writer)
     {
       // Version Control
-      writer.SetString("Version", Version);
+      writer.SetString(Serialization.Keys.Version, Version);
 
       // Materials
-      writer.SetString("Material", RhinoMaterialName);
+      writer.SetString(Serialization.Keys.Material, RhinoMaterialName);
 
       // Brep
       Serialization.Write.Brep(writer, Brep);
@@ -247,7 +245,7 @@ namespace MiveMex.Architecture
       DocSettings.DocUnitScaleFactorAndTolerance(out scaleFactor, out tolerance);
 
       // Materials
-      RhinoMaterialName = reader.GetString("Material");
+      RhinoMaterialName = reader.GetString(Serialization.Keys.Material);
 
       // Brep
       Brep = Serialization.Read.Brep(reader);

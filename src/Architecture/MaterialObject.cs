@@ -234,11 +234,11 @@ namespace MiveMex.Architecture
                 mBreps_isolated.RemoveAt(0);
                 foreach (var m_brep in mBreps_isolated)
                 {
-                    Box cb = m_brep.GetAlignedBox(Plane);
+                    Box otherBox = m_brep.GetAlignedBox(Plane);
 
                     // The other boxes are merged through their eight corners because their plane
                     // coordinates are only meaningful through the shared plane.
-                    foreach (Point3d point in cb.GetCorners())
+                    foreach (Point3d point in otherBox.GetCorners())
                     {
                         box.Union(point);
                     }
@@ -324,13 +324,9 @@ namespace MiveMex.Architecture
                 Point3d pointA = bb.Corner(true, true, false);
                 Point3d pointB = bb.Corner(false, true, false);
 
-                double AX = pointA.X;
-                double AY = pointA.Y;
-                Point3d pointA_inside = new Point3d(AX, AY, Plane.Origin.Z);
+                Point3d pointA_inside = new Point3d(pointA.X, pointA.Y, Plane.Origin.Z);
 
-                double BX = pointB.X;
-                double BY = pointB.Y;
-                Point3d pointB_inside = new Point3d(BX, BY, Plane.Origin.Z);
+                Point3d pointB_inside = new Point3d(pointB.X, pointB.Y, Plane.Origin.Z);
 
                 Line lineProjection = new Line(pointA_inside, pointB_inside);
 
@@ -482,15 +478,15 @@ namespace MiveMex.Architecture
         /// </summary>
         public bool Write(GH_IWriter writer)
         {
-            writer.SetString("Version", Version);
+            writer.SetString(Serialization.Keys.Version, Version);
 
 
             int MBreps_Count = this.MBreps.Count;
             int NegativeBreps_Count = this.NegativeBreps.Count;
 
-            writer.SetInt32("GH_MaterialBrepCount", MBreps_Count);
-            writer.SetInt32("NegativeBrepsCount", NegativeBreps_Count);
-            writer.SetString("ObjectName", ObjectName);
+            writer.SetInt32(Serialization.Keys.MBrepCount, MBreps_Count);
+            writer.SetInt32(Serialization.Keys.NBrepCount, NegativeBreps_Count);
+            writer.SetString(Serialization.Keys.ObjectName, ObjectName);
 
             Serialization.Write.Plane(writer, this.Plane);
 
@@ -498,14 +494,14 @@ namespace MiveMex.Architecture
             for (int i = 0; i < MBreps_Count; i++)
             {
                 MaterialBrep mBrep = this.MBreps[i];
-                GH_IWriter chunk = writer.CreateChunk("MBrep", i);
+                GH_IWriter chunk = writer.CreateChunk(Serialization.Keys.MBrep, i);
                 mBrep.Write(chunk);
             }
 
             for (int i = 0; i < NegativeBreps_Count; i++)
             {
                 Brep nBrep = this.NegativeBreps[i];
-                Serialization.Write.Brep(writer.CreateChunk("NegativeBreps", i), nBrep);
+                Serialization.Write.Brep(writer.CreateChunk(Serialization.Keys.NBrep, i), nBrep);
             }
 
             return true;
@@ -516,15 +512,15 @@ namespace MiveMex.Architecture
             // for now we are not able to load some custom scale and tolerance
             DocSettings.DocUnitScaleFactorAndTolerance(out scaleFactor, out tolerance);
 
-            this.ObjectName = reader.GetString("ObjectName");
+            this.ObjectName = reader.GetString(Serialization.Keys.ObjectName);
 
             this.Plane = Serialization.Read.Plane(reader);
 
             List<MaterialBrep> materialBreps = new List<MaterialBrep>();
-            int mBrepCount = reader.GetInt32("GH_MaterialBrepCount");
+            int mBrepCount = reader.GetInt32(Serialization.Keys.MBrepCount);
             for (int i = 0; i < mBrepCount; i++)
             {
-                GH_IReader chunk = reader.FindChunk("MBrep", i);
+                GH_IReader chunk = reader.FindChunk(Serialization.Keys.MBrep, i);
 
                 MaterialBrep mBrep = new MaterialBrep();
                 mBrep.Read(chunk);
@@ -533,13 +529,11 @@ namespace MiveMex.Architecture
             }
 
             List<Brep> negativeBreps = new List<Brep>();
-            int negativeBrepsCount = reader.GetInt32("NegativeBrepsCount");
+            int negativeBrepsCount = reader.GetInt32(Serialization.Keys.NBrepCount);
             for (int i = 0; i < negativeBrepsCount; i++)
             {
-                GH_IReader chunk = reader.FindChunk("NegativeBreps", i);
-                Brep nb = new Brep();
-                nb = Serialization.Read.Brep(chunk);
-                negativeBreps.Add(nb);
+                GH_IReader chunk = reader.FindChunk(Serialization.Keys.NBrep, i);
+                negativeBreps.Add(Serialization.Read.Brep(chunk));
             }
 
             // The lists are swapped in only after everything has been read.

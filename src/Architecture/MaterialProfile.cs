@@ -178,7 +178,7 @@ namespace MiveMex.Architecture
         public bool Write(GH_IO.Serialization.GH_IWriter writer)
         {
             Serialization.Geometry_Write(ClosedPlanarCurve, writer, "ClosedPlanarCurve");
-            Serialization.Plane_Write(Plane, writer, "Plane");
+            Serialization.Plane_Write(Plane, writer, Serialization.Keys.Plane);
             writer.SetString("MaterialName", MaterialName);
             return true;
         }
@@ -189,7 +189,7 @@ namespace MiveMex.Architecture
         public bool Read(GH_IO.Serialization.GH_IReader reader)
         {
             Serialization.Geometry_Read<Curve>(out ClosedPlanarCurve, reader, "ClosedPlanarCurve");
-            Serialization.Plane_Read(out Plane, reader, "Plane");
+            Serialization.Plane_Read(out Plane, reader, Serialization.Keys.Plane);
             this.MaterialName = reader.GetString("MaterialName");
             isEmpty = ClosedPlanarCurve == null;
             return true;
@@ -198,25 +198,25 @@ namespace MiveMex.Architecture
         public void DrawViewportWires(GH_PreviewWireArgs args)
         {
 
-            Color _color;
+            Color wireColor;
 
             // Selection colour wins; otherwise a custom colour, then either the document default
             // or the plug-in wire colour.
             if (args.Color == Utils_Material.CurrentDocDefaultWireSelectionColor) // if it is selected
             {
-                _color = args.Color;
+                wireColor = args.Color;
             }
             else
             {
-                if (!isDefaultColor) _color = Color;
+                if (!isDefaultColor) wireColor = Color;
                 else
                 {
-                    if (Utils_Material.isDalravioPreviewDocDefault) _color = args.Color;
-                    else _color = Utils_Material.DalravioWireColor;
+                    if (Utils_Material.isDalravioPreviewDocDefault) wireColor = args.Color;
+                    else wireColor = Utils_Material.DalravioWireColor;
                 }
             }
 
-            args.Pipeline.DrawCurve(ClosedPlanarCurve, _color);
+            args.Pipeline.DrawCurve(ClosedPlanarCurve, wireColor);
         }
 
         public void DrawViewportMeshes(GH_PreviewMeshArgs args){}

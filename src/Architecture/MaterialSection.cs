@@ -153,16 +153,15 @@ namespace MiveMex.Architecture {
 		/// along the section plane. For example, curves reaching from Y=2 to Y=5 give 3. With no
 		/// profiles the box stays Empty, so the result is not a usable height.
 		/// </summary>
-		public double GetSectionHeight(IEnumerable<MaterialProfile> MaterailProfileEnum) {
+		public double GetSectionHeight(IEnumerable<MaterialProfile> materialProfiles) {
 			var bbox = BoundingBox.Empty;
-			foreach (var materialProfile in MaterailProfileEnum) {
+			foreach (var materialProfile in materialProfiles) {
 				bbox.Union(materialProfile.ClosedPlanarCurve.GetBoundingBox(true));
 			}
 
 			var max = bbox.Corner(true, false, true).Y;
 			var min = bbox.Corner(true, true, true).Y;
-			var height = max - min;
-			return height;
+			return max - min;
 		}
 
 		public List<Curve> GetProfileCurves() {
@@ -175,7 +174,7 @@ namespace MiveMex.Architecture {
 		/// Both parameters are ignored. The extents always come from this section's own
 		/// MaterialProfiles, measured in the current Plane.
 		/// </summary>
-		public void GetSectionDomains(IEnumerable<MaterialProfile> MaterailProfileEnum, out  Interval DomainX, out  Interval DomainY) {
+		public void GetSectionDomains(IEnumerable<MaterialProfile> materialProfiles, out  Interval DomainX, out  Interval DomainY) {
 			var bbox = Geometry.Utils_Box.GetAlignedBox(GetProfileCurves(), Plane);
 			Geometry.Utils_Box.GetAlignedIntervalsFromBox(bbox, Plane, out DomainX, out DomainY);
 		}
@@ -264,23 +263,23 @@ namespace MiveMex.Architecture {
 		/// Only the plane and the profiles are written. Height and the domains are rebuilt on Read.
 		/// </summary>
 		public bool Write(GH_IWriter writer) {
-			GH_Custom.Serialization.Plane_Write(Plane, writer, "Plane");
+			GH_Custom.Serialization.Plane_Write(Plane, writer, GH_Custom.Serialization.Keys.Plane);
 			writer.SetInt32("Count", MaterialProfiles.Count);
 			for (var i = 0; i < MaterialProfiles.Count; i++) {
 				var materialProfile = MaterialProfiles[i];
-				var mpW = writer.CreateChunk("MaterialProfiles", i);
-				materialProfile.Write(mpW);
+				var chunk = writer.CreateChunk("MaterialProfiles", i);
+				materialProfile.Write(chunk);
 			}
 			return true;
 		}
 
 		public bool Read(GH_IReader reader) {
-			GH_Custom.Serialization.Plane_Read(out Plane, reader, "Plane");
+			GH_Custom.Serialization.Plane_Read(out Plane, reader, GH_Custom.Serialization.Keys.Plane);
 			var count = reader.GetInt32("Count");
 			for (var i = 0; i < count; i++) {
-				var mpR = reader.FindChunk("MaterialProfiles", i);
+				var chunk = reader.FindChunk("MaterialProfiles", i);
 				var materialProfile = new MaterialProfile();
-				materialProfile.Read(mpR);
+				materialProfile.Read(chunk);
 				// Profiles read from a chunk are marked non-empty regardless of their content.
 				materialProfile.isEmpty = false;
 				// Profiles are appended, so reading into a section that already holds profiles

@@ -152,9 +152,7 @@ namespace MiveMex.Architecture
 
             // The two end lines and the two sides are joined into one loop; only the first joined
             // curve is returned.
-            var closedCurve = Curve.JoinCurves(crvList, tolerance)[0].ToNurbsCurve();
-
-            return closedCurve;
+            return Curve.JoinCurves(crvList, tolerance)[0].ToNurbsCurve();
         }
 
         private void ExtendCurve()
@@ -186,24 +184,24 @@ namespace MiveMex.Architecture
             Transform transform_0 = Utils_Curve.GetOrientTransform_AtParam(BaseCurveExtended, Vector3d.ZAxis, BaseCurveExtended.Domain[0], Section.Plane);
 
             // Section info
-            foreach(MaterialProfile section in Section.MaterialProfiles)
+            foreach(MaterialProfile profile in Section.MaterialProfiles)
             {
-                var section_1 = section.ClosedPlanarCurve.DuplicateCurve();
-                section_1.Transform(transform_0);
+                var profileCurve = profile.ClosedPlanarCurve.DuplicateCurve();
+                profileCurve.Transform(transform_0);
 
                 // Sweep
-                var sweepResult = Brep.CreateFromSweep(BaseCurveExtended, side2, section_1, false, tolerance);
+                var sweepResult = Brep.CreateFromSweep(BaseCurveExtended, side2, profileCurve, false, tolerance);
 
                 // Cap
-                var capedBrep = sweepResult[0].CapPlanarHoles(tolerance);
+                var cappedBrep = sweepResult[0].CapPlanarHoles(tolerance);
 
                 // Split Kink faces
-                capedBrep.Faces.SplitKinkyFaces(tolerance, true);
+                cappedBrep.Faces.SplitKinkyFaces(tolerance, true);
 
                 // Add to list
-                var matBrep = section.isDefaultColor ?
-                    new MaterialBrep(capedBrep, section.MaterialName, scaleFactor, tolerance) :
-                    new MaterialBrep(capedBrep, section.MaterialName, section.Color, scaleFactor, tolerance);
+                var matBrep = profile.isDefaultColor ?
+                    new MaterialBrep(cappedBrep, profile.MaterialName, scaleFactor, tolerance) :
+                    new MaterialBrep(cappedBrep, profile.MaterialName, profile.Color, scaleFactor, tolerance);
 
                 mbreps.Add(matBrep);
             }
@@ -269,8 +267,7 @@ namespace MiveMex.Architecture
 
         public Interval GetDomainZ_AtParam(double param)
         {
-            Curve tmpCurve = BaseCurve;
-            Point3d parameterPt = tmpCurve.PointAt(param);
+            Point3d parameterPt = BaseCurve.PointAt(param);
 
             double minZ = parameterPt.Z;
             // Z range at a parameter is the curve height plus the section height, ignoring the
@@ -463,11 +460,11 @@ namespace MiveMex.Architecture
                     double DistDepth = (wall.Section.DomainX[0] + wall.Section.DomainX[1]) / 2;
 
                     // Offsetting curve
-                    Curve cuttingGeo = Utils_Curve.Offset(wall.BaseCurve, DistDepth, false, tolerance);
-                    cuttingGeo.Translate(wall.Section.DomainY[0] * Vector3d.ZAxis);
-                    Brep cuttingCurve = Extrusion.Create(cuttingGeo, wall.Section.DomainY.Length, false).ToBrep();
+                    Curve cuttingCrv = Utils_Curve.Offset(wall.BaseCurve, DistDepth, false, tolerance);
+                    cuttingCrv.Translate(wall.Section.DomainY[0] * Vector3d.ZAxis);
+                    Brep cuttingBrep = Extrusion.Create(cuttingCrv, wall.Section.DomainY.Length, false).ToBrep();
 
-                    breps.Add(cuttingCurve);
+                    breps.Add(cuttingBrep);
 
                     depths.Add(Math.Abs(DistDepth));
                 }
@@ -535,11 +532,11 @@ namespace MiveMex.Architecture
                 var aWall = aWallTuple.Item3;
                 var bWall = bWallTuple.Item3;
 
-                // First step here is to get the curves as offset lists as in a polygon
+                // Get the curves as offset lists as in a polygon
                 var aWallBaseCurve = aWallTuple.Item2 == IntersectionType.Start ? aWall.BaseCurveXY_OffsetCW : aWall.BaseCurveXY_OffsetCCW;
                 var bWallBaseCurve = bWallTuple.Item2 == IntersectionType.Start ? bWall.BaseCurveXY_OffsetCCW : bWall.BaseCurveXY_OffsetCW;
 
-                // Second step here is to get the intersection point between both
+                // Get the intersection point between both
                 var inter = Rhino.Geometry.Intersect.Intersection.CurveCurve(aWallBaseCurve, bWallBaseCurve, tolerance, tolerance);
 
                 var interPt_Start = aWallTuple.Item2 == IntersectionType.Start ? aWall.BaseCurve.PointAtStart : aWall.BaseCurve.PointAtEnd;
@@ -553,12 +550,11 @@ namespace MiveMex.Architecture
                 // The cutting surfaces start 10 * scaleFactor below the lower of the two walls'
                 // section bottoms, so the extrusion starts beneath both walls; e.g. bottoms at 0
                 // and 0.5 with scaleFactor 1 put the base at -10.
-                var offsetVector = Vector3d.ZAxis * ((minZ) - 10 * scaleFactor);
                 // Create cutting surface
                 interCenter.Z = minZ - 10 * scaleFactor;
 
                 #region Multiple Intersection
-                Point3d Int_Start = Point3d.Unset;
+                Point3d cornerPt = Point3d.Unset;
                 Point3d intPt = aWallTuple.Item2 == IntersectionType.Start ? aWallBaseCurve.PointAtStart : aWallBaseCurve.PointAtEnd;
                 Point3d intPt_2 = bWallTuple.Item2 == IntersectionType.Start ? bWallBaseCurve.PointAtStart : bWallBaseCurve.PointAtEnd;
 
@@ -572,19 +568,19 @@ namespace MiveMex.Architecture
                     {
                         if (!item.IsOverlap)
                         {
-                            var curPtResalt = item.PointA;
-                            var vect = new Vector3d(curPtResalt - interCenter);
+                            var candidatePt = item.PointA;
+                            var vect = new Vector3d(candidatePt - interCenter);
                             double dist = vect.Length;
-                            Tuple<double, Point3d> tempPair = new Tuple<double, Point3d>(dist, curPtResalt);
+                            Tuple<double, Point3d> tempPair = new Tuple<double, Point3d>(dist, candidatePt);
 
                             DistPt_Pair.Add(tempPair);
                         }
                         else // if its an overlap, we need to know if the source curves is not the one from the Overlap
                         {
-                            var curPtResalt = (item.PointA + item.PointA2) / 2;
-                            var vect = new Vector3d(curPtResalt - interCenter);
+                            var candidatePt = (item.PointA + item.PointA2) / 2;
+                            var vect = new Vector3d(candidatePt - interCenter);
                             double dist = vect.Length;
-                            Tuple<double, Point3d> tempPair = new Tuple<double, Point3d>(dist, curPtResalt); // we take the midPoint
+                            Tuple<double, Point3d> tempPair = new Tuple<double, Point3d>(dist, candidatePt); // we take the midPoint
 
                             DistPt_Pair.Add(tempPair);
                         }
@@ -604,7 +600,7 @@ namespace MiveMex.Architecture
                         // else ignore, we already saved it on top
                     }
 
-                    Int_Start = temPt;
+                    cornerPt = temPt;
 
                 }
                 #endregion
@@ -617,36 +613,34 @@ namespace MiveMex.Architecture
                     double aWallDist = intPt.DistanceTo(IntersectionPt);
                     double bWallDist = intPt_2.DistanceTo(IntersectionPt);
 
-                    Int_Start = aWallDist > bWallDist ? intPt : intPt_2;
+                    cornerPt = aWallDist > bWallDist ? intPt : intPt_2;
                 }
                 #endregion
                 #region Tanget line intersection
                 else
                 {
-                    Vector3d tangentAtStart_1 = aWallTuple.Item2 == IntersectionType.Start ?
+                    Vector3d aEndTangent = aWallTuple.Item2 == IntersectionType.Start ?
                         aWallBaseCurve.TangentAtStart :
                         aWallBaseCurve.TangentAtEnd;
 
-                    Vector3d tangentAtStart_2 = bWallTuple.Item2 == IntersectionType.Start ?
+                    Vector3d bEndTangent = bWallTuple.Item2 == IntersectionType.Start ?
                         bWallBaseCurve.TangentAtStart :
                         bWallBaseCurve.TangentAtEnd;
 
-                    var a0 = new Line(intPt, intPt + tangentAtStart_1);
-                    var a1 = new Line(intPt_2, intPt_2 + tangentAtStart_2);
+                    var aTangentLine = new Line(intPt, intPt + aEndTangent);
+                    var bTangentLine = new Line(intPt_2, intPt_2 + bEndTangent);
 
-                    double a0_t, a1_t;
+                    double aParam, bParam;
                     // The tangent lines are treated as infinite, so the corner may lie beyond both
                     // curve ends; its point is taken on the first wall's line.
-                    Rhino.Geometry.Intersect.Intersection.LineLine(a0, a1, out a0_t, out a1_t);
+                    Rhino.Geometry.Intersect.Intersection.LineLine(aTangentLine, bTangentLine, out aParam, out bParam);
 
-                    Point3d interPt = a0.PointAt(a0_t);
-
-                    Int_Start = interPt;
+                    cornerPt = aTangentLine.PointAt(aParam);
                 }
                 #endregion
 
                 // we need to extend too
-                double extendValue = new Vector3d(intPt - Int_Start).Length * 2;
+                double extendValue = new Vector3d(intPt - cornerPt).Length * 2;
 
                 // A
                 if (aWallTuple.Item2 == IntersectionType.Start && aWall.ExtendStart < extendValue)
@@ -655,16 +649,16 @@ namespace MiveMex.Architecture
                     aWall.ExtendEnd = extendValue;
 
                 // B
-                double extendValue2 = new Vector3d(intPt_2 - Int_Start).Length * 2;
+                double extendValue2 = new Vector3d(intPt_2 - cornerPt).Length * 2;
 
                 if (bWallTuple.Item2 == IntersectionType.Start && bWall.ExtendStart < extendValue2)
                     bWall.ExtendStart = extendValue2;
                 else if (bWallTuple.Item2 == IntersectionType.End && bWall.ExtendEnd < extendValue2)
                     bWall.ExtendEnd = extendValue2;
 
-                Int_Start.Z = minZ - 10 * scaleFactor;
+                cornerPt.Z = minZ - 10 * scaleFactor;
 
-                Vector3d toEndPtVector = Int_Start - interCenter;
+                Vector3d toEndPtVector = cornerPt - interCenter;
                 // The cutting line runs from the joint centre through the corner point and on to
                 // twice that distance, so the cut fully crosses both walls' layers and does not
                 // stop at the corner.
@@ -689,31 +683,29 @@ namespace MiveMex.Architecture
                 // start end.
                 Point3d otherPt = this.IntersectionPt + a0NV * 100 * scaleFactor;
 
-                var a0 = new Line(this.IntersectionPt, otherPt);
-
-                return a0.ToNurbsCurve();
+                return new Line(this.IntersectionPt, otherPt).ToNurbsCurve();
             }
 
             public Point3d GetInterCenter(List<Tuple<double, Wall_old.IntersectionType, Wall_old>> WallTuples)
             {
-                //step 1: making a list of intersections in pairs == (a0,b0),(b1,c0),(c1,d0)
+                //making a list of intersections in pairs == (a0,b0),(b1,c0),(c1,d0)
                 List<Point3d> intersectionList = new List<Point3d>();
                 for (int i = 0; i < WallTuples.Count - 1; i++)
                 {
 
-                    var pt = WallTuples[i];
-                    var pt1 = WallTuples[i + 1];
+                    var aWallTuple = WallTuples[i];
+                    var bWallTuple = WallTuples[i + 1];
 
-                    var walla = pt.Item3;
-                    var wallb = pt1.Item3;
+                    var walla = aWallTuple.Item3;
+                    var wallb = bWallTuple.Item3;
 
 
-                    var offsetCurve0 = pt.Item2 == IntersectionType.Start ?
+                    var offsetCurve0 = aWallTuple.Item2 == IntersectionType.Start ?
                     walla.BaseCurveXY_OffsetCW :
                     walla.BaseCurveXY_OffsetCCW;
 
 
-                    var offsetCurve1 = pt1.Item2 == IntersectionType.Start ?
+                    var offsetCurve1 = bWallTuple.Item2 == IntersectionType.Start ?
                      wallb.BaseCurveXY_OffsetCCW :
                      wallb.BaseCurveXY_OffsetCW;
 
@@ -722,7 +714,7 @@ namespace MiveMex.Architecture
 
                     // Parallel neighbours contribute the joint point itself, since their offset
                     // lines never meet.
-                    if (Intersection.IsIntersectionParallel(walla, wallb, pt.Item2, pt1.Item2, tolerance))
+                    if (Intersection.IsIntersectionParallel(walla, wallb, aWallTuple.Item2, bWallTuple.Item2, tolerance))
                     {
                         intersectionList.Add(IntersectionPt);
                     }
@@ -730,19 +722,19 @@ namespace MiveMex.Architecture
                     {
                         // Both offset curves shoud be parallel and not intersect... 
                         // Get midish point
-                        Point3d a0Pt = pt.Item2 == IntersectionType.Start ?
+                        Point3d a0Pt = aWallTuple.Item2 == IntersectionType.Start ?
                             offsetCurve0.PointAtStart :
                             offsetCurve0.PointAtEnd;
-                        Point3d b0Pt = pt1.Item2 == IntersectionType.Start ?
+                        Point3d b0Pt = bWallTuple.Item2 == IntersectionType.Start ?
                             offsetCurve1.PointAtStart :
                             offsetCurve1.PointAtEnd;
 
 
-                        Vector3d a0Vector = pt.Item2 == IntersectionType.Start ?
+                        Vector3d a0Vector = aWallTuple.Item2 == IntersectionType.Start ?
                             -offsetCurve0.TangentAtStart :
                             offsetCurve0.TangentAtEnd;
 
-                        Vector3d b0Vector = pt1.Item2 == IntersectionType.Start ?
+                        Vector3d b0Vector = bWallTuple.Item2 == IntersectionType.Start ?
                             -offsetCurve1.TangentAtStart :
                             offsetCurve1.TangentAtEnd;
 
@@ -753,46 +745,42 @@ namespace MiveMex.Architecture
                         Rhino.Geometry.Intersect.Intersection.LineLine(a0, b0, out r_a0, out r_b0);
 
 
-                        var tempInter = a0.PointAt(r_a0);
-                        intersectionList.Add(tempInter);
+                        intersectionList.Add(a0.PointAt(r_a0));
                     }
                     else
                     {   //pt is in a larger curve, thus if we are using a closed offsetcurve, then the intersection 
                         // has yet to be found, but already has two intersection points.
                         // we need to filter the points, by getting the closest one
 
-                        List<IntersectionEvent> filterbyParam = new List<IntersectionEvent>();
                         List<Point3d> filterbyParamPoints = new List<Point3d>();
 
 
                         foreach (var item in inter)
                         {
 
-                            Point3d pointtemp;
+                            Point3d candidatePt;
                             // I filter if its in an Overlap (points should be on top)
                             if (item.IsOverlap)
                             {
-                                pointtemp = (item.PointA + item.PointA2) / 2;
+                                candidatePt = (item.PointA + item.PointA2) / 2;
                             }
                             else
                             {
-                                pointtemp = item.PointA;
+                                candidatePt = item.PointA;
                             }
 
-                            filterbyParamPoints.Add(pointtemp);
+                            filterbyParamPoints.Add(candidatePt);
 
                         }
 
                         filterbyParamPoints.Sort((x, y) =>
                         x.DistanceTo(IntersectionPt).CompareTo(y.DistanceTo(IntersectionPt)));
 
-                        Point3d currentPt = filterbyParamPoints[0];
-
-                        intersectionList.Add(currentPt);
+                        intersectionList.Add(filterbyParamPoints[0]);
                     }
                 }
 
-                // step 2: taking the average of the made intersection pt point
+                // taking the average of the made intersection pt point
                 Point3d newInterPt = Point3d.Origin;
 
 
