@@ -1076,8 +1076,8 @@ namespace MiveMex.Architecture
 
 
                 // Plan-view perpendicular to the end tangent, taken in the XY plane.
-                Vector3d perp_test = new Vector3d(MiddleCurve.TangentAtEnd.Y, -MiddleCurve.TangentAtEnd.X, 0);
-                Line at_movingCurve = new Line(MiddleCurve.PointAtEnd, MiddleCurve.PointAtEnd + perp_test);
+                Vector3d perpendicular = new Vector3d(MiddleCurve.TangentAtEnd.Y, -MiddleCurve.TangentAtEnd.X, 0);
+                Line at_movingCurve = new Line(MiddleCurve.PointAtEnd, MiddleCurve.PointAtEnd + perpendicular);
                 // The last intersection along each side curve is used for the cut.
                 List<IntersectionEvent> baseHits = Intersection.CurveLine(BaseCurve, at_movingCurve, Tolerance, Tolerance).ToList();
                 BaseCurve = BaseCurve.Split(baseHits[baseHits.Count - 1].ParameterA)[0];

@@ -31,11 +31,11 @@ namespace MiveMex.Architecture
 
       // The projected copy lies in the world XY plane, so the stored base curve itself keeps its
       // original heights.
-      Curve BCXY = baseCurve.DuplicateCurve();
+      Curve projectedCurve = baseCurve.DuplicateCurve();
       Transform xfm = Transform.PlanarProjection(Plane.WorldXY);
-      BCXY.Transform(xfm);
+      projectedCurve.Transform(xfm);
 
-      BaseCurveXY = BCXY;
+      BaseCurveXY = projectedCurve;
     }
 
     public List<Wall_old> WallsFromWallData(double scaleFactor, double tol)
@@ -44,7 +44,7 @@ namespace MiveMex.Architecture
 
       // With no split parameters the whole base curve becomes a single wall; otherwise each split
       // piece becomes its own wall, in the order Split returns them.
-      bool splitIt = SplitParams.Count() > 0 ? true : false;
+      bool splitIt = SplitParams.Count() > 0;
       if (!splitIt)
       {
         Wall_old wall = new Wall_old(BaseCurve, Section, scaleFactor, tol);
@@ -70,10 +70,7 @@ namespace MiveMex.Architecture
     /// </summary>
     public WallData_old Duplicate()
     {
-      Curve b = this.BaseCurve.DuplicateCurve();
-      MaterialSection s = this.Section.Duplicate();
-      WallData_old output = new WallData_old(b, s);
-      return output;
+      return new WallData_old(this.BaseCurve.DuplicateCurve(), this.Section.Duplicate());
     }
 
   }
