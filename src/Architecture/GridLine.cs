@@ -562,7 +562,7 @@ namespace MiveMex.Architecture
         /// Find distance between gridlines
         /// </summary>
         /// <param name="isMin">Get minimium distance or max distance</param>
-        public static double MirOrMaxDistBetweenAnchorPts(List<GridLine> GridLines, bool isMin)
+        public static double MinOrMaxDistBetweenAnchorPts(List<GridLine> GridLines, bool isMin)
         {
             List<Point3d> anchorPts = new List<Point3d>();
 

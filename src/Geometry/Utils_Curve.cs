@@ -149,8 +149,7 @@ namespace MiveMex.Geometry
         public static double CurveMidParam_a3d(this Curve curve)
         {
             var curveLength = curve.GetLength(0.1);
-            var curveMidParam = curve.DivideByLength(curveLength / 2, false)[0];
-            return curveMidParam;
+            return curve.DivideByLength(curveLength / 2, false)[0];
         }
 
         /// <summary>
@@ -185,12 +184,11 @@ namespace MiveMex.Geometry
                 Curve crvA = curves.ElementAt(i);
                 Curve crvB = curves.ElementAt(i + 1);
                 bool connected = crvA.PointAtStart == crvB.PointAtEnd;
-                double angleRad = Utils_Vector3d.AngleBetweenVectors(crvA.TangentAtEnd, crvB.TangentAtStart, tol);
-                // 1e-2 radians is about 0.57 degrees. Smaller turns are treated as straight.
-                if (!connected && angleRad < 1e-2) // is not connected and angleRad is 0
+                double angleDeg = Utils_Vector3d.AngleBetweenVectors(crvA.TangentAtEnd, crvB.TangentAtStart, tol);
+                // The angle is in degrees; turns under 1e-2 degrees are treated as straight.
+                if (!connected && angleDeg < 1e-2) // is not connected and angleDeg is 0
                 {
-                    Curve crvTmp = JoinEnd2End(crvA, crvB, angleRad, tol);
-                    curves[i] = crvTmp;
+                    curves[i] = JoinEnd2End(crvA, crvB, angleDeg, tol);
                     curves.RemoveAt(i + 1);
                     // Moved back so the merged curve is compared with its new neighbour.
                     i = i - 1;
@@ -235,8 +233,7 @@ namespace MiveMex.Geometry
             if (segments.Count != nOfSegments)
             {
                 // when Lines are fixed reset and normally it returns exact the same Polyline
-                var newCurve = Curve.JoinCurves(segments, tol)[0];
-                return newCurve;
+                return Curve.JoinCurves(segments, tol)[0];
             }
             else
             {
@@ -287,20 +284,20 @@ namespace MiveMex.Geometry
                 // The snap tolerance is relative to each segment. A segment with domain [0,10]
                 // snaps parameters within 0.001 of its ends. This stops a near-corner parameter
                 // from creating a sliver piece.
-                double parTolo = seg.Domain.Length / 10000;
-                if (Math.Abs(seg.Domain[0] - startParam) < parTolo) // forces closest parameters to be same
+                double segParamTol = seg.Domain.Length / 10000;
+                if (Math.Abs(seg.Domain[0] - startParam) < segParamTol) // forces closest parameters to be same
                 {
                     startParam = seg.Domain[0];
                 }
-                else if (Math.Abs(seg.Domain[1] - startParam) < parTolo)
+                else if (Math.Abs(seg.Domain[1] - startParam) < segParamTol)
                 {
                     startParam = seg.Domain[1];
                 }
-                if (Math.Abs(seg.Domain[0] - endParam) < parTolo)
+                if (Math.Abs(seg.Domain[0] - endParam) < segParamTol)
                 {
                     endParam = seg.Domain[0];
                 }
-                else if (Math.Abs(seg.Domain[1] - endParam) < parTolo)
+                else if (Math.Abs(seg.Domain[1] - endParam) < segParamTol)
                 {
                     endParam = seg.Domain[1];
                 }
@@ -405,8 +402,7 @@ namespace MiveMex.Geometry
         }
         public static Curve Trim(this Curve curve, double startParam, double endParam, double tol)
         {
-            Curve TrimmedCurve = Split(curve, startParam, endParam, tol)[1]; // GetMidCurve
-            return TrimmedCurve;
+            return Split(curve, startParam, endParam, tol)[1]; // GetMidCurve
         }
         /// <summary>
         /// fromStart removes the part before param and keeps piece 1. Otherwise the part after
@@ -441,7 +437,7 @@ namespace MiveMex.Geometry
                 // crossing.
                 if (selfInter.PointA.DistanceTo(selfInter.PointB) > distTol) continue; // they are not self intersection point
                 var crvs = curve.Split(new double[] { selfInter.ParameterA, selfInter.ParameterB }).ToList();
-                int a = crvs.Count;
+                int countBefore = crvs.Count;
                 
                 for (int i = 0; i < crvs.Count; i++)
                 {
@@ -458,10 +454,10 @@ namespace MiveMex.Geometry
                         i = i - 1;
                     }
                 }
-                int b = crvs.Count;
-                // a and b compare the count before and after, so curve is replaced only when a
-                // piece was removed.
-                if (a!=b)
+                int countAfter = crvs.Count;
+                // countBefore and countAfter differ only when a piece was removed, and only then is
+                // curve replaced.
+                if (countBefore!=countAfter)
                 {
                     curve = Join(crvs,tol);
                 }
@@ -479,8 +475,7 @@ namespace MiveMex.Geometry
         public static Curve Offset(this Curve curve, Vector3d relativeZVect, double distance, bool ch_direction, double tol)
         {
             var offOpts = new Options_Offset { ChangeOffsetDirection = ch_direction, OffsetPlaneNormal = relativeZVect };
-            var offSegment = Utils_Curve.OffsetCurve.Offset(curve, distance, offOpts, tol);
-            return offSegment;
+            return Utils_Curve.OffsetCurve.Offset(curve, distance, offOpts, tol);
         }
         /// <summary>
         /// Same as above, but the offset plane is left to the defaults of Options_Offset, so this
@@ -489,8 +484,7 @@ namespace MiveMex.Geometry
         public static Curve Offset(this Curve curve, double distance, bool ch_direction, double tol) // This one doesn't need vector because it is planar
         {
             var offOpts = new Options_Offset { ChangeOffsetDirection = ch_direction };
-            var offSegment = Utils_Curve.OffsetCurve.Offset(curve, distance, offOpts,tol);
-            return offSegment;
+            return Utils_Curve.OffsetCurve.Offset(curve, distance, offOpts,tol);
         }
         #endregion
 
@@ -628,14 +622,14 @@ namespace MiveMex.Geometry
         /// </summary>
         public static Curve Fillet_Interpolated(this Curve aCurve, Curve bCurve, FilletCorner filletCorner, ref List<Curve> TestCurves, double tol)
         {
-            double radiusFactor = filletCorner.Curve0.GetLength() / 2d; // curvePropperFillet
-            double radiusFactor2 = filletCorner.Curve1.GetLength() / 2d; // curvePropperFillet
-            double newRadiusFactor = radiusFactor;
-            if (radiusFactor2 < radiusFactor)
+            double halfLength0 = filletCorner.Curve0.GetLength() / 2d; // curvePropperFillet
+            double halfLength1 = filletCorner.Curve1.GetLength() / 2d; // curvePropperFillet
+            double circleRadius = halfLength0;
+            if (halfLength1 < halfLength0)
             {
-                newRadiusFactor = radiusFactor2;
+                circleRadius = halfLength1;
             }
-            Curve circle = new Circle(bCurve.PointAtStart,newRadiusFactor).ToNurbsCurve();
+            Curve circle = new Circle(bCurve.PointAtStart,circleRadius).ToNurbsCurve();
             var inter0 = Intersection.CurveCurve(aCurve, circle, tol, tol);
             var inter1 = Intersection.CurveCurve(bCurve, circle, tol, tol);
             // The last hit on the incoming curve and the first hit on the outgoing curve are the
@@ -664,9 +658,9 @@ namespace MiveMex.Geometry
         /// </summary>
         public static Curve Fillet_Circular(this Curve aCurve, Curve bCurve, FilletCorner filletCorner, double radius, ref List<Curve> TestCurves, double tol)
         {
-            double radiusFactor = radius / Math.Sin(filletCorner.Angle);
+            double centerDist = radius / Math.Sin(filletCorner.Angle);
 
-            Curve newCircle = new Circle(bCurve.PointAtStart + (filletCorner.Vector * radiusFactor), radius).ToNurbsCurve();
+            Curve newCircle = new Circle(bCurve.PointAtStart + (filletCorner.Vector * centerDist), radius).ToNurbsCurve();
 
             // get intersecions and collect the first
             var inter0 = Intersection.CurveCurve(newCircle, aCurve, tol, tol)[0];
@@ -809,9 +803,9 @@ namespace MiveMex.Geometry
                         #region Start From Corners
                         // Get Mid. Param.
                         double mid_param = crvSegment.DivideByLength(length / 2, false)[0];
-                        Curve[] splitCrvs_n_7 = crvSegment.Split(mid_param);
-                        Curve forward = splitCrvs_n_7[0];
-                        Curve reverse = splitCrvs_n_7[1];
+                        Curve[] halves = crvSegment.Split(mid_param);
+                        Curve forward = halves[0];
+                        Curve reverse = halves[1];
                         double forwardLength = forward.GetLength();
                         List<double> forwardParams = new List<double>();
                         List<double> reverseParams = new List<double>();
@@ -819,20 +813,20 @@ namespace MiveMex.Geometry
                         {
                             forwardParams = forward.DivideByLength(distance, false).ToList();
                             reverseParams = reverse.DivideCurve_Reverse(distance).ToList();
-                            double newForwardLength = crvSegment.Split(new double[] { forwardParams.Last(), reverseParams.First() })[1].GetLength();
+                            double leftoverLength = crvSegment.Split(new double[] { forwardParams.Last(), reverseParams.First() })[1].GetLength();
                             // A leftover under half the distance is merged. The last forward point
                             // and the first reverse point are replaced by the midpoint.
-                            if (newForwardLength < distance / 2 && forwardParams.Any())
+                            if (leftoverLength < distance / 2 && forwardParams.Any())
                             {
                                 forwardParams.RemoveAt(forwardParams.Count - 1);
                                 reverseParams.RemoveAt(0); // removes the mid param
                                 parameters.Add(mid_param);
                             }
-                            else if (newForwardLength < distance / 2 && !forwardParams.Any())
+                            else if (leftoverLength < distance / 2 && !forwardParams.Any())
                             {
                                 parameters.Add(mid_param);
                             }
-                            else if (newForwardLength > distance * 1.5)
+                            else if (leftoverLength > distance * 1.5)
                             {//add an extra one if length is long
                                 parameters.Add(mid_param);
                             }
@@ -918,9 +912,9 @@ namespace MiveMex.Geometry
                         #region Start From Middle
                         // Get Mid. Param.
                         double mid_param = crvSegment.DivideByLength(length / 2, false)[0];
-                        Curve[] splitCrvs_n_7 = crvSegment.Split(mid_param);
-                        Curve forward = splitCrvs_n_7[0];
-                        Curve reverse = splitCrvs_n_7[1];
+                        Curve[] halves = crvSegment.Split(mid_param);
+                        Curve forward = halves[0];
+                        Curve reverse = halves[1];
                         double forwardLength = forward.GetLength();
                         List<double> forwardParams = new List<double>();
                         List<double> reverseParams = new List<double>();
@@ -1068,8 +1062,7 @@ namespace MiveMex.Geometry
         public static double GetMidParam(this Curve curve)
         {
             double crvLength = curve.GetLength();
-            double[] crvMidParam = curve.DivideByLength(crvLength / 2, false);
-            return crvMidParam[0];
+            return curve.DivideByLength(crvLength / 2, false)[0];
         }
         public static Point3d GetMidPt(this Curve curve)
         {
@@ -1134,7 +1127,7 @@ namespace MiveMex.Geometry
         {
             List<Curve> Segments = Utils_Curve.Segments(aCurve);
             List<Point3d> CPoints = new List<Point3d>();
-            List<double> bCurveParams = new List<double>();
+            List<double> aCurveParams = new List<double>();
             foreach (Curve seg in Segments)
             {
                 seg.ClosestPoints(bCurve, out Point3d ptOnCrvTmp, out Point3d ptOnBCrvTmp);
@@ -1143,29 +1136,27 @@ namespace MiveMex.Geometry
                 bool isEqual = new Vector3d(ptOnCrvTmp - aCurve.PointAt(closParam)).Length < 1e-4;
                 if (isEqual)
                 {
-                    bCurveParams.Add(closParam);
+                    aCurveParams.Add(closParam);
                     CPoints.Add(ptOnCrvTmp);
                 }
 
             }
             double check = checkParam;
-            List<double> filteredParams = bCurveParams.Where(x => x > check).ToList();
+            List<double> filteredParams = aCurveParams.Where(x => x > check).ToList();
             filteredParams.Sort((x, y) => Math.Abs(check - x).CompareTo(Math.Abs(check - y)));
             checkParam = filteredParams[0];
-            int index = bCurveParams.IndexOf(checkParam);
+            int index = aCurveParams.IndexOf(checkParam);
             return CPoints[index];
         }
         public static Vector3d GetNormalAtParam(this Curve crv, double param)
         {
             Vector3d tanAtCrv = crv.TangentAt(param);
-            Vector3d nVectAtCrv = Vector3d.CrossProduct(tanAtCrv, Vector3d.ZAxis);
-            return nVectAtCrv;
+            return Vector3d.CrossProduct(tanAtCrv, Vector3d.ZAxis);
         }
         public static Vector3d GetNormalAtParam(this Curve crv, Vector3d planeNormal, double param)
         {
             Vector3d tanAtCrv = crv.TangentAt(param);
-            Vector3d nVectAtCrv = Vector3d.CrossProduct(tanAtCrv, planeNormal);
-            return nVectAtCrv;
+            return Vector3d.CrossProduct(tanAtCrv, planeNormal);
         }
         /// <summary>
         /// Projects the curve onto the plane normal to upwardsVector first, so the normal ignores
@@ -1205,8 +1196,8 @@ namespace MiveMex.Geometry
             {
                 if (curve.IsPlanar(0.01) && curve.TryGetPlane(out plane, 0.01))
                 {
-                    AreaMassProperties Center = AreaMassProperties.Compute(curve);
-                    plane.Origin = Center.Centroid;
+                    AreaMassProperties areaProps = AreaMassProperties.Compute(curve);
+                    plane.Origin = areaProps.Centroid;
                     return true;
                 }
             }
@@ -1229,19 +1220,19 @@ namespace MiveMex.Geometry
         /// Extends the first segment at its start and the last at its end in straight lines.
         /// Segments are split again so the extensions join as separate straight pieces.
         /// </summary>
-        public static Curve ExtendLineer(this Curve curve, double extendDistStart, double extendDistEnd, double tol)
+        public static Curve ExtendLinear(this Curve curve, double extendDistStart, double extendDistEnd, double tol)
         {
             List<Curve> Segments = Utils_Curve.Segments(curve);
-            int Nsegs = Segments.Count - 1;
+            int lastIndex = Segments.Count - 1;
             Segments[0] = Segments[0].Extend(CurveEnd.Start, extendDistStart, CurveExtensionStyle.Line);
-            Segments[Nsegs] = Segments[Nsegs].Extend(CurveEnd.End, extendDistEnd, CurveExtensionStyle.Line);
+            Segments[lastIndex] = Segments[lastIndex].Extend(CurveEnd.End, extendDistEnd, CurveExtensionStyle.Line);
 
-            List<Curve> ExtrudedSegments = new List<Curve>();
+            List<Curve> extendedSegments = new List<Curve>();
             foreach (Curve segment in Segments)
             {
-                ExtrudedSegments.AddRange(segment.Segments());
+                extendedSegments.AddRange(segment.Segments());
             }
-            return ExtrudedSegments.Join(tol);
+            return extendedSegments.Join(tol);
         }
         /// <summary>
         /// For a right isosceles triangle the hypotenuse is distance / cos 45°, which is distance ×
@@ -1256,8 +1247,7 @@ namespace MiveMex.Geometry
         {
             directionVect.Unitize();
             Point3d endPt = startPt + directionVect * dist;
-            LineCurve rafter = new LineCurve(startPt, endPt);
-            return rafter;
+            return new LineCurve(startPt, endPt);
         }
         public static double Distance_PointCurve(this Curve curve, Point3d pt)
         {
@@ -1291,8 +1281,8 @@ namespace MiveMex.Geometry
         public static Curve SmoothCurve(this Curve curve, double smoothingTangentFactor)
         {
             List<Point3d> Gevelles = curve.ToNurbsCurve().GrevillePoints().ToList();
-            double paramsTangent = curve.DivideByLength(curve.GetLength() / 2, false)[0];
-            Point3d[] points = { curve.PointAtStart, curve.PointAt(paramsTangent), curve.PointAtEnd };
+            double midParam = curve.DivideByLength(curve.GetLength() / 2, false)[0];
+            Point3d[] points = { curve.PointAtStart, curve.PointAt(midParam), curve.PointAtEnd };
             Vector3d crvStartTangent = curve.TangentAtStart - Vector3d.ZAxis * smoothingTangentFactor;
             Vector3d crvEndTangent = curve.TangentAtEnd + Vector3d.ZAxis * smoothingTangentFactor;
             return Curve.CreateInterpolatedCurve(points, 3, CurveKnotStyle.Uniform, crvStartTangent, crvEndTangent);
@@ -1323,8 +1313,8 @@ namespace MiveMex.Geometry
                 PlanePts.Add(tuple);
             }
             Point3d startIndPlanePt = PlanePts.OrderBy(x => x.Item2.Y).ThenBy(x => x.Item2.X).FirstOrDefault().Item1;
-            railCurve.ClosestPoint(startIndPlanePt, out double closestPt);
-            railCurve.ChangeClosedCurveSeam(closestPt);
+            railCurve.ClosestPoint(startIndPlanePt, out double seamParam);
+            railCurve.ChangeClosedCurveSeam(seamParam);
             return railCurve;
         }
         #endregion
@@ -1434,15 +1424,15 @@ namespace MiveMex.Geometry
         /// </summary>
         public static List<Point3d> GetPointsInsideRegions(IEnumerable<Curve> ClosedCurves, IEnumerable<Point3d> PointsToCheck)
         {
-            Brep[] ClosedCurveBoreps = Brep.CreatePlanarBreps(ClosedCurves, 0.1);
+            Brep[] regionBreps = Brep.CreatePlanarBreps(ClosedCurves, 0.1);
             List<Point3d> ReturnPoints = new List<Point3d>();
             List<Point3d> points = PointsToCheck.ToList();
             for (int i = 0; i < points.Count; i++)
             {
                 var pt = points[i];
-                foreach (var crv in ClosedCurveBoreps)
+                foreach (var brep in regionBreps)
                 {
-                    Point3d closestPt = crv.ClosestPoint(pt);
+                    Point3d closestPt = brep.ClosestPoint(pt);
                     if (new Vector3d(closestPt - pt).Length < 1e-5)
                     {
                         ReturnPoints.Add(pt);
@@ -1502,14 +1492,12 @@ namespace MiveMex.Geometry
         /// </summary>
         public static NurbsCurve ProduceClosedOffsetCurve(this Curve curve,Vector3d normal, double distCW, double distCCW, double tol)
         {
-            Curve m_OffsetCurveCW = OffsetSingleSegmentCurve(curve, normal * distCW, distCW, tol);
-            Curve m_OffsetCurveCCW = OffsetSingleSegmentCurve(curve, normal * -distCCW, distCCW, tol);
+            Curve offsetCurveCW = OffsetSingleSegmentCurve(curve, normal * distCW, distCW, tol);
+            Curve offsetCurveCCW = OffsetSingleSegmentCurve(curve, normal * -distCCW, distCCW, tol);
 
-            Curve start = new Line(m_OffsetCurveCW.PointAtStart, m_OffsetCurveCCW.PointAtStart).ToNurbsCurve();
-            Curve end = new Line(m_OffsetCurveCW.PointAtEnd, m_OffsetCurveCCW.PointAtEnd).ToNurbsCurve();
-            var newCrv = (Curve.JoinCurves(new List<Curve> { start, end, m_OffsetCurveCW, m_OffsetCurveCCW }, tol))[0];
-            
-            return newCrv.ToNurbsCurve();
+            Curve start = new Line(offsetCurveCW.PointAtStart, offsetCurveCCW.PointAtStart).ToNurbsCurve();
+            Curve end = new Line(offsetCurveCW.PointAtEnd, offsetCurveCCW.PointAtEnd).ToNurbsCurve();
+            return Curve.JoinCurves(new List<Curve> { start, end, offsetCurveCW, offsetCurveCCW }, tol)[0].ToNurbsCurve();
         }
 
         /// <summary>
@@ -1629,9 +1617,9 @@ namespace MiveMex.Geometry
                     CurveIntersections CurveInters = Utils_Intersection.ForceIntersectCurves(ref lineCrv0, originalCurve, true, true, tol);
                     if (!CurveInters.Any())
                         continue;
-                    List<IntersectionEvent> BuldingOffsetInts = CurveInters.ToList();
-                    Utils_Intersection.RemoveInterEventsOutsideDomain(ref BuldingOffsetInts, originalCurve.Domain);
-                    IntersectionEvent BuldingOffsetInt = Utils_Intersection.GetIntersection_ClosestToCurvesStart(lineCrv0, BuldingOffsetInts);
+                    List<IntersectionEvent> rayHits = CurveInters.ToList();
+                    Utils_Intersection.RemoveInterEventsOutsideDomain(ref rayHits, originalCurve.Domain);
+                    IntersectionEvent rayHit = Utils_Intersection.GetIntersection_ClosestToCurvesStart(lineCrv0, rayHits);
 
                     // Get the length of the normal
                     double normalLength = lineCrv0.GetLength();
@@ -1639,20 +1627,20 @@ namespace MiveMex.Geometry
 
                     if (!distanceLimitations || matchingDistanceRequirement)
                     {
-                        Point3d ptOnCrv = BuldingOffsetInt.PointB - cornerVect * distance;
+                        Point3d ptOnCrv = rayHit.PointB - cornerVect * distance;
                         Vector3d nVectAtDist = Vector3d.CrossProduct(cornerVect, relativeZVect);
                         Curve nLine = new LineCurve(ptOnCrv, ptOnCrv + nVectAtDist);
-                        var intersacc = Utils_Intersection.ForceIntersectCurves(ref crv0, ref nLine, false, true, tol);
-                        if (intersacc.Any())
+                        var inters = Utils_Intersection.ForceIntersectCurves(ref crv0, ref nLine, false, true, tol);
+                        if (inters.Any())
                         {
-                            var test = Utils_Intersection.GetIntersection_ClosestToCurvesStart(crv0, intersacc);
-                            if (Utils_Domain.ParamWithinDomain(Segments[i].Domain, test.ParameterA))
+                            var hit0 = Utils_Intersection.GetIntersection_ClosestToCurvesStart(crv0, inters);
+                            if (Utils_Domain.ParamWithinDomain(Segments[i].Domain, hit0.ParameterA))
                             {
-                                intersacc = Utils_Intersection.ForceIntersectCurves(ref nLine, ref crv1, false, true, tol);
-                                if (intersacc.Any())
+                                inters = Utils_Intersection.ForceIntersectCurves(ref nLine, ref crv1, false, true, tol);
+                                if (inters.Any())
                                 {
-                                    var test2 = Utils_Intersection.GetIntersection_ClosestToCurvesStart(nLine, intersacc);
-                                    if (Utils_Domain.ParamWithinDomain(Segments[i+1].Domain, test2.ParameterB))
+                                    var hit1 = Utils_Intersection.GetIntersection_ClosestToCurvesStart(nLine, inters);
+                                    if (Utils_Domain.ParamWithinDomain(Segments[i+1].Domain, hit1.ParameterB))
                                     {
                                         Segments[i] = crv0;
                                         Segments[i + 1] = crv1;
@@ -1690,17 +1678,18 @@ namespace MiveMex.Geometry
 
                     // Corners whose angle is below tol are straight continuations and are skipped
                     // before any distance work.
-                    bool isChamferAdaptive = CheckAngleForChamfer(crv0, crv1, offOpts.ChamferIfAngleAtCornerIsLessThan, ref skipThisOne, tol);
+                    bool isAngleAdaptive = CheckAngleForChamfer(crv0, crv1, offOpts.ChamferIfAngleAtCornerIsLessThan, ref skipThisOne, tol);
                     if (skipThisOne) continue;
                     // Also skipped when the reverse-offset ray from the corner never meets the
                     // original curve, because then there is no reference point to place the
                     // chamfer from.
                     bool isDistanceAdaptive = CheckDistanceForChamfer(crv0, crv1, originalCurve, relativeZVect, distance, offOpts.ChamferIfDistFromCornerIsMoreThan, ref skipThisOne, out ptOnCurve, out cornerVect, tol);
                     if (skipThisOne) continue;
-                    // "IfOr" here means both tests must pass. "Union" means either one is enough.
-                    bool chamferInertCorners_InIfOrCase = !offOpts.ChamferIfAngleOrDistIsCorrect & isChamferAdaptive & isDistanceAdaptive;
-                    bool chamferInertCorners_InUnionCase = offOpts.ChamferIfAngleOrDistIsCorrect & (isChamferAdaptive || isDistanceAdaptive);
-                    if (!(chamferInertCorners_InIfOrCase || chamferInertCorners_InUnionCase)) continue;
+                    // Unless ChamferIfAngleOrDistIsCorrect is set both tests must pass; with it set,
+                    // either one is enough.
+                    bool chamferWhenBothPass = !offOpts.ChamferIfAngleOrDistIsCorrect & isAngleAdaptive & isDistanceAdaptive;
+                    bool chamferWhenEitherPasses = offOpts.ChamferIfAngleOrDistIsCorrect & (isAngleAdaptive || isDistanceAdaptive);
+                    if (!(chamferWhenBothPass || chamferWhenEitherPasses)) continue;
                     // On success ChamferCorner inserts a segment and advances i past it, so the
                     // next pass looks at the next real corner.
                     ChamferCorner(ref Segments4Corners, crv0, crv1, ref i, ptOnCurve, cornerVect, relativeZVect, distance, tol);
@@ -1750,12 +1739,12 @@ namespace MiveMex.Geometry
                     ptOnCurve = Point3d.Unset;
                     return isChamferAdaptive;
                 }
-                List<IntersectionEvent> BuldingOffsetInts = CurveInters.ToList();
-                Utils_Intersection.RemoveInterEventsOutsideDomain(ref BuldingOffsetInts, originalCurve.Domain);
-                IntersectionEvent BuldingOffsetInt = Utils_Intersection.GetIntersection_ClosestToCurvesStart(lineCrv0, BuldingOffsetInts);
+                List<IntersectionEvent> rayHits = CurveInters.ToList();
+                Utils_Intersection.RemoveInterEventsOutsideDomain(ref rayHits, originalCurve.Domain);
+                IntersectionEvent rayHit = Utils_Intersection.GetIntersection_ClosestToCurvesStart(lineCrv0, rayHits);
                 // ptOnCurve is replaced by the hit on the ray (PointA). ChamferCorner then
                 // measures back from there along the corner vector.
-                ptOnCurve = BuldingOffsetInt.PointA;
+                ptOnCurve = rayHit.PointA;
 
                 // Get the length of the lineCrv0 to compare with the chamferIfDistIsMoreThan
                 double normalLength = lineCrv0.GetLength();
@@ -1865,7 +1854,7 @@ namespace MiveMex.Geometry
             /// </summary>
             public static void AssignSegmentsAndRemoveIfInvalid(ref List<Curve> Curves, ref int index, Curve crv0, Curve crv1, CurveIntersections CurveInters)
             {
-                bool rulerBehavior4OffsetCurveBeginningSegments = false;
+                bool endSegmentRemoved = false;
                 // curves that are offset from the start/began are removed if the intersection was outside the range of the crv0 // works for bulidings
                 if (CurveInters.Any())
                 {
@@ -1875,20 +1864,20 @@ namespace MiveMex.Geometry
                     {
                         Curves.RemoveAt(0);
                         index = index - 1;
-                        rulerBehavior4OffsetCurveBeginningSegments = true;
+                        endSegmentRemoved = true;
                     }
                     // check if the curve is at the end of the curve for the segment which was passed first
                     else if (index == Curves.Count - 2 & inter.ParameterB > Curves[index + 1].Domain[1])
                     {
                         Curves.RemoveAt(Curves.Count - 1);
-                        rulerBehavior4OffsetCurveBeginningSegments = true;
+                        endSegmentRemoved = true;
                     }
                 }
                 
 
                 // When an end segment was dropped, the trimmed pair is not written back, because
                 // the indices no longer match the list.
-                if (!rulerBehavior4OffsetCurveBeginningSegments)
+                if (!endSegmentRemoved)
                 {
                     Curves[index] = crv0;
                     Curves[index + 1] = crv1;
@@ -1919,8 +1908,8 @@ namespace MiveMex.Geometry
                 #region Extending Curve Method
                 // Only the facing ends are extended: the end of crv0 and the start of crv1. The
                 // far ends keep their position.
-                Curve curveExt0End = Utils_Curve.ExtendLineer(crv0, 0, distance, tol);
-                Curve curveExt1Start = Utils_Curve.ExtendLineer(crv1, distance, 0, tol);
+                Curve curveExt0End = Utils_Curve.ExtendLinear(crv0, 0, distance, tol);
+                Curve curveExt1Start = Utils_Curve.ExtendLinear(crv1, distance, 0, tol);
                 Curve intermediateCrv = new Line(curveExt0End.PointAtEnd, curveExt1Start.PointAtStart).ToNurbsCurve();
 
                 OffsetCurves[index] = curveExt0End;

@@ -52,13 +52,13 @@ namespace MiveMex.Geometry
                     // aCurve is expected to lead into bCurve.
                     if (!(oneSide))
                     {
-                        aCurve = Utils_Curve.ExtendLineer(aCurve, Extension, Extension, tol);
-                        bCurve = Utils_Curve.ExtendLineer(bCurve, Extension, Extension, tol);
+                        aCurve = Utils_Curve.ExtendLinear(aCurve, Extension, Extension, tol);
+                        bCurve = Utils_Curve.ExtendLinear(bCurve, Extension, Extension, tol);
                     }
                     else
                     {
-                        aCurve = Utils_Curve.ExtendLineer(aCurve, 0, Extension, tol);
-                        bCurve = Utils_Curve.ExtendLineer(bCurve, Extension, 0, tol);
+                        aCurve = Utils_Curve.ExtendLinear(aCurve, 0, Extension, tol);
+                        bCurve = Utils_Curve.ExtendLinear(bCurve, Extension, 0, tol);
                     }
                     inters = Intersection.CurveCurve(aCurve, bCurve, tol, tol);
                     loopCount++;
@@ -234,7 +234,7 @@ namespace MiveMex.Geometry
             Curve infLine = line.ToNurbsCurve();
             double Extension = tol * 1000 * 1000;
             // Extended both ways so the segment behaves like an unbounded line.
-            infLine = Utils_Curve.ExtendLineer(infLine, Extension, Extension, tol);
+            infLine = Utils_Curve.ExtendLinear(infLine, Extension, Extension, tol);
             foreach (Curve curveSegment in crvSegments)
             {
                 IntersectionEvent[] events = Rhino.Geometry.Intersect.Intersection.CurveCurve(curveSegment, infLine, tol, tol).ToArray();
