@@ -45,30 +45,30 @@ namespace MiveMex.Geometry
 
             List<Point3d> pts = box.GetCorners().ToList();
 
-            List<double> intervalX = new List<double>();
-            List<double> intervalY = new List<double>();
-            List<double> intervalZ = new List<double>();
+            List<double> valuesD = new List<double>();
+            List<double> valuesU = new List<double>();
+            List<double> valuesV = new List<double>();
 
             foreach (Point3d pt in pts)
             {
                 // Check min and max heights.
-                intervalX.Add(plane.DistanceTo(pt));
+                valuesD.Add(plane.DistanceTo(pt));
 
                 // Check min and max Xs.
-                plane.ClosestParameter(pt, out double x, out double y);
-                intervalY.Add(x);
-                intervalZ.Add(y);
+                plane.ClosestParameter(pt, out double u, out double v);
+                valuesU.Add(u);
+                valuesV.Add(v);
             }
 
 
 
             //sorts them from smallest to largest
-            intervalX.Sort();
-            intervalY.Sort();
-            intervalZ.Sort();
-            DomainD = new Interval(intervalX.First(), intervalX.Last());
-            DomainU = new Interval(intervalY.First(), intervalY.Last());
-            DomainV = new Interval(intervalZ.First(), intervalZ.Last());
+            valuesD.Sort();
+            valuesU.Sort();
+            valuesV.Sort();
+            DomainD = new Interval(valuesD.First(), valuesD.Last());
+            DomainU = new Interval(valuesU.First(), valuesU.Last());
+            DomainV = new Interval(valuesV.First(), valuesV.Last());
         }
 
         /// <summary>
@@ -92,8 +92,7 @@ namespace MiveMex.Geometry
             bool areaXOverlaps = xIntervalx0 || xIntervalx1 || brepParam._DomainU[0] >= _DomainU[0] && brepParam._DomainU[0] < _DomainU[1];
             bool areaYOverlaps = yIntervalx0 || yIntervalx1 || brepParam._DomainV[0] >= _DomainV[0] && brepParam._DomainV[0] < _DomainV[1];
 
-            bool intersects = heightOverlaps && areaXOverlaps && areaYOverlaps;
-            return intersects;
+            return heightOverlaps && areaXOverlaps && areaYOverlaps;
         }
         /// <summary>
         /// The overlap on each axis is the middle two of the four sorted ends. For example, ends 0,
@@ -127,9 +126,7 @@ namespace MiveMex.Geometry
             Interval InterXLengs = new Interval(xLengths[1], xLengths[2]);
             Interval InterYlengs = new Interval(yLengths[1], yLengths[2]);
 
-            AlignedDomain interDomain = new AlignedDomain(InterXLengs, InterYlengs, InterHeight);
-
-            return interDomain;
+            return new AlignedDomain(InterXLengs, InterYlengs, InterHeight);
         }
     }
 
@@ -159,9 +156,7 @@ namespace MiveMex.Geometry
             Point3d pt0 = plane.PointAt(_DomainU[0], _DomainV[0]) + ptDir_d0;
             Point3d pt1 = plane.PointAt(_DomainU[1], _DomainV[1]) + ptDir_d1;
 
-            Box box = new Box(plane, new Point3d[2] { pt0, pt1 });
-
-            return box;
+            return new Box(plane, new Point3d[2] { pt0, pt1 });
         }
 
         public Brep GetSplitBrep(Plane plane,double tol)

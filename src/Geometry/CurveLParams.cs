@@ -130,20 +130,17 @@ namespace MiveMex.Geometry
         /// </summary>
         public static Point3d GetPt_AtLParam(Curve MainCurve, double LParam)
         {
-            double[] dividePts = MainCurve.DivideByLength(LParam, false);
-            double t = dividePts[0];
+            double[] divideParams = MainCurve.DivideByLength(LParam, false);
+            double t = divideParams[0];
 
-            Point3d pt = MainCurve.PointAt(t);
-
-            return pt;
+            return MainCurve.PointAt(t);
 
         }
         public static Point3d GetPt_AtLParam(Curve MainCurve, double LParam, out double t)
         {
-            double[] dividePts = MainCurve.DivideByLength(LParam, false);
-            t = dividePts[0];
-            Point3d pt = MainCurve.PointAt(t);
-            return pt;
+            double[] divideParams = MainCurve.DivideByLength(LParam, false);
+            t = divideParams[0];
+            return MainCurve.PointAt(t);
         }
         /// <summary>
         /// Returns the length of the middle piece that Utils_Curve.Split gives between the two

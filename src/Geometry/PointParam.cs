@@ -31,11 +31,11 @@ namespace MiveMex.Geometry
             Point = interEvent.PointA;
 
         }
-        public static void PointParamsFromInterEvents(Rhino.Geometry.Intersect.IntersectionEvent interEvent , out PointParam interEventA, out PointParam interEventB)
+        public static void PointParamsFromInterEvents(Rhino.Geometry.Intersect.IntersectionEvent interEvent , out PointParam pointParamA, out PointParam pointParamB)
         {
 
-            interEventA = new PointParam(interEvent.ParameterA, interEvent.PointA);
-            interEventB = new PointParam(interEvent.ParameterB, interEvent.PointB);
+            pointParamA = new PointParam(interEvent.ParameterA, interEvent.PointA);
+            pointParamB = new PointParam(interEvent.ParameterB, interEvent.PointB);
         }
     }
 }

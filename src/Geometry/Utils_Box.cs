@@ -60,18 +60,18 @@ namespace MiveMex.Geometry
         }
         public static void GetAlignedIntervalsFromBox(Box box, Plane plane, bool ifX, out Interval domain)
         {
-            var geoList = box.GetCorners().ToList<Point3d>();
+            var corners = box.GetCorners().ToList();
 
             var Values = new List<double>();
 
 
-            foreach (var g in geoList)
+            foreach (var corner in corners)
             {
                 double u;
                 double v;
                 // u and v are coordinates along the plane's X and Y axes. ifX chooses which one is
                 // kept.
-                plane.ClosestParameter(g, out u, out v);
+                plane.ClosestParameter(corner, out u, out v);
 
                 double value = ifX ? u : v;
 
@@ -82,17 +82,17 @@ namespace MiveMex.Geometry
             // maximum.
             Values.Sort();
 
-            domain = new Interval(Values[0], Values.Last<double>());
+            domain = new Interval(Values[0], Values.Last());
 
         }
         public static void GetAlignedIntervalsFromBox(Box box, Plane plane, out Interval domainZ)
         {
-            var geoList = box.GetCorners().ToList<Point3d>();
+            var corners = box.GetCorners().ToList();
 
             var Values = new List<double>();
 
 
-            geoList.ForEach(x =>
+            corners.ForEach(x =>
             {
                 // DistanceTo is signed along the plane normal. For example, corners 2 and 5 above
                 // the plane give [2, 5].
@@ -101,21 +101,21 @@ namespace MiveMex.Geometry
 
             Values.Sort();
 
-            domainZ = new Interval(Values.First<double>(), Values.Last<double>());
+            domainZ = new Interval(Values.First(), Values.Last());
 
         }
         public static void GetAlignedIntervalsFromBox(Box box, Plane plane, out Interval domainX, out Interval domainY)
         {
-            var geoList = box.GetCorners().ToList<Point3d>();
+            var corners = box.GetCorners().ToList();
 
             var ValuesSortedX = new List<double>();
             var ValuesSortedY = new List<double>();
 
-            foreach (var g in geoList)
+            foreach (var corner in corners)
             {
                 double u;
                 double v;
-                plane.ClosestParameter(g, out u, out v);
+                plane.ClosestParameter(corner, out u, out v);
 
                 ValuesSortedX.Add(u);
                 ValuesSortedY.Add(v);
@@ -124,8 +124,8 @@ namespace MiveMex.Geometry
             ValuesSortedX.Sort();
             ValuesSortedY.Sort();
 
-            domainX = new Interval(ValuesSortedX[0], ValuesSortedX.Last<double>());
-            domainY = new Interval(ValuesSortedY[0], ValuesSortedY.Last<double>());
+            domainX = new Interval(ValuesSortedX[0], ValuesSortedX.Last());
+            domainY = new Interval(ValuesSortedY[0], ValuesSortedY.Last());
 
         }
 
@@ -148,7 +148,7 @@ namespace MiveMex.Geometry
                     Box tBox;
                     g.GetBoundingBox(plane, out tBox);
 
-                    var corners = tBox.GetCorners().ToList<Point3d>();
+                    var corners = tBox.GetCorners().ToList();
 
                     corners.ForEach(x =>
                     {
@@ -158,7 +158,7 @@ namespace MiveMex.Geometry
 
                 Dists.Sort();
 
-                return new Interval(Dists[0], Dists.Last<double>());
+                return new Interval(Dists[0], Dists.Last());
             }
             else
             {

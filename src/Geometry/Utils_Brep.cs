@@ -74,9 +74,9 @@ namespace MiveMex.Geometry {
                 // the loop.
                 Curve c2d = surf.Pullback(crvs[i], tol);
 
-                int j = brep.Curves2D.Add(c2d);
+                int c2dIndex = brep.Curves2D.Add(c2d);
                 BrepEdge edge = brep.Edges[i];
-                BrepTrim trim = brep.Trims.Add(edge, false, loop, j);
+                BrepTrim trim = brep.Trims.Add(edge, false, loop, c2dIndex);
                 // brep.Surfaces[0] is the surface added above, because this Brep starts empty.
                 trim.IsoStatus = Get2DCurveIsoStatus(c2d, brep.Surfaces[0], tol);
 
@@ -288,8 +288,7 @@ namespace MiveMex.Geometry {
                                 int index = sameFamilyBreps.IndexOf(wallSameFamily);
                                 // Only the first Brep from the join replaces the piece, and any
                                 // extra join results are dropped.
-                                Brep booleanBrep = Brep.JoinBreps(new Brep[] { sameFamilyBreps[index], closestBrepToIntCrv }, tol)[0];
-                                sameFamilyBreps[index] = booleanBrep;
+                                sameFamilyBreps[index] = Brep.JoinBreps(new Brep[] { sameFamilyBreps[index], closestBrepToIntCrv }, tol)[0];
                             }
                         }
 
@@ -350,8 +349,7 @@ namespace MiveMex.Geometry {
 
                             foreach (Brep wallSameFamily in sameFamilyBrepsIntCrvClosestPt) {
                                 int index = sameFamilyBreps.IndexOf(wallSameFamily);
-                                Brep booleanBrep = Brep.JoinBreps(new Brep[] { sameFamilyBreps[index], closestBrepToIntCrv }, tol)[0];
-                                sameFamilyBreps[index] = booleanBrep;
+                                sameFamilyBreps[index] = Brep.JoinBreps(new Brep[] { sameFamilyBreps[index], closestBrepToIntCrv }, tol)[0];
                             }
                         }
 
@@ -439,8 +437,7 @@ namespace MiveMex.Geometry {
                         Brep closestBrepToIntCrv = splittedBreps.Where(x => new Vector3d(pointOnSplittingBrep - x.ClosestPoint(pointOnSplittingBrep)).Length < tol).FirstOrDefault();
                         if (closestBrepToIntCrv == null) { continue; }
 
-                        Brep joinedBrep = Brep.JoinBreps(new Brep[] { brep2split, closestBrepToIntCrv }, tol)[0];
-                        brep2split = joinedBrep;
+                        brep2split = Brep.JoinBreps(new Brep[] { brep2split, closestBrepToIntCrv }, tol)[0];
                     }
                 }
             }
@@ -579,8 +576,7 @@ namespace MiveMex.Geometry {
             Brep splitWallWithSweepBrep = Sweep_OneRail(profileCurve, splitCrv, tolerance);
 
             //Split the two breps
-            Brep[] splittedWallWithLine = brep2Split.Split(splitWallWithSweepBrep, tolerance);
-            return splittedWallWithLine;
+            return brep2Split.Split(splitWallWithSweepBrep, tolerance);
         }
         /// <summary>
         /// Same as the overload above, and it also hands back the cutter through splitBrep.
@@ -600,8 +596,7 @@ namespace MiveMex.Geometry {
             splitBrep = Sweep_OneRail(profileCurve, splitCrv, tolerance);
 
             //Split the two breps
-            Brep[] splittedWallWithLine = brep2Split.Split(splitBrep, tolerance);
-            return splittedWallWithLine;
+            return brep2Split.Split(splitBrep, tolerance);
         }
 
         /// <summary>
@@ -643,10 +638,7 @@ namespace MiveMex.Geometry {
             Brep sweepCrvBrep = sweep.PerformSweep(sweepCurve, profileCurve)[0];
 
             // CapPlanarHoles returns null when it cannot cap, and then the open sweep is kept.
-            Brep cappedSweep = sweepCrvBrep.CapPlanarHoles(tol);
-            sweepCrvBrep = cappedSweep ?? sweepCrvBrep; //means sweepCrvBrep = cappedSweep, if cappedSweep not null
-
-            return sweepCrvBrep;
+            return sweepCrvBrep.CapPlanarHoles(tol) ?? sweepCrvBrep;
         }
 
         #endregion
@@ -720,7 +712,7 @@ namespace MiveMex.Geometry {
         /// </summary>
         public static Brep ExtrudeBrep(Curve profileCurve, double extrusionDist, double tolerance) {
             // The curve is copied so the caller's curve is not moved.
-            Curve profileCurveClone = profileCurveClone = profileCurve.DuplicateCurve();
+            Curve profileCurveClone = profileCurve.DuplicateCurve();
 
             Plane plane;
             // If the curve is not planar, TryGetPlane fails. The plane then stays default and the
@@ -731,22 +723,22 @@ namespace MiveMex.Geometry {
             // of 0.2, the solid spans -0.1 to +0.1 along the normal.
             profileCurveClone.Translate(-((plane.ZAxis) * (extrusionDist / 2)));  //moves curve to the middle of the extrusion
 
-            Brep box_Brep = Surface.CreateExtrusion(profileCurveClone, plane.ZAxis * extrusionDist).ToBrep().CapPlanarHoles(tolerance);
-            box_Brep.Faces.SplitKinkyFaces(tolerance);
+            Brep extrudedBrep = Surface.CreateExtrusion(profileCurveClone, plane.ZAxis * extrusionDist).ToBrep().CapPlanarHoles(tolerance);
+            extrudedBrep.Faces.SplitKinkyFaces(tolerance);
 
-            return box_Brep;
+            return extrudedBrep;
         }
         /// <summary>
         /// Retries BooleanDifference with growing tolerances until it gets a result that differs
         /// from the input.
         /// </summary>
-        public static Brep[] PlanarDifference_MultiTolerance(Brep BrepsDiff0, Brep BrepsDiff1, double startingTolerance) {
+        public static Brep[] PlanarDifference_MultiTolerance(Brep brepDiff0, Brep brepDiff1, double startingTolerance) {
 
             Brep[] BooleanDifferenceResults = null;
-            Brep[] initialRes = new Brep[] { BrepsDiff0 };
-            Brep[] middleRes = new Brep[] { BrepsDiff1 };
+            Brep[] initialRes = new Brep[] { brepDiff0 };
+            Brep[] middleRes = new Brep[] { brepDiff1 };
             foreach (double item in ProduceMultiToleranceList(startingTolerance)) {
-                BooleanDifferenceResults = BooleanDifference(BrepsDiff0, middleRes, item);
+                BooleanDifferenceResults = BooleanDifference(brepDiff0, middleRes, item);
                 if (CheckResult_MultiToleranceLoop(initialRes, BooleanDifferenceResults)) { break; }
             }
 
@@ -992,14 +984,14 @@ namespace MiveMex.Geometry {
 
             if (isPlanarVectX) {
                 //planar vector we are looking to be the directionVect - X - axis
-                Vector3d ZorYAxis = Vector3d.CrossProduct(planeNormal, planarVect);
-                Vector3d XAxis = Vector3d.CrossProduct(ZorYAxis, planeNormal);
-                placementPlane = new Plane(origin, XAxis, ZorYAxis);
+                Vector3d yAxis = Vector3d.CrossProduct(planeNormal, planarVect);
+                Vector3d XAxis = Vector3d.CrossProduct(yAxis, planeNormal);
+                placementPlane = new Plane(origin, XAxis, yAxis);
             } else {
                 //planar vector we are looking to be the directionVect - Y - axis
                 Vector3d XAxis = Vector3d.CrossProduct(planarVect, planeNormal);
-                Vector3d ZorYAxis = Vector3d.CrossProduct(planeNormal, XAxis);
-                placementPlane = new Plane(origin, XAxis, ZorYAxis);
+                Vector3d yAxis = Vector3d.CrossProduct(planeNormal, XAxis);
+                placementPlane = new Plane(origin, XAxis, yAxis);
             }
 
             return placementPlane;

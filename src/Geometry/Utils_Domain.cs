@@ -15,12 +15,12 @@ namespace MiveMex.Geometry
 
             // Corner(true,true,true) is the min corner and (false,false,false) the max, so each
             // interval runs low to high.
-            Point3d aCorner = bb.Corner(true, true, true);
-            Point3d bCorner = bb.Corner(false, false, false);
+            Point3d minCorner = bb.Corner(true, true, true);
+            Point3d maxCorner = bb.Corner(false, false, false);
 
-            DomainX = new Interval(aCorner.X, bCorner.X);
-            DomainY = new Interval(aCorner.Y, bCorner.Y);
-            DomainZ = new Interval(aCorner.Z, bCorner.Z);
+            DomainX = new Interval(minCorner.X, maxCorner.X);
+            DomainY = new Interval(minCorner.Y, maxCorner.Y);
+            DomainZ = new Interval(minCorner.Z, maxCorner.Z);
 
         }
 

@@ -21,8 +21,7 @@ namespace MiveMex.Geometry
             // A single face mesh is returned as is; several are merged into one.
             if (meshingEnumerable.Count() == 1)
             {
-                mesh = meshingEnumerable.ElementAt(0);
-                return mesh;
+                return meshingEnumerable.ElementAt(0);
             }
             else
             {

@@ -57,17 +57,17 @@ namespace MiveMex.Geometry
         public static double MinOrMaxDistBetweenPts(IEnumerable<Point3d> Points, bool getMin)
         {
             // Fewer than two points leave the list empty and First throws.
-            var minordistset = SortedDistsBetweenPts(Points);
+            var sortedDists = SortedDistsBetweenPts(Points);
             if (getMin)
-                return minordistset.First();
+                return sortedDists.First();
             else
-                return minordistset.Last();
+                return sortedDists.Last();
         }
         public static void MinOrMaxDistBetweenPts(IEnumerable<Point3d> Points, out double minDist, out double maxDist)
         {
-            var minordistset = SortedDistsBetweenPts(Points);
-            minDist = minordistset.First();
-            maxDist = minordistset.Last();
+            var sortedDists = SortedDistsBetweenPts(Points);
+            minDist = sortedDists.First();
+            maxDist = sortedDists.Last();
         }
         public static bool ClosestPtFromMultiple(IEnumerable<Point3d> Pts, Point3d checkPt, out Point3d closestPt)
         {
