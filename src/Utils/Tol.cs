@@ -20,22 +20,7 @@ public struct Tol
 
     public static int GetToleranceDigits(double tol)
     {
-        // Fixed-point text in the invariant culture, so 1e-5 reads 0.00001 and a whole number has
-        // no decimals at all.
-        var parts = tol.ToString("0.###############", System.Globalization.CultureInfo.InvariantCulture).Split('.');
-        var splitted = parts.Length > 1 ? parts[1].ToCharArray() : new char[0];
-        int digits = 0;
-        int index = 0;
-        while (splitted.Length > 0)
-        {
-            if (splitted[index] != '0')
-            {
-                digits = index + 1;
-                break;
-            }
-            ++index;
-        }
-        return digits;
+        return Utils_Math.GetToleranceDigits(tol);
     }
 
     
